@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class FerrisWheelPod : MonoBehaviour
+{
+	public FerrisWheel ferrisWheel;
+	private Collider coll;
+	private HingeJoint hJoint;
+
+	void Awake()
+	{
+		Rigidbody r = GetComponent<Rigidbody>();
+		// Pods never collide, so they cannot push against the wheel they hang from.
+		r.detectCollisions = false;
+	}
+}

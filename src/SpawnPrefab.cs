@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class SpawnPrefab : MonoBehaviour {
+	public GameObject SpawnOnAwake;
+	
+	// Use this for initialization
+	void Start () 
+	{
+		// One copy is spawned at this transform when the scene starts.
+		GameObject _Object = Instantiate(SpawnOnAwake, transform.position, transform.rotation) as GameObject;
+	}
+
+	void Update () 
+	{
+	
+	}
+	
+	/// <summary>
+	/// A grey cube marks the spawn point in the editor.
+	/// </summary>
+	void OnDrawGizmos()
+	{
+		Gizmos.color = Color.gray;
+		Gizmos.DrawCube(transform.position, new Vector3(1.0f, 1.0f, 1.0f));
+	}
+}
