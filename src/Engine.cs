@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using ShatterToolkit;
 
-public enum GameType { RTS, FPS, VR };
 public class Engine : MonoBehaviour 
 {
 	public static Engine Instance;

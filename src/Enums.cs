@@ -26,7 +26,7 @@ public enum GameType
     /// <summary>
     /// Walker treats VR differently: hands scare pedestrians instead of the camera target.
     /// </summary>
-    Maximum, FPS, VR, 
+    RTS, FPS, VR, 
 
 }
 
@@ -40,7 +40,7 @@ public enum LimitedSpawnType
     None, Car, VendingMachine, Hydrant, RoadJump, PopupBollards, Motorcycle
 }
 
-public enum SelectedMode { GmanElimination, Classic, Zen}
+public enum SelectedMode { GmanElimination, Classic, Zen, none}
 /// <summary>
 /// Values start at 1, so the default value 0 is not a named member.
 /// </summary>

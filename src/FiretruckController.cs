@@ -1,5 +1,4 @@
 using UnityEngine;
-using MEC;
 
 using UnityStandardAssets.CrossPlatformInput;
 

@@ -123,7 +123,7 @@ public class HumanController : MonoBehaviour
 	
 	void Update ()
 	{
-		if (person.GunType != GunType.NONE)
+		if (person.GunType != WalkerGunType.NONE)
 		{
 			if (Input.GetAxis("Gamepad Accelerate") > 0.6f)
 			{

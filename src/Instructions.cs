@@ -27,7 +27,8 @@ public enum InstructionType
     FerrisWheel,
     Tornado,
     Cow,
-    Robosaur
+    Robosaur,
+    Normal
 
 }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using MEC;
 
 using DestroyIt;
 
@@ -25,7 +24,9 @@ public class Optimizer : MonoBehaviour
 		Destructible,
 		Entity,
 		Entity_LongDistanceCull,
-		RemoveOnCull
+		RemoveOnCull,
+		FreeOnCull,
+		PauseOnCull
 	}
 	private Vector2 cullPos;
 
@@ -231,7 +232,7 @@ public class Optimizer : MonoBehaviour
 			{
 				f = 1000;
 			}
-			else if (cullType == CullTypes.Entity)
+			else if (cullType == CullTypes.Entity || cullType == CullTypes.FreeOnCull || cullType == CullTypes.PauseOnCull)
 			{
 				//This was a radius of forty in the original code, but that number needprobably be smaller now that the maps are smaller.
 				//Distance 75 allows you to see the sun on the Snow level, giving the best of both worlds!
@@ -248,7 +249,7 @@ public class Optimizer : MonoBehaviour
 			{
 				f = 30;
 			}
-			else if (cullType == CullTypes.Entity || cullType == CullTypes.Entity_LongDistanceCull)
+			else if (cullType == CullTypes.Entity || cullType == CullTypes.Entity_LongDistanceCull || cullType == CullTypes.FreeOnCull || cullType == CullTypes.PauseOnCull)
 			{
 				f = 30;
 			}
@@ -273,7 +274,7 @@ public class Optimizer : MonoBehaviour
 
 	private List<GameObject> GetGobjectsList(CullTypes cullType)
 	{
-		// Both entity kinds share one list, and only Cull tells them apart.
+		// Every entity kind shares one list, and only Cull tells them apart.
 		switch (cullType)
 		{
 			case CullTypes.RemoveOnCull:
@@ -282,6 +283,8 @@ public class Optimizer : MonoBehaviour
 				return destructibles;
 			case CullTypes.Entity:
 			case CullTypes.Entity_LongDistanceCull:
+			case CullTypes.FreeOnCull:
+			case CullTypes.PauseOnCull:
 				return entitys;
 		}
 		return null;

@@ -258,8 +258,8 @@ public class Person : MonoBehaviour
 			Destroy(gameObject, 20);
 		}
 		
-		// Mode1 only counts G-men, Zen scores nothing, and every other mode awards points.
-		if (Maximum_GameManager.Instance.CurrentMode == SelectedMode.Mode1)
+		// GmanElimination only counts G-men, Zen scores nothing, and every other mode awards points.
+		if (Maximum_GameManager.Instance.CurrentMode == SelectedMode.GmanElimination)
 		{
 			if (IsGMan)
 			{

@@ -8,7 +8,7 @@ namespace UnityEngine
     /// Setting seed (or calling InitState) restarts the sequence; the same seed gives the same
     /// sequence. Until then it is seeded from the clock, like Unity at start-up.
     /// </summary>
-    public static class Random
+    public sealed class Random
     {
         private static uint s0;
         private static uint s1;

@@ -195,9 +195,10 @@ namespace UnityEngine
                     return value;
                 object copy = Activator.CreateInstance(type, true);
                 map[value] = copy;
-                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (!f.IsNotSerialized)
-                        f.SetValue(copy, CopyValue(f.GetValue(value), f.FieldType, map, engine));
+                for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsNotSerialized)
+                            f.SetValue(copy, CopyValue(f.GetValue(value), f.FieldType, map, engine));
                 return copy;
             }
             return value;

@@ -166,6 +166,8 @@ namespace UnityEngine
         float maxSpin = 7f;
         bool asleep;
         float quietTime;
+        Vector3 sleepPosition;
+        Quaternion sleepRotation = Quaternion.identity;
 
         // Forces wait for the next fixed step: accelerations are multiplied by the step, velocity changes are added.
         Vector3 pendingAcceleration;
@@ -185,12 +187,15 @@ namespace UnityEngine
         // Per-step state used by the world.
         internal Vector3 contactVelocity;
         internal float stepDeltaY;
+        internal float stepStartY;
         internal int jointStep = -1;
         internal Vector3 targetPosition;
         internal Quaternion targetRotation;
         internal readonly List<Collider> stepColliders = new List<Collider>();
 
         public RigidbodyInterpolation interpolation { get; set; }
+        public int solverIterationCount { get; set; } = 6;
+        public float maxDepenetrationVelocity { get; set; } = 1e32f;
         public CollisionDetectionMode collisionDetectionMode { get; set; }
 
         public Vector3 velocity
@@ -394,6 +399,11 @@ namespace UnityEngine
         public void Sleep()
         {
             asleep = true;
+            if (gameObject != null)
+            {
+                sleepPosition = transform.position;
+                sleepRotation = transform.rotation;
+            }
             linearVelocity = Vector3.zero;
             spin = Vector3.zero;
             ClearPending();
@@ -409,6 +419,19 @@ namespace UnityEngine
 
         // ---- engine side ----
         internal bool sleeping { get { return asleep && !kinematic; } }
+
+        /// <summary>A sleeping body whose transform was moved by a script wakes up.</summary>
+        internal void WakeIfMoved()
+        {
+            if (!asleep)
+                return;
+            Transform t = transform;
+            Vector3 p = t.position;
+            Quaternion q = t.rotation;
+            if (p.x != sleepPosition.x || p.y != sleepPosition.y || p.z != sleepPosition.z
+                || q.x != sleepRotation.x || q.y != sleepRotation.y || q.z != sleepRotation.z || q.w != sleepRotation.w)
+                WakeUp();
+        }
 
         internal override void OnAddedInternal() { PhysicsWorld.Register(this); }
 
@@ -461,7 +484,7 @@ namespace UnityEngine
             {
                 if (c == null || c.isTrigger || c is WheelCollider)
                     continue;
-                foreach (Vector3 corner in c.GetShape().Corners())
+                foreach (Vector3 corner in c.Shape().Corners())
                 {
                     Vector3 local = inv * (corner - origin);
                     if (!any)
@@ -604,7 +627,6 @@ namespace UnityEngine
                 turn = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, w / w.magnitude);
             targetRotation = (turn * rot).normalized;
             targetPosition = com + v * dt + turn * (pos - com);
-            stepDeltaY = targetPosition.y - pos.y;
             contactVelocity = v;
         }
 
@@ -632,9 +654,10 @@ namespace UnityEngine
         }
 
         /// <summary>Resting on a support: no sinking, and friction slows sliding and spinning.</summary>
-        internal void Rest(float lift, Vector3 up, bool friction, float dt)
+        internal void Rest(float lift, Vector3 up, bool friction, float dt, bool move = true)
         {
-            transform.position += up * lift;
+            if (move)
+                transform.position += up * lift;
             float down = Vector3.Dot(linearVelocity, up);
             if (down < 0f)
                 linearVelocity -= up * down;
@@ -688,6 +711,7 @@ namespace UnityEngine
             public bool trigger;
             public bool controller;
             public bool wheel;
+            public int mark;
         }
 
         struct Message
@@ -725,6 +749,7 @@ namespace UnityEngine
             jointSet.Clear();
             ignored.Clear();
             jointedPairs.Clear();
+            Joint.heldTo.Clear();
             pairs.Clear();
             stepIndex++;
         }
@@ -811,7 +836,7 @@ namespace UnityEngine
                     continue;
                 if (skip != null && skip(c))
                     continue;
-                PhysicsShape shape = c.GetShape();
+                PhysicsShape shape = c.Shape();
                 float t;
                 Vector3 n;
                 if (!shape.Raycast(origin, dir, maxDistance, radius, out t, out n))
@@ -838,7 +863,7 @@ namespace UnityEngine
                 Collider c = colliders[i];
                 if (!LiveCollider(c) || (layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !triggers))
                     continue;
-                if (c.GetShape().OverlapsSphere(position, radius))
+                if (c.Shape().OverlapsSphere(position, radius))
                     found.Add(c);
             }
             return found.ToArray();
@@ -867,22 +892,29 @@ namespace UnityEngine
                     b.stepColliders.Clear();
                     live.Add(b);
                 }
-            foreach (Collider c in colliders.ToArray())
+            var liveColliders = new List<Collider>();
+            foreach (Collider c in colliders)
                 if (LiveCollider(c))
                 {
                     Rigidbody b = BodyOf(c);
-                    if (b != null)
+                    c.stepBody = b;
+                    liveColliders.Add(c);
+                    if (!ReferenceEquals(b, null))
                         b.stepColliders.Add(c);
                 }
             collectedStep = stepIndex;
 
             // Moves, then integration; poses are set parents first so nested bodies end where they should.
             foreach (Rigidbody b in live)
+            {
+                b.WakeIfMoved();
                 b.ApplyMoves(dt);
+            }
+            Joint.BindJoints();
             var moving = new List<KeyValuePair<int, Rigidbody>>();
             foreach (Rigidbody b in live)
             {
-                b.stepDeltaY = 0f;
+                b.stepStartY = b.transform.position.y;
                 if (b.isKinematic || b.sleeping)
                     continue;
                 b.Integrate(dt);
@@ -898,68 +930,101 @@ namespace UnityEngine
 
             WheelCollider.StepWheels(dt);
             Joint.StepJoints(dt);
+            foreach (Rigidbody b in live)
+                if (Live(b))
+                    b.stepDeltaY = b.transform.position.y - b.stepStartY;
 
             // Colliders with their shapes after the moves.
-            var entries = new List<Entry>();
-            foreach (Collider c in colliders.ToArray())
+            var entries = new List<Entry>(liveColliders.Count);
+            foreach (Collider c in liveColliders)
             {
-                if (!LiveCollider(c))
+                if (c.destroyed || !c.enabled)
                     continue;
-                PhysicsShape shape = c.GetShape();
-                Bounds box = shape.Aabb();
+                Rigidbody body = c.stepBody;
+                if (!ReferenceEquals(body, null) && body.destroyed)
+                    body = BodyOf(c);
+                PhysicsShape shape = c.Shape();
+                Vector3 min, max;
+                shape.MinMax(out min, out max);
                 entries.Add(new Entry
                 {
                     collider = c,
-                    body = BodyOf(c),
+                    body = body,
                     shape = shape,
-                    min = box.min,
-                    max = box.max,
+                    min = min,
+                    max = max,
                     trigger = c.isTrigger,
                     controller = c is CharacterController,
                     wheel = c is WheelCollider
                 });
             }
-            entries.Sort((x, y) => x.min.x.CompareTo(y.min.x));
-
+            // Static colliders go in a grid on x/z; bodies and controllers sweep along x among themselves and
+            // look up the statics in the cells they cover.
             var messages = new List<Message>();
             var rests = new List<KeyValuePair<Entry, Entry>>();
-            for (int i = 0; i < entries.Count; i++)
+            var movers = new List<Entry>();
+            var statics = new List<Entry>();
+            var grid = new Dictionary<long, List<Entry>>();
+            var big = new List<Entry>();
+            foreach (Entry e in entries)
             {
-                Entry a = entries[i];
-                for (int j = i + 1; j < entries.Count && entries[j].min.x <= a.max.x; j++)
+                if (e.wheel)
+                    continue;
+                if (!ReferenceEquals(e.body, null) || e.controller)
                 {
-                    Entry b = entries[j];
-                    bool trigger;
-                    if (!Candidate(a, b, out trigger))
-                        continue;
-                    if (!PhysicsShape.Overlap(a.shape, b.shape))
-                        continue;
-                    Entry first = a, second = b;
-                    if (a.collider.GetInstanceID() > b.collider.GetInstanceID())
-                    {
-                        first = b;
-                        second = a;
-                    }
-                    long key = Key(first.collider, second.collider);
-                    Pair pair;
-                    if (pairs.TryGetValue(key, out pair) && pair.trigger != trigger)
-                    {
-                        messages.Add(ExitMessage(pair));
-                        pairs.Remove(key);
-                        pair = null;
-                    }
-                    int phase = 1;
-                    if (pair == null)
-                    {
-                        pair = new Pair { a = first.collider, b = second.collider, trigger = trigger };
-                        pairs[key] = pair;
-                        phase = 0;
-                    }
-                    pair.seen = stepIndex;
-                    messages.Add(ContactMessage(phase, trigger, first, second));
-                    if (!trigger)
-                        rests.Add(new KeyValuePair<Entry, Entry>(first, second));
+                    movers.Add(e);
+                    continue;
                 }
+                statics.Add(e);
+                int x0 = Cell(e.min.x), x1 = Cell(e.max.x), z0 = Cell(e.min.z), z1 = Cell(e.max.z);
+                if ((long)(x1 - x0 + 1) * (z1 - z0 + 1) > 64)
+                {
+                    big.Add(e);
+                    continue;
+                }
+                for (int x = x0; x <= x1; x++)
+                    for (int z = z0; z <= z1; z++)
+                    {
+                        long cell = ((long)x << 32) ^ (uint)z;
+                        List<Entry> list;
+                        if (!grid.TryGetValue(cell, out list))
+                        {
+                            list = new List<Entry>();
+                            grid[cell] = list;
+                        }
+                        list.Add(e);
+                    }
+            }
+            movers.Sort((x, y) => x.min.x.CompareTo(y.min.x));
+            int mark = 0;
+            for (int i = 0; i < movers.Count; i++)
+            {
+                Entry a = movers[i];
+                for (int j = i + 1; j < movers.Count && movers[j].min.x <= a.max.x; j++)
+                    Test(a, movers[j], messages, rests);
+                mark++;
+                int x0 = Cell(a.min.x), x1 = Cell(a.max.x), z0 = Cell(a.min.z), z1 = Cell(a.max.z);
+                if ((long)(x1 - x0 + 1) * (z1 - z0 + 1) > 256)
+                {
+                    foreach (Entry st in statics)
+                        Test(a, st, messages, rests);
+                    continue;
+                }
+                for (int x = x0; x <= x1; x++)
+                    for (int z = z0; z <= z1; z++)
+                    {
+                        List<Entry> list;
+                        if (!grid.TryGetValue(((long)x << 32) ^ (uint)z, out list))
+                            continue;
+                        foreach (Entry st in list)
+                            if (st.mark != mark)
+                            {
+                                st.mark = mark;
+                                Test(a, st, messages, rests);
+                            }
+                    }
+                foreach (Entry st in big)
+                    Test(a, st, messages, rests);
             }
 
             // Pairs that ended; pairs whose bodies all sleep keep their state quietly.
@@ -987,6 +1052,51 @@ namespace UnityEngine
                 Dispatch(m);
         }
 
+        const float CellSize = 8f;
+
+        static int Cell(float v)
+        {
+            float c = v / CellSize;
+            if (!(c > -1e6f))
+                return -1000000;
+            if (!(c < 1e6f))
+                return 1000000;
+            return (int)Math.Floor(c);
+        }
+
+        /// <summary>One possible pair: when it counts and the shapes overlap, its Enter or Stay message.</summary>
+        static void Test(Entry a, Entry b, List<Message> messages, List<KeyValuePair<Entry, Entry>> rests)
+        {
+            bool trigger;
+            if (a.max.x < b.min.x || b.max.x < a.min.x || !Candidate(a, b, out trigger) || !PhysicsShape.Overlap(a.shape, b.shape))
+                return;
+            Entry first = a, second = b;
+            if (a.collider.GetInstanceID() > b.collider.GetInstanceID())
+            {
+                first = b;
+                second = a;
+            }
+            long key = Key(first.collider, second.collider);
+            Pair pair;
+            if (pairs.TryGetValue(key, out pair) && pair.trigger != trigger)
+            {
+                messages.Add(ExitMessage(pair));
+                pairs.Remove(key);
+                pair = null;
+            }
+            int phase = 1;
+            if (pair == null)
+            {
+                pair = new Pair { a = first.collider, b = second.collider, trigger = trigger };
+                pairs[key] = pair;
+                phase = 0;
+            }
+            pair.seen = stepIndex;
+            messages.Add(ContactMessage(phase, trigger, first, second));
+            if (!trigger)
+                rests.Add(new KeyValuePair<Entry, Entry>(first, second));
+        }
+
         static bool Awake(Collider c)
         {
             if (c is CharacterController)
@@ -1004,34 +1114,29 @@ namespace UnityEngine
         static bool Candidate(Entry a, Entry b, out bool trigger)
         {
             trigger = a.trigger || b.trigger;
+            Rigidbody ra = a.body, rb = b.body;
+            bool hasA = !ReferenceEquals(ra, null), hasB = !ReferenceEquals(rb, null);
+            if (!hasA && !hasB && !a.controller && !b.controller)
+                return false;
             if (a.wheel || b.wheel)
                 return false;
             if (a.max.y < b.min.y || b.max.y < a.min.y || a.max.z < b.min.z || b.max.z < a.min.z)
                 return false;
-            Rigidbody ra = a.body, rb = b.body;
-            if (ra != null && ReferenceEquals(ra, rb))
+            if (hasA && ReferenceEquals(ra, rb))
                 return false;
-            if ((ra != null && !ra.detectCollisions) || (rb != null && !rb.detectCollisions))
+            if ((hasA && !ra.detectCollisions) || (hasB && !rb.detectCollisions))
                 return false;
-            bool awakeA = a.controller || (ra != null && !ra.sleeping);
-            bool awakeB = b.controller || (rb != null && !rb.sleeping);
+            bool awakeA = a.controller || (hasA && !ra.sleeping);
+            bool awakeB = b.controller || (hasB && !rb.sleeping);
             if (!awakeA && !awakeB)
                 return false;
-            if (trigger)
-            {
-                // Trigger messages need a Rigidbody (kinematic or not) or a CharacterController on one side.
-                if (ra == null && rb == null && !a.controller && !b.controller)
-                    return false;
-            }
-            else
-            {
-                // Collision messages need a non-kinematic Rigidbody on one side, as in Unity.
-                if (!(ra != null && !ra.isKinematic) && !(rb != null && !rb.isKinematic))
-                    return false;
-            }
+            // Trigger messages need a Rigidbody (kinematic or not) or a CharacterController on one side (checked
+            // above); collision messages need a non-kinematic Rigidbody on one side, as in Unity.
+            if (!trigger && !(hasA && !ra.isKinematic) && !(hasB && !rb.isKinematic))
+                return false;
             if (ignored.Count > 0 && ignored.Contains(Key(a.collider, b.collider)))
                 return false;
-            if (ra != null && rb != null && jointedPairs.Count > 0 && jointedPairs.Contains(Key(ra, rb)))
+            if (hasA && hasB && jointedPairs.Count > 0 && jointedPairs.Contains(Key(ra, rb)))
                 return false;
             return true;
         }
@@ -1052,12 +1157,10 @@ namespace UnityEngine
             };
             if (trigger)
                 return m;
-            // The point: midway between the centres, kept inside the overlap of the boxes.
+            // The point: the middle of the region where the two boxes overlap (under a body standing on the
+            // ground, at its feet).
             Vector3 lo = Vector3.Max(a.min, b.min), hi = Vector3.Min(a.max, b.max);
-            Vector3 mid = (a.shape.center + b.shape.center) * 0.5f;
-            m.point = new Vector3(Mathf.Clamp(mid.x, Mathf.Min(lo.x, hi.x), Mathf.Max(lo.x, hi.x)),
-                Mathf.Clamp(mid.y, Mathf.Min(lo.y, hi.y), Mathf.Max(lo.y, hi.y)),
-                Mathf.Clamp(mid.z, Mathf.Min(lo.z, hi.z), Mathf.Max(lo.z, hi.z)));
+            m.point = (lo + hi) * 0.5f;
             Vector3 n = Vector3.zero;
             if (a.shape.sphere)
                 n = a.shape.center - b.shape.ClosestPoint(a.shape.center);
@@ -1107,10 +1210,23 @@ namespace UnityEngine
             return controller != null ? controller.velocity : Vector3.zero;
         }
 
-        /// <summary>A non-kinematic body sinking into a static or kinematic collider from above is set on top of it.</summary>
+        /// <summary>A non-kinematic body sinking into a static or kinematic collider from above is set on top of it,
+        /// together with the bodies held rigidly to it by joints.</summary>
         static void Resolve(List<KeyValuePair<Entry, Entry>> rests, float dt)
         {
             var lifts = new Dictionary<Rigidbody, float>(ReferenceEqualityComparer.Instance);
+            var groups = new Dictionary<Rigidbody, List<Rigidbody>>(ReferenceEqualityComparer.Instance);
+            foreach (Rigidbody held in Joint.heldTo.Keys)
+            {
+                Rigidbody root = Joint.Root(held);
+                List<Rigidbody> members;
+                if (!groups.TryGetValue(root, out members))
+                {
+                    members = new List<Rigidbody> { root };
+                    groups[root] = members;
+                }
+                members.Add(held);
+            }
             foreach (KeyValuePair<Entry, Entry> kv in rests)
             {
                 Entry d = kv.Key, s = kv.Value;
@@ -1131,13 +1247,29 @@ namespace UnityEngine
                 if (previousBottom < surface - 0.05f && d.shape.center.y < surface)
                     continue;
                 float lift = surface - bottom;
+                Rigidbody group = Joint.Root(d.body);
                 float old;
-                if (!lifts.TryGetValue(d.body, out old) || lift > old)
-                    lifts[d.body] = lift;
+                if (!lifts.TryGetValue(group, out old) || lift > old)
+                    lifts[group] = lift;
             }
             foreach (KeyValuePair<Rigidbody, float> kv in lifts)
-                if (Live(kv.Key))
-                    kv.Key.Rest(kv.Value, Vector3.up, true, dt);
+            {
+                List<Rigidbody> members;
+                if (!groups.TryGetValue(kv.Key, out members))
+                    members = new List<Rigidbody> { kv.Key };
+                var moved = new HashSet<Transform>(ReferenceEqualityComparer.Instance);
+                foreach (Rigidbody m in members)
+                    moved.Add(m.transform);
+                foreach (Rigidbody m in members)
+                {
+                    if (!Live(m))
+                        continue;
+                    bool carried = false;
+                    for (Transform p = m.transform.parent; !ReferenceEquals(p, null) && !carried; p = p.parent)
+                        carried = moved.Contains(p);
+                    m.Rest(kv.Value, Vector3.up, true, dt, !carried);
+                }
+            }
         }
 
         static bool IsDynamic(Entry e)

@@ -48,6 +48,13 @@ namespace UnityEngine
 
         static Vector3 Abs(Vector3 v) { return new Vector3(Mathf.Abs(v.x), Mathf.Abs(v.y), Mathf.Abs(v.z)); }
 
+        public void MinMax(out Vector3 min, out Vector3 max)
+        {
+            Vector3 half = sphere ? new Vector3(radius, radius, radius) : Abs(ax) * ext.x + Abs(ay) * ext.y + Abs(az) * ext.z;
+            min = center - half;
+            max = center + half;
+        }
+
         public Bounds Aabb()
         {
             if (sphere)
@@ -115,22 +122,22 @@ namespace UnityEngine
                 return true;
             }
             Vector3 rel = origin - center;
-            Vector3[] axes = { ax, ay, az };
-            float[] e = { ext.x + inflate, ext.y + inflate, ext.z + inflate };
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
             int hitAxis = -1;
             float hitSign = 1f;
             for (int i = 0; i < 3; i++)
             {
-                float o = Vector3.Dot(rel, axes[i]);
-                float d = Vector3.Dot(dir, axes[i]);
+                Vector3 axis = i == 0 ? ax : i == 1 ? ay : az;
+                float e = (i == 0 ? ext.x : i == 1 ? ext.y : ext.z) + inflate;
+                float o = Vector3.Dot(rel, axis);
+                float d = Vector3.Dot(dir, axis);
                 if (Mathf.Abs(d) < 1e-9f)
                 {
-                    if (o < -e[i] || o > e[i])
+                    if (o < -e || o > e)
                         return false;
                     continue;
                 }
-                float t1 = (-e[i] - o) / d, t2 = (e[i] - o) / d;
+                float t1 = (-e - o) / d, t2 = (e - o) / d;
                 float sign = -1f;
                 if (t1 > t2)
                 {
@@ -153,7 +160,7 @@ namespace UnityEngine
             if (hitAxis < 0 || tmin < 0f || tmin > maxDistance)
                 return false;
             distance = tmin;
-            normal = axes[hitAxis] * hitSign;
+            normal = (hitAxis == 0 ? ax : hitAxis == 1 ? ay : az) * hitSign;
             return true;
         }
 
@@ -171,23 +178,32 @@ namespace UnityEngine
         /// <summary>Separating-axis test of two oriented boxes (15 axes).</summary>
         static bool BoxBox(PhysicsShape a, PhysicsShape b)
         {
-            Vector3[] A = { a.ax, a.ay, a.az }, B = { b.ax, b.ay, b.az };
-            float[] ea = { a.ext.x, a.ext.y, a.ext.z }, eb = { b.ext.x, b.ext.y, b.ext.z };
-            var R = new float[3, 3];
-            var AR = new float[3, 3];
+            Span<Vector3> A = stackalloc Vector3[3];
+            Span<Vector3> B = stackalloc Vector3[3];
+            Span<float> ea = stackalloc float[3];
+            Span<float> eb = stackalloc float[3];
+            A[0] = a.ax; A[1] = a.ay; A[2] = a.az;
+            B[0] = b.ax; B[1] = b.ay; B[2] = b.az;
+            ea[0] = a.ext.x; ea[1] = a.ext.y; ea[2] = a.ext.z;
+            eb[0] = b.ext.x; eb[1] = b.ext.y; eb[2] = b.ext.z;
+            Span<float> R = stackalloc float[9];
+            Span<float> AR = stackalloc float[9];
             for (int i = 0; i < 3; i++)
                 for (int j = 0; j < 3; j++)
                 {
-                    R[i, j] = Vector3.Dot(A[i], B[j]);
-                    AR[i, j] = Mathf.Abs(R[i, j]) + 1e-6f;
+                    R[i * 3 + j] = Vector3.Dot(A[i], B[j]);
+                    AR[i * 3 + j] = Mathf.Abs(R[i * 3 + j]) + 1e-6f;
                 }
             Vector3 tv = b.center - a.center;
-            float[] t = { Vector3.Dot(tv, A[0]), Vector3.Dot(tv, A[1]), Vector3.Dot(tv, A[2]) };
+            Span<float> t = stackalloc float[3];
+            t[0] = Vector3.Dot(tv, A[0]);
+            t[1] = Vector3.Dot(tv, A[1]);
+            t[2] = Vector3.Dot(tv, A[2]);
             for (int i = 0; i < 3; i++)
-                if (Mathf.Abs(t[i]) > ea[i] + eb[0] * AR[i, 0] + eb[1] * AR[i, 1] + eb[2] * AR[i, 2])
+                if (Mathf.Abs(t[i]) > ea[i] + eb[0] * AR[i * 3 + 0] + eb[1] * AR[i * 3 + 1] + eb[2] * AR[i * 3 + 2])
                     return false;
             for (int j = 0; j < 3; j++)
-                if (Mathf.Abs(t[0] * R[0, j] + t[1] * R[1, j] + t[2] * R[2, j]) > ea[0] * AR[0, j] + ea[1] * AR[1, j] + ea[2] * AR[2, j] + eb[j])
+                if (Mathf.Abs(t[0] * R[0 * 3 + j] + t[1] * R[1 * 3 + j] + t[2] * R[2 * 3 + j]) > ea[0] * AR[0 * 3 + j] + ea[1] * AR[1 * 3 + j] + ea[2] * AR[2 * 3 + j] + eb[j])
                     return false;
             for (int i = 0; i < 3; i++)
             {
@@ -195,9 +211,9 @@ namespace UnityEngine
                 for (int j = 0; j < 3; j++)
                 {
                     int j1 = (j + 1) % 3, j2 = (j + 2) % 3;
-                    float ra = ea[i1] * AR[i2, j] + ea[i2] * AR[i1, j];
-                    float rb = eb[j1] * AR[i, j2] + eb[j2] * AR[i, j1];
-                    if (Mathf.Abs(t[i2] * R[i1, j] - t[i1] * R[i2, j]) > ra + rb)
+                    float ra = ea[i1] * AR[i2 * 3 + j] + ea[i2] * AR[i1 * 3 + j];
+                    float rb = eb[j1] * AR[i * 3 + j2] + eb[j2] * AR[i * 3 + j1];
+                    if (Mathf.Abs(t[i2] * R[i1 * 3 + j] - t[i1] * R[i2 * 3 + j]) > ra + rb)
                         return false;
                 }
             }
@@ -217,7 +233,7 @@ namespace UnityEngine
         public Rigidbody attachedRigidbody { get { return PhysicsWorld.BodyOf(this); } }
 
         /// <summary>World axis-aligned bounds of the collider's shape under its transform.</summary>
-        public Bounds bounds { get { return GetShape().Aabb(); } }
+        public Bounds bounds { get { return Shape().Aabb(); } }
 
         public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
 
@@ -227,7 +243,7 @@ namespace UnityEngine
             float t;
             Vector3 n;
             Vector3 dir = ray.direction.normalized;
-            if (!PhysicsWorld.LiveCollider(this) || dir == Vector3.zero || !GetShape().Raycast(ray.origin, dir, maxDistance, 0f, out t, out n))
+            if (!PhysicsWorld.LiveCollider(this) || dir == Vector3.zero || !Shape().Raycast(ray.origin, dir, maxDistance, 0f, out t, out n))
                 return false;
             hitInfo = new RaycastHit { m_Collider = this, m_Distance = t, m_Normal = n, m_Point = ray.origin + dir * t };
             return true;
@@ -238,8 +254,73 @@ namespace UnityEngine
             return PhysicsShape.Box(transform.localToWorldMatrix, Vector3.zero, Vector3.one * 0.5f);
         }
 
+        // The world shape is kept until the collider's own settings (shapeVersion) or a local pose on its
+        // transform chain change.
+        internal Rigidbody stepBody;
+        internal int shapeVersion;
+        int cachedVersion = -1;
+        PhysicsShape cachedShape;
+        Transform[] chain = new Transform[0];
+        Vector3[] chainPosition = new Vector3[0];
+        Quaternion[] chainRotation = new Quaternion[0];
+        Vector3[] chainScale = new Vector3[0];
+
+        internal virtual bool CacheShape { get { return true; } }
+
+        internal PhysicsShape Shape()
+        {
+            if (!CacheShape)
+                return GetShape();
+            if (cachedVersion == shapeVersion && ChainUnchanged())
+                return cachedShape;
+            cachedShape = GetShape();
+            cachedVersion = shapeVersion;
+            int depth = 0;
+            for (Transform t = transform; !ReferenceEquals(t, null); t = t.parent)
+                depth++;
+            if (chain.Length != depth)
+            {
+                chain = new Transform[depth];
+                chainPosition = new Vector3[depth];
+                chainRotation = new Quaternion[depth];
+                chainScale = new Vector3[depth];
+            }
+            int i = 0;
+            for (Transform t = transform; !ReferenceEquals(t, null); t = t.parent, i++)
+            {
+                chain[i] = t;
+                chainPosition[i] = t.localPosition;
+                chainRotation[i] = t.localRotation;
+                chainScale[i] = t.localScale;
+            }
+            return cachedShape;
+        }
+
+        bool ChainUnchanged()
+        {
+            int i = 0;
+            for (Transform t = transform; !ReferenceEquals(t, null); t = t.parent, i++)
+            {
+                if (i >= chain.Length || !ReferenceEquals(chain[i], t))
+                    return false;
+                Vector3 p = t.localPosition, s = t.localScale;
+                Quaternion q = t.localRotation;
+                Vector3 cp = chainPosition[i], cs = chainScale[i];
+                Quaternion cq = chainRotation[i];
+                if (p.x != cp.x || p.y != cp.y || p.z != cp.z || s.x != cs.x || s.y != cs.y || s.z != cs.z
+                    || q.x != cq.x || q.y != cq.y || q.z != cq.z || q.w != cq.w)
+                    return false;
+            }
+            return i == chain.Length;
+        }
+
         internal override void OnAddedInternal() { PhysicsWorld.Register(this); }
-        internal override void OnCopied(Component source) { PhysicsWorld.Register(this); }
+
+        internal override void OnCopied(Component source)
+        {
+            cachedVersion = -1;
+            PhysicsWorld.Register(this);
+        }
         internal override void OnDestroyedInternal() { PhysicsWorld.Unregister(this); }
     }
 
@@ -248,8 +329,8 @@ namespace UnityEngine
         Vector3 boxCenter;
         Vector3 boxSize = Vector3.one;
 
-        public Vector3 center { get { return boxCenter; } set { boxCenter = value; } }
-        public Vector3 size { get { return boxSize; } set { boxSize = value; } }
+        public Vector3 center { get { return boxCenter; } set { boxCenter = value; shapeVersion++; } }
+        public Vector3 size { get { return boxSize; } set { boxSize = value; shapeVersion++; } }
 
         internal override PhysicsShape GetShape()
         {
@@ -262,8 +343,8 @@ namespace UnityEngine
         Vector3 sphereCenter;
         float sphereRadius = 0.5f;
 
-        public Vector3 center { get { return sphereCenter; } set { sphereCenter = value; } }
-        public float radius { get { return sphereRadius; } set { sphereRadius = value; } }
+        public Vector3 center { get { return sphereCenter; } set { sphereCenter = value; shapeVersion++; } }
+        public float radius { get { return sphereRadius; } set { sphereRadius = value; shapeVersion++; } }
 
         internal override PhysicsShape GetShape()
         {
@@ -282,10 +363,10 @@ namespace UnityEngine
         float capsuleHeight = 2f;
         int capsuleDirection = 1;
 
-        public Vector3 center { get { return capsuleCenter; } set { capsuleCenter = value; } }
-        public float radius { get { return capsuleRadius; } set { capsuleRadius = value; } }
-        public float height { get { return capsuleHeight; } set { capsuleHeight = value; } }
-        public int direction { get { return capsuleDirection; } set { capsuleDirection = value; } }
+        public Vector3 center { get { return capsuleCenter; } set { capsuleCenter = value; shapeVersion++; } }
+        public float radius { get { return capsuleRadius; } set { capsuleRadius = value; shapeVersion++; } }
+        public float height { get { return capsuleHeight; } set { capsuleHeight = value; shapeVersion++; } }
+        public int direction { get { return capsuleDirection; } set { capsuleDirection = value; shapeVersion++; } }
 
         internal override PhysicsShape GetShape()
         {
@@ -319,6 +400,8 @@ namespace UnityEngine
                 mesh = filter.sharedMesh;
         }
 
+        internal override bool CacheShape { get { return false; } }
+
         internal override PhysicsShape GetShape()
         {
             if (mesh == null)
@@ -342,6 +425,8 @@ namespace UnityEngine
     public sealed class TerrainCollider : Collider
     {
         public TerrainData terrainData { get; set; }
+
+        internal override bool CacheShape { get { return false; } }
 
         internal override PhysicsShape GetShape()
         {
@@ -384,8 +469,8 @@ namespace UnityEngine
         WheelHit groundHit;
         float compression;
 
-        public Vector3 center { get { return wheelCenter; } set { wheelCenter = value; } }
-        public float radius { get { return wheelRadius; } set { wheelRadius = value; } }
+        public Vector3 center { get { return wheelCenter; } set { wheelCenter = value; shapeVersion++; } }
+        public float radius { get { return wheelRadius; } set { wheelRadius = value; shapeVersion++; } }
         public float suspensionDistance { get { return suspension; } set { suspension = value; } }
         public float steerAngle { get { return steer; } set { steer = value; } }
         public float rpm { get { return wheelRpm; } }
@@ -494,8 +579,12 @@ namespace UnityEngine
                 }
                 if (lift > 0f)
                     body.Rest(lift, liftUp, false, dt);
+                // Every wheel works from the same velocities, then all pushes apply together.
+                var pushes = new List<KeyValuePair<Vector3, Vector3>>();
                 foreach (WheelCollider w in wheels)
-                    w.Drive(body, onGround, dt);
+                    w.Drive(body, onGround, dt, pushes);
+                foreach (KeyValuePair<Vector3, Vector3> p in pushes)
+                    body.ApplyImpulse(p.Key, p.Value);
             }
         }
 
@@ -520,7 +609,7 @@ namespace UnityEngine
             return Mathf.Max(0f, r + travel * 0.5f - hit.distance);
         }
 
-        void Drive(Rigidbody body, int onGround, float dt)
+        void Drive(Rigidbody body, int onGround, float dt, List<KeyValuePair<Vector3, Vector3>> pushes)
         {
             Transform t = transform;
             float r = Mathf.Max(1e-3f, wheelRadius * Scale(t));
@@ -551,7 +640,7 @@ namespace UnityEngine
                 push += Mathf.Clamp(stop, -most, most);
             }
             float grip = -across * body.EffectiveMass(at, side) * share;
-            body.ApplyImpulse(fwd * push + side * grip, at);
+            pushes.Add(new KeyValuePair<Vector3, Vector3>(fwd * push + side * grip, at));
 
             wheelRpm = brake > 0f && Mathf.Abs(along) < 0.01f ? 0f : along / (2f * Mathf.PI * r) * 60f;
             spinAngle = Mathf.Repeat(spinAngle + wheelRpm * 6f * dt, 360f);
@@ -577,9 +666,9 @@ namespace UnityEngine
         bool grounded;
         float fallSpeed;
 
-        public Vector3 center { get { return controllerCenter; } set { controllerCenter = value; } }
-        public float radius { get { return controllerRadius; } set { controllerRadius = value; } }
-        public float height { get { return controllerHeight; } set { controllerHeight = value; } }
+        public Vector3 center { get { return controllerCenter; } set { controllerCenter = value; shapeVersion++; } }
+        public float radius { get { return controllerRadius; } set { controllerRadius = value; shapeVersion++; } }
+        public float height { get { return controllerHeight; } set { controllerHeight = value; shapeVersion++; } }
         public float slopeLimit { get { return slope; } set { slope = value; } }
         public float stepOffset { get { return step; } set { step = value; } }
         public Vector3 velocity { get { return moveVelocity; } }
@@ -621,7 +710,7 @@ namespace UnityEngine
                 Rigidbody body = c.attachedRigidbody;
                 if (body != null && !body.isKinematic)
                     continue;
-                PhysicsShape s = c.GetShape();
+                PhysicsShape s = c.Shape();
                 if (!s.Aabb().Intersects(bb) || !PhysicsShape.Overlap(s, box) || PhysicsWorld.IsIgnored(this, c))
                     continue;
                 found.Add(c);

@@ -170,10 +170,40 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>Bodies held rigidly (fixed, character, hinge) this step, to the body holding them.</summary>
+        internal static readonly Dictionary<Rigidbody, Rigidbody> heldTo = new Dictionary<Rigidbody, Rigidbody>(ReferenceEqualityComparer.Instance);
+
+        /// <summary>The body at the top of a chain of rigid holds.</summary>
+        internal static Rigidbody Root(Rigidbody body)
+        {
+            Rigidbody next;
+            for (int i = 0; i < 64 && heldTo.TryGetValue(body, out next); i++)
+                body = next;
+            return body;
+        }
+
+        /// <summary>Before the bodies move: joints whose body just became dynamic take their pose; joints on a
+        /// kinematic body let go of it, to take it again when the body is dynamic.</summary>
+        internal static void BindJoints()
+        {
+            foreach (Joint j in PhysicsWorld.joints.ToArray())
+            {
+                if (!PhysicsWorld.Live(j))
+                    continue;
+                Rigidbody body = j.GetComponent<Rigidbody>();
+                Rigidbody other = j.Connected;
+                if (body == null || !PhysicsWorld.Live(body) || body.isKinematic)
+                    j.bound = false;
+                else if (!j.bound && (other == null || PhysicsWorld.Live(other)))
+                    j.Bind();
+            }
+        }
+
         /// <summary>Joints act after the bodies moved, those holding to a jointed body after its own joint.</summary>
         internal static void StepJoints(float dt)
         {
             PhysicsWorld.jointedPairs.Clear();
+            heldTo.Clear();
             var live = new List<Joint>();
             var byBody = new Dictionary<Rigidbody, Joint>(ReferenceEqualityComparer.Instance);
             foreach (Joint j in PhysicsWorld.joints.ToArray())
@@ -221,6 +251,8 @@ namespace UnityEngine
                     body.WakeUp();
                 body.jointStep = PhysicsWorld.stepIndex;
                 j.Solve(body, dt);
+                if (!j.destroyed && !(j is SpringJoint) && other != null && !other.isKinematic && !ReferenceEquals(other, body))
+                    heldTo[body] = other;
             }
         }
     }

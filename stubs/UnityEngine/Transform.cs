@@ -145,6 +145,8 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
 
+        public int GetChildCount() { return children.Count; }
+
         public Transform GetChild(int index) { return children[index]; }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }

@@ -64,6 +64,12 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
+            foreach (GameObject go in objects)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components)
+                    c.destroyed = true;
+            }
             objects.Clear();
             pending.Clear();
             startQueue.Clear();

@@ -1,0 +1,75 @@
+using System.Globalization;
+using UnityEngine;
+
+/// <summary>
+/// One finished run as the high-score table keeps it: the player's initials, where and how it was
+/// played, and the round's statistics.
+/// </summary>
+public class Score
+{
+	public string Username;
+	public string City;
+	public string Mode;
+	public int ScoreValue;
+	public int Overrides;
+	public int Kills;
+	public int VehiclesDestroyed;
+	public int BuildingsDestroyed;
+	public int SpecialsDestroyed;
+	public int BestCombo;
+	public string BestEntityName;
+	public int BestEntityScore;
+	public float TimeLeft;
+	public int StartPopulation;
+
+	public Score(string username, string city, string mode, int scoreValue, int overrides, int kills,
+		int vehiclesDestroyed, int buildingsDestroyed, int specialsDestroyed, int bestCombo,
+		string bestEntityName, int bestEntityScore, float timeLeft, int startPopulation)
+	{
+		Username = username;
+		City = city;
+		Mode = mode;
+		ScoreValue = scoreValue;
+		Overrides = overrides;
+		Kills = kills;
+		VehiclesDestroyed = vehiclesDestroyed;
+		BuildingsDestroyed = buildingsDestroyed;
+		SpecialsDestroyed = specialsDestroyed;
+		BestCombo = bestCombo;
+		BestEntityName = bestEntityName;
+		BestEntityScore = bestEntityScore;
+		TimeLeft = timeLeft;
+		StartPopulation = startPopulation;
+	}
+
+	/// <summary>
+	/// Share of the level's G-men killed, as a whole percentage (0 when the level had none).
+	/// </summary>
+	public int GManPercent()
+	{
+		if (StartPopulation == 0)
+		{
+			return 0;
+		}
+		return Kills * 100 / StartPopulation;
+	}
+
+	/// <summary>
+	/// The score as one tab-separated PlayerPrefs string; the entity name goes last, so it may hold
+	/// any character.
+	/// </summary>
+	internal string ToPrefsString()
+	{
+		return string.Join("\t", Username, City, Mode, ScoreValue, Overrides, Kills, VehiclesDestroyed,
+			BuildingsDestroyed, SpecialsDestroyed, BestCombo, BestEntityScore,
+			TimeLeft.ToString(CultureInfo.InvariantCulture), StartPopulation, BestEntityName);
+	}
+
+	internal static Score FromPrefsString(string saved)
+	{
+		string[] v = saved.Split('\t', 14);
+		return new Score(v[0], v[1], v[2], int.Parse(v[3]), int.Parse(v[4]), int.Parse(v[5]), int.Parse(v[6]),
+			int.Parse(v[7]), int.Parse(v[8]), int.Parse(v[9]), v[13], int.Parse(v[10]),
+			float.Parse(v[11], CultureInfo.InvariantCulture), int.Parse(v[12]));
+	}
+}

@@ -1,0 +1,28 @@
+// Replacement for the bl_Notifier package (Notifier, PlaceScreen): a small working stand-in written from the game's calls.
+using UnityEngine;
+
+public enum PlaceScreen
+{
+	MiddleRight
+}
+
+/// <summary>
+/// One notification: title, text, icon and kind, where on screen it goes and for how many seconds.
+/// </summary>
+public class Notifier
+{
+	public string m_Title;
+	public string m_Text;
+	public Sprite m_Icon;
+	public NotifierType m_Type;
+	public PlaceScreen m_Place;
+	public float m_Time = 3f;
+
+	public Notifier(string title, string text, Sprite icon, NotifierType type)
+	{
+		m_Title = title;
+		m_Text = text;
+		m_Icon = icon;
+		m_Type = type;
+	}
+}

@@ -1,0 +1,67 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class MainMenuTests
+{
+	static string NewPrefsFile()
+	{
+		string file = Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName());
+		Scenes.Register(file);
+		return file;
+	}
+
+	static void Press(string path)
+	{
+		GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
+	}
+
+	[Fact]
+	public void StartUpShowsTheVersionThenSoundAndStartLoadsLevelSelectBehindTheLoadingScreen()
+	{
+		NewPrefsFile();
+		EngineHost.LoadScene("MainMenu");
+		Assert.Equal(0.75f, PlayerPrefs.GetFloat("Volume"));
+		Assert.Equal(0.75f, PlayerPrefs.GetFloat("MusicVolume"));
+		Assert.Equal(5f, PlayerPrefs.GetFloat("MouseSens"));
+		Assert.True(Maximum_GameManager.Instance.ShowTutorials);
+		Assert.False(Maximum_GameManager.Instance.InvertControls);
+		Assert.Equal("MenuMusic", Music.Instance.Audio.clip.name);
+
+		EngineHost.Run(1.9f);
+		Assert.False(GameObject.Find("MainMenu").transform.Find("Version").gameObject.activeSelf);
+		Assert.Equal(0f, AudioListener.volume);
+		EngineHost.Run(0.2f);
+		Assert.Equal("v" + Maximum_GameManager.VersionNumber, GameObject.Find("MainMenu/Version/VersionLabel").GetComponent<Text>().text);
+		Assert.Equal(1f, AudioListener.volume);
+
+		Press("MainMenu/Start");
+		Text loading = Maximum_GameManager.Instance.LoadingScreen.loadingText;
+		Assert.True(EngineHost.RunUntil(() => loading.text.StartsWith("LOADING "), 2f));
+		Assert.True(Maximum_GameManager.Instance.LoadingScreen.gameObject.activeSelf);
+		Assert.True(EngineHost.RunUntil(() => EngineHost.ActiveScene == "LevelSelect", 5f));
+		EngineHost.Run(1f);
+		Assert.False(Maximum_GameManager.Instance.LoadingScreen.gameObject.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void SettingsSwapsTheMenusAndQuitQuits()
+	{
+		NewPrefsFile();
+		EngineHost.LoadScene("MainMenu");
+		EngineHost.Frame();
+		Press("MainMenu/Settings");
+		Assert.Null(GameObject.Find("MainMenu"));
+		Assert.NotNull(GameObject.Find("SettingsMenuGUI(Clone)"));
+		Press("SettingsMenuGUI(Clone)/Done");
+		Assert.NotNull(GameObject.Find("MainMenu"));
+		Press("MainMenu/Quit");
+		Assert.True(EngineHost.QuitRequested);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
