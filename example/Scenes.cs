@@ -22,6 +22,7 @@ public static class Scenes
 			EngineHost.Prefab(GameManagers(), "_GameManagers");
 			EngineHost.Prefab(new GameObject("SplashScreenGUI"), "GUI/SplashScreenGUI");
 			EngineHost.Prefab(SettingsMenu(), "GUI/SettingsMenuGUI");
+			EngineHost.Prefab(IngameMenuPrefab(), "GUI/IngameMenu");
 			EngineHost.Prefab(GameSettingsPrefab(), "GameSettings");
 			var uiSounds = new GameObject("UISounds").AddComponent<UISounds>();
 			uiSounds.ButtonHit = Clip("ButtonHit", 0.2f);
@@ -109,7 +110,7 @@ public static class Scenes
 		settings.ControlsPanel = Panel(root.transform, "Controls");
 		settings.AudioPanel = Panel(root.transform, "Audio");
 		settings.GraphicsPanel = Panel(root.transform, "Graphics");
-		settings.CreditsPanel = Panel(root.transform, "Credits", false);
+		settings.CreditsPanel = Panel(root.transform, "CreditsPanel", false);
 		settings.ConfirmationPanel = Panel(root.transform, "Confirmation", false);
 		settings.DeveloperOptionsPanel = Panel(root.transform, "DeveloperOptions", false);
 		settings.SFXVolumeSlider = MakeSlider(settings.AudioPanel.transform, "SFXVolume", 0, 1);
@@ -132,6 +133,18 @@ public static class Scenes
 		return root;
 	}
 
+	static GameObject IngameMenuPrefab()
+	{
+		var root = new GameObject("IngameMenu");
+		IngameMenu menu = root.AddComponent<IngameMenu>();
+		menu.Window = root;
+		menu.ResumeButton = MakeButton(root.transform, "Resume", menu.ResumeButtonInteract);
+		MakeButton(root.transform, "Restart", menu.RestartFloorButtonInteract);
+		MakeButton(root.transform, "Settings", menu.SettingsButtonInteract);
+		MakeButton(root.transform, "Quit", menu.QuitButtonInteract);
+		return root;
+	}
+
 	static GameObject GameSettingsPrefab()
 	{
 		var go = new GameObject("GameSettings");
@@ -143,7 +156,7 @@ public static class Scenes
 		return go;
 	}
 
-	static void EventSystemObject()
+	public static void EventSystemObject()
 	{
 		var go = new GameObject("EventSystem");
 		go.AddComponent<EventSystem>();
@@ -170,9 +183,11 @@ public static class Scenes
 		menu.VersionLabel = Label(Panel(canvas.transform, "Version", false).transform, "VersionLabel");
 	}
 
-	static GameObject ModeButton(Transform parent, SelectedMode mode, string description)
+	static GameObject ModeButton(LevelSelectGUI gui, SelectedMode mode, string description)
 	{
-		GameObject go = MakeButton(parent, mode.ToString(), null).gameObject;
+		Transform parent = gui.GameModePanel.transform;
+		GameObject go = null;
+		go = MakeButton(parent, mode.ToString(), () => gui.SetMode(go)).gameObject;
 		go.AddComponent<CanvasGroup>();
 		GameModeButton b = go.AddComponent<GameModeButton>();
 		b.SelectedMode = mode;
@@ -181,11 +196,12 @@ public static class Scenes
 		return go;
 	}
 
-	static T Option<T>(Transform parent, string text) where T : Component
+	static T Option<T>(Transform parent, string text, System.Action<T> onClick) where T : Component
 	{
-		GameObject go = MakeButton(parent, text, null).gameObject;
+		T option = null;
+		GameObject go = MakeButton(parent, text, () => onClick(option)).gameObject;
 		go.AddComponent<CanvasGroup>();
-		return go.AddComponent<T>();
+		return option = go.AddComponent<T>();
 	}
 
 	public static void LevelSelect()
@@ -197,14 +213,15 @@ public static class Scenes
 		gui.Prev = MakeButton(root.transform, "Prev", gui.PrevButtonInteract);
 		gui.Next = MakeButton(root.transform, "Next", gui.NextButtonInteract);
 		gui.Accept = MakeButton(root.transform, "Accept", gui.StartButtonInteract);
+		MakeButton(root.transform, "Back", gui.BackButtonInteract);
 		gui.ScorePanel = Panel(root.transform, "Scores");
 		gui.ScoreItem = Panel(root.transform, "ScoreItem", false);
 		Label(gui.ScoreItem.transform, "Rank");
 		Label(gui.ScoreItem.transform, "Value");
 		gui.GameModePanel = Panel(root.transform, "GameModes");
-		ModeButton(gui.GameModePanel.transform, SelectedMode.GmanElimination, "Eliminate every G-man");
-		gui.ClassicButton = ModeButton(gui.GameModePanel.transform, SelectedMode.Classic, "Score as much as you can");
-		gui.ZenModeOption = ModeButton(gui.GameModePanel.transform, SelectedMode.Zen, "No timer");
+		ModeButton(gui, SelectedMode.GmanElimination, "Eliminate every G-man");
+		gui.ClassicButton = ModeButton(gui, SelectedMode.Classic, "Score as much as you can");
+		gui.ZenModeOption = ModeButton(gui, SelectedMode.Zen, "No timer");
 		gui.UFOEffect = Panel(root.transform, "UFOEffect", false);
 		gui.Earth = Panel(root.transform, "Earth");
 		gui.cityRot = new List<Vector3> { new Vector3(0, 0, 0), new Vector3(0, 90, 0), new Vector3(0, 180, 0), new Vector3(0, 270, 0) };
@@ -215,12 +232,12 @@ public static class Scenes
 		gui.GYO_allSizeOptions = new GenYrOwn_Size[3];
 		for (int i = 0; i < gui.GYO_allCityTypeOptions.Length; i++)
 		{
-			gui.GYO_allCityTypeOptions[i] = Option<GenYrOwn_CityType>(gyo, "Type " + i);
+			gui.GYO_allCityTypeOptions[i] = Option<GenYrOwn_CityType>(gyo, "Type " + i, gui.GYO_SetCityType);
 			gui.GYO_allCityTypeOptions[i].type = (TestGenerationController.Type)i;
 		}
 		for (int i = 0; i < gui.GYO_allSizeOptions.Length; i++)
 		{
-			gui.GYO_allSizeOptions[i] = Option<GenYrOwn_Size>(gyo, "Size " + i);
+			gui.GYO_allSizeOptions[i] = Option<GenYrOwn_Size>(gyo, "Size " + i, gui.GYO_SetSize);
 			gui.GYO_allSizeOptions[i].size = (TestGenerationController.Size)i;
 		}
 		gui.GYO_DefaultTypeButton = gui.GYO_allCityTypeOptions[0];

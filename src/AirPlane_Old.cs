@@ -63,7 +63,7 @@ public class AirPlane_Old : MonoBehaviour {
 			GetComponent<Rigidbody>().AddRelativeForce((Vector3.up * liftForce * mass * GetComponent<Rigidbody>().drag));
 		}
 		
-		if(!Input.GetKey("w") && trueSpeed > 50.0f) {
+		if(!Input.GetKey(accelerationKey) && trueSpeed > 50.0f) {
 			thrust -= 2 * Time.deltaTime * mass * GetComponent<Rigidbody>().drag;
 		}
 		

@@ -406,9 +406,8 @@ public class ChopperController : MonoBehaviour
             // climb stays upright.
             if ((inpRoll < 0.1f || (inpPitch > 0.5f && inpRoll < 0.5f)))
             {
-                // Moving toward 0 by float.MaxValue lands on 0, so angle is the signed shortest
-                // turn back to level, e.g. z = 350 gives +10.
-                float angle = Mathf.MoveTowardsAngle(transform.rotation.eulerAngles.z, 0f, float.MaxValue) - transform.rotation.eulerAngles.z;
+                // angle is the signed shortest turn back to level, e.g. z = 350 gives +10.
+                float angle = Mathf.DeltaAngle(transform.rotation.eulerAngles.z, 0f);
                 float absa = Mathf.Abs(angle);
                 // The correction is capped at 7°, 3° or 1.5° of equivalent torque depending on how
                 // far off level, which keeps large tilts from being flung back.
@@ -430,7 +429,7 @@ public class ChopperController : MonoBehaviour
             {
                 // Unlike roll, the pitch correction is capped at 4° per step, so a steep nose
                 // angle is levelled at the same rate as a small one.
-                float angle = Mathf.MoveTowardsAngle(transform.rotation.eulerAngles.x, 0f, 4.0f) - transform.rotation.eulerAngles.x;
+                float angle = Mathf.DeltaAngle(transform.rotation.eulerAngles.x, Mathf.MoveTowardsAngle(transform.rotation.eulerAngles.x, 0f, 4.0f));
                 body.AddRelativeTorque(Vector3.right * angle * 50000.0f);
             }
             if (vel > 2.0f)

@@ -47,7 +47,7 @@ public class CockpitCam : MonoBehaviour {
 		
 		//Variables that affect the camera's rotation//
 		tiltAngle = Mathf.Lerp(tiltAngle, Mathf.Clamp(chopperScript.gyro, -10, 10), Time.deltaTime);
-		yawAngle = Mathf.Lerp(tiltAngle, Mathf.Clamp(chopperScript.gyro, -10, 10), Time.deltaTime);
+		yawAngle = Mathf.Lerp(yawAngle, Mathf.Clamp(chopperScript.gyro, -10, 10), Time.deltaTime);
 		
 		//Rotate the camera rig based on which camera we are using//
 		if(!freecam) {//Normal camera//

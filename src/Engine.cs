@@ -183,15 +183,15 @@ public class Engine : MonoBehaviour
 		PedestrianNode[] AllNodes = FindObjectsOfType<PedestrianNode>();
 		if (!NoPeopleAdded && AllNodes.Length > 0)
 		{
-			for (int i = 0; i < 500; i++)
+			int Placed = 0;
+			for (int i = 0; i < 500 && Placed < Walkers; i++)
 			{
                 // Reseeding each pass adds the pick index, so the seed grows by 0, 1, 2, ... and a
                 // fixed Seed always yields the same sequence of nodes and names.
                 Random.seed = Random.seed + i;
 				PedestrianNode Node = AllNodes[Random.Range(0, AllNodes.Length)];
 				
-				// A skipped pick still counts toward the 500 and toward the Walkers limit, because
-				// the limit is checked against i, not against the number placed.
+				// A skipped pick still counts toward the 500 tries, not toward the Walkers placed.
 				if (Node.SpawnUsed && i < 100)
 					continue;
 				Node.SpawnUsed = true;
@@ -207,8 +207,7 @@ public class Engine : MonoBehaviour
 				GuyO.GetComponent<Walker>().enabled = true;
 				GuyO.GetComponent<InBuilding>().enabled = false; 
 				GuyO.transform.position = Node.transform.position;
-				if (i >= Walkers)
-					break;
+				Placed++;
 			}
 		}	
 		AllPedNodes = new List<PedestrianNode>((PedestrianNode[]) FindObjectsOfType(typeof(PedestrianNode)));
@@ -277,9 +276,7 @@ public class Engine : MonoBehaviour
 					
 				}
 				Count++;
-				// Count starts at 0 and is checked after the increment, so the loop places
-				// StreetVehicleNumber - 1 vehicles, e.g. 5 gives 4 (and 1 still gives 1).
-				if(Count>= (StreetVehicleNumber -1))
+				if(Count>= StreetVehicleNumber)
 					break;
 			}
 		}
@@ -294,7 +291,8 @@ public class Engine : MonoBehaviour
 		GuyPlacement[] AllGuyPlacements = FindObjectsOfType(typeof(GuyPlacement)) as GuyPlacement[];
 		if (!NoPeopleAdded && AllGuyPlacements.Length > 0)
 		{
-			for (int i = 0; i < 200; i++)
+			int Placed = 0;
+			for (int i = 0; i < 200 && Placed < InBuilding; i++)
 			{
 				GuyPlacement Node = AllGuyPlacements[Random.Range(0, AllGuyPlacements.Length)];
 				if (Node.Used)
@@ -330,11 +328,7 @@ public class Engine : MonoBehaviour
 					GuyO.transform.parent = Node.transform;
 				}
 				
-				
-				// As with the street walkers, i counts skipped picks too, so the InBuilding limit
-				// caps attempts rather than people placed.
-				if (i >= InBuilding)
-					break;
+				Placed++;
 			}
 		}
 		
@@ -372,7 +366,7 @@ public class Engine : MonoBehaviour
 		// the angle, not the closest one. It falls back to any random node.
 		for (int i =0; i < 50; i++)
 		{
-			PedestrianNode Node = AllPedNodes[Random.Range(0, AllPedNodes.Count-1)];
+			PedestrianNode Node = AllPedNodes[Random.Range(0, AllPedNodes.Count)];
 			if (Vector3.Distance(Node.transform.position, Position) > MinDist && Vector3.Angle(Direction, (Node.transform.position-Position))<MaxAngle)
 			{
 				Closest = Node;
@@ -403,9 +397,7 @@ public class Engine : MonoBehaviour
 	
 	public PedestrianNode GetRandomNode()
 	{
-		// The exclusive upper bound of Count - 1 means the last node is never returned, and a list
-		// with a single node makes this pick index 0 from an empty range.
-		int newStartIndex = Random.Range(0, AllPedNodes.Count-1);
+		int newStartIndex = Random.Range(0, AllPedNodes.Count);
 		return AllPedNodes[newStartIndex];
 	}
 

@@ -308,7 +308,7 @@ public class GravityGun : MonoBehaviour
                     this.Holding.GetComponent<Rigidbody>().velocity = ray.direction * 100f;
                     if (this.Holding.root.gameObject.layer == LayerMask.NameToLayer("CarAI"))
                     {
-                        MiscFunc.SetLayer(LayerMask.NameToLayer("Vehicles"), base.transform, true);
+                        MiscFunc.SetLayer(LayerMask.NameToLayer("Vehicles"), this.Holding, true);
                     }
                 }
                 // Car AI is turned off on a thrown vehicle.

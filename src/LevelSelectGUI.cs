@@ -250,8 +250,8 @@ public class LevelSelectGUI : MonoBehaviour
             }
         }
 
-        // After a normal level load starts, CurrentScreen is None, so these presses match no
-        // branch in either handler.
+        // After a level load starts, CurrentScreen is None, so these presses match no branch in
+        // either handler.
         if (Input.GetButtonDown("Submit")) StartButtonInteract();
         if (Input.GetButtonDown("Cancel")) BackButtonInteract();
 
@@ -362,6 +362,7 @@ public class LevelSelectGUI : MonoBehaviour
         // TestGenerationController.
         if (CurrentScreen == LevelSelectScreen.CustomCitySettings) //generate yr own city
         {
+            CurrentScreen = LevelSelectScreen.None;
             TestGenerationController.camFromLevelSelect = true;
             if (Music.Instance != null) { Music.Instance.GoToSilence(); }
             Maximum_GameManager.Instance.CurrentMode = mode;

@@ -24,7 +24,7 @@ public class MiscFunc {
 				// Don't touch children under the object
 			} else {
 				if (child.childCount > 0) {
-					SetLayer (newLayer, child.transform);
+					SetLayer (newLayer, child.transform, NoWalker);
 				}
 			}
 		}

@@ -6,11 +6,11 @@ public class Motorcycle : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		// Fetched once at Start; vp stays null when no VehicleParent is attached.
-		vp = GetComponent<VehicleParent>();
 	}
 
 	void Awake () {
+		// Fetched here, before it is read; vp stays null when no VehicleParent is attached.
+		vp = GetComponent<VehicleParent>();
 		if (vp != null) {
 			vp.SetEbrake(1);
 		}

@@ -17,6 +17,7 @@ public class NewCrane : MonoBehaviour {
 	void HandleActivation() {
 		Entity entity = GetComponent<Entity> ();
 		if (entity != null) {
+			entity.OnDeath -= OnDeath;
 			entity.OnDeath += new Entity.OnDeathDelegate (OnDeath);
 		}
 	}

@@ -158,8 +158,15 @@ public class SettingsMenuGUI : MonoBehaviour
         }
         else
         {
-            // Then the submenu are never showing so just close the settings page
-            Done();
+            // Then the submenu are never showing so just close the settings page without saving;
+            // the live volumes go back to the saved ones
+            Maximum_GameManager.Instance.EffectsVolume = PlayerPrefs.GetFloat("Volume");
+            Maximum_GameManager.Instance.MusicVolume = PlayerPrefs.GetFloat("MusicVolume");
+            if (CallerMenu != null)
+            {
+                CallerMenu.SetActive(true);
+            }
+            gameObject.SetActive(false);
         }
     }
 

@@ -218,7 +218,7 @@ public class Tornado : MonoBehaviour
 			// the impact velocity.
 			if (rbody == null)
 				cr.Damage = constantDestructionDamage + Mathf.RoundToInt (closeness * closenessDestructionDamage);
-			cr.ImpactObjectVelocityFrom = tornadoForce + (tornadoCenter + -objToMe * tornadoRadius * closeness);
+			cr.ImpactObjectVelocityFrom = tornadoForce + (-objToMe * tornadoRadius * closeness);
 			destructible.ApplyImpactDamage (cr);
 		}
 

@@ -99,8 +99,9 @@ public class VRScore : MonoBehaviour {
 			
 			}
 
-            // Capturing the full starting population ends the round early.
-            if (!GameOver && GmenCaptured == Engine.Instance.StartPopulation)
+            // Capturing the full starting population ends the round early (once the level is
+            // populated, since StartPopulation is 0 until then).
+            if (!GameOver && Engine.Instance.LevelGenerated && GmenCaptured == Engine.Instance.StartPopulation)
             {
 
                 Endgame();

@@ -153,7 +153,7 @@ public class Walker : MonoBehaviour
 
                     var node = Engine.Instance.GetScaredNodeDirection(transform.position, moveDirection, 5f, 75f);
 
-                    ScaredLastDirection = Vector3.Normalize(transform.position - node.transform.position);
+                    ScaredLastDirection = Vector3.Normalize(node.transform.position - transform.position);
                 }
                 
                 controller.SimpleMove(ScaredLastDirection * speed);
@@ -195,6 +195,14 @@ public class Walker : MonoBehaviour
                 }
                 
                 VisitedNodes.Add(ppp);
+
+                // A red Walkway between this node and the next holds the walker until it turns green.
+                foreach (Walkway walkway in FindObjectsOfType<Walkway>())
+                    if (walkway.TrafficLightColour == TrafficLight.Red && ((walkway.PedestrianNode1 == currentNode && walkway.PedestrianNode2 == ppp) || (walkway.PedestrianNode2 == currentNode && walkway.PedestrianNode1 == ppp)))
+                    {
+                        stoppedAtLight = true;
+                        currentWalkway = walkway;
+                    }
 
                 currentNode = ppp; //set it as our current node, and carry on
             }

@@ -15,7 +15,7 @@ public class WaterCube : MonoBehaviour
 		hit = true;
         if (Splash != null)
         {
-            Splash.transform.eulerAngles = collision.contacts[0].normal;
+            Splash.transform.rotation = Quaternion.LookRotation(collision.contacts[0].normal);
             Splash.Play();
             // Detached so the splash outlives this cube, which is destroyed after 0.1 s.
             Splash.transform.parent = null;

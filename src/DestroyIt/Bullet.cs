@@ -68,7 +68,7 @@ namespace DestroyIt
 
                 if (hitVehicle != null)
                 {
-                    Vector3 bulletImpactForce = transform.rotation.eulerAngles * ((this.speed * Time.deltaTime) + 10);
+                    Vector3 bulletImpactForce = transform.forward * ((this.speed * Time.deltaTime) + 10);
                     hitVehicle.ApplyDamage(bulletImpactForce - hitVehicle.GetComponent<Rigidbody>().velocity, gameObject,
                         null, hit.normal);
                 }

@@ -182,7 +182,6 @@ namespace DestroyIt
                 // This uses FireRadius, which is separate from blastRadius, and the default
                 // trigger handling.
                 surroundingColliders = Physics.OverlapSphere(transform.position, FireRadius);
-                var i = 0;
                 foreach (var col in surroundingColliders)
                 {
                     // Set person on fire
@@ -195,11 +194,6 @@ namespace DestroyIt
                         // Set Destructible on fire
                         hitObj.OnFire = true;
                         // Apply random fire damage so the fire doesn't scale up on each progressive burning object
-                        i++;
-                        // Seeding with the running count gives the same damage sequence for each
-                        // explosion: the first burning object always gets the seed-1 value, and so
-                        // on. This also reseeds UnityEngine.Random for every other caller.
-                        Random.seed = i;
                         hitObj.FireDamage = Random.Range(0.07f, 0.12f);
                     }
                 }

@@ -197,6 +197,7 @@ namespace UnityEngine
         internal string methodName;
         object waitingFor;
         float resumeAt;
+        int ranFrame = -1;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -220,6 +221,9 @@ namespace UnityEngine
         {
             if (phase == World.Phase.Immediate)
                 return true;
+            // What waits for a later frame does not go on in the frame it yielded in.
+            if (phase == World.Phase.Update && ranFrame == World.Frame)
+                return false;
             switch (waitingFor)
             {
                 case null:
@@ -245,6 +249,7 @@ namespace UnityEngine
         {
             if (done || !Ready(phase))
                 return;
+            ranFrame = World.Frame;
             waitingFor = null;
             while (stack.Count > 0)
             {

@@ -97,6 +97,12 @@ namespace UnityEngine
         public static void Axis(string name, float value) { Input.SetAxis(name, value); }
         public static void Mouse(Vector3 position) { Input.mousePosition = position; }
 
+        /// <summary>Names of the joysticks plugged in (what Input.GetJoystickNames returns).</summary>
+        public static void Joysticks(params string[] names) { Input.joysticks = names; }
+
+        /// <summary>The fingers on the screen now (what Input.touches returns) until the next call.</summary>
+        public static void Touches(params Touch[] touches) { Input.touchList = touches; }
+
         /// <summary>Presses a virtual button for one frame, then releases it.</summary>
         public static void Tap(string button)
         {

@@ -553,6 +553,20 @@ namespace UnityEngine
             ApplyConstraints();
         }
 
+        /// <summary>The impulse at a world point that changes that point's velocity by the given amount.</summary>
+        internal Vector3 ImpulseFor(Vector3 worldPoint, Vector3 velocityChange)
+        {
+            Vector3 r = worldPoint - worldCenterOfMass;
+            Vector3 c0 = PointResponse(r, Vector3.right), c1 = PointResponse(r, Vector3.up), c2 = PointResponse(r, Vector3.forward);
+            var k = new Matrix4x4(new Vector4(c0.x, c0.y, c0.z, 0f), new Vector4(c1.x, c1.y, c1.z, 0f), new Vector4(c2.x, c2.y, c2.z, 0f), new Vector4(0f, 0f, 0f, 1f));
+            return k.inverse.MultiplyVector(velocityChange);
+        }
+
+        Vector3 PointResponse(Vector3 r, Vector3 impulse)
+        {
+            return impulse / bodyMass + Vector3.Cross(InverseInertiaTimes(Vector3.Cross(r, impulse)) / bodyMass, r);
+        }
+
         internal void SetVelocities(Vector3 v, Vector3 w)
         {
             linearVelocity = v;
@@ -598,8 +612,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Gravity, forces, drag and constraints into the velocities, then the pose the body moves to.</summary>
-        internal void Integrate(float dt)
+        /// <summary>Gravity, forces, drag and constraints into the velocities.</summary>
+        internal void IntegrateVelocity(float dt)
         {
             Vector3 v = linearVelocity;
             if (gravityOn)
@@ -614,9 +628,13 @@ namespace UnityEngine
             linearVelocity = v;
             spin = w;
             ApplyConstraints();
-            v = linearVelocity;
-            w = spin;
+        }
 
+        /// <summary>The pose the body moves to with its velocities, turning about its centre of mass.</summary>
+        internal void IntegratePose(float dt)
+        {
+            Vector3 v = linearVelocity;
+            Vector3 w = spin;
             Transform t = transform;
             Vector3 pos = t.position;
             Quaternion rot = t.rotation;
@@ -735,8 +753,6 @@ namespace UnityEngine
             World.Reset += Clear;
         }
 
-        internal static void Touch() { }
-
         static void Clear()
         {
             gravity = DefaultGravity;
@@ -777,7 +793,7 @@ namespace UnityEngine
 
         internal static bool LiveCollider(Collider c) { return Live(c) && c.enabled; }
 
-        /// <summary>The nearest live Rigidbody on the collider's object or its parents.</summary>
+        /// <summary>The nearest Rigidbody (not destroyed) on the component's object or its parents.</summary>
         internal static Rigidbody BodyOf(Component c)
         {
             if (ReferenceEquals(c, null) || ReferenceEquals(c.gameObject, null))
@@ -917,9 +933,13 @@ namespace UnityEngine
                 b.stepStartY = b.transform.position.y;
                 if (b.isKinematic || b.sleeping)
                     continue;
-                b.Integrate(dt);
+                b.IntegrateVelocity(dt);
                 moving.Add(new KeyValuePair<int, Rigidbody>(Depth(b.transform), b));
             }
+            Joint.SolveVelocities(dt);
+            moving.RemoveAll(m => !Live(m.Value) || m.Value.isKinematic);
+            foreach (KeyValuePair<int, Rigidbody> m in moving)
+                m.Value.IntegratePose(dt);
             moving.Sort((x, y) => x.Key.CompareTo(y.Key));
             foreach (KeyValuePair<int, Rigidbody> m in moving)
             {
@@ -929,7 +949,7 @@ namespace UnityEngine
             }
 
             WheelCollider.StepWheels(dt);
-            Joint.StepJoints(dt);
+            Joint.ProjectPoses();
             foreach (Rigidbody b in live)
                 if (Live(b))
                     b.stepDeltaY = b.transform.position.y - b.stepStartY;
@@ -1329,13 +1349,14 @@ namespace UnityEngine
             return c;
         }
 
-        /// <summary>To the collider's object and, when it is another object, its Rigidbody's object.</summary>
+        /// <summary>A trigger message to the collider's object and, when it is another object, its Rigidbody's
+        /// object; a collision message, as in Unity, only to the Rigidbody's object when there is one.</summary>
         static void Send(Collider self, Rigidbody body, string name, object arg)
         {
             if (ReferenceEquals(self, null) || self.destroyed)
                 return;
             GameObject go = self.gameObject;
-            if (!ReferenceEquals(go, null) && GoLive(go))
+            if (!ReferenceEquals(go, null) && GoLive(go) && (body == null || ReferenceEquals(body.gameObject, go) || !(arg is Collision)))
                 go.SendMessage(name, arg, SendMessageOptions.DontRequireReceiver);
             if (body != null && !ReferenceEquals(body.gameObject, go) && GoLive(body.gameObject))
                 body.gameObject.SendMessage(name, arg, SendMessageOptions.DontRequireReceiver);

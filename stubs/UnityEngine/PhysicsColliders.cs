@@ -468,6 +468,7 @@ namespace UnityEngine
         bool grounded;
         WheelHit groundHit;
         float compression;
+        Vector3 brakeAt, brakeDir;  // contact point and rolling direction of the last drive step
 
         public Vector3 center { get { return wheelCenter; } set { wheelCenter = value; shapeVersion++; } }
         public float radius { get { return wheelRadius; } set { wheelRadius = value; shapeVersion++; } }
@@ -585,6 +586,9 @@ namespace UnityEngine
                     w.Drive(body, onGround, dt, pushes);
                 foreach (KeyValuePair<Vector3, Vector3> p in pushes)
                     body.ApplyImpulse(p.Key, p.Value);
+                // Brakes last, one wheel after another, so braked wheels hold the body against the others' torque.
+                foreach (WheelCollider w in wheels)
+                    w.Brake(body, dt);
             }
         }
 
@@ -607,6 +611,16 @@ namespace UnityEngine
             compression = Mathf.Clamp(hit.distance - r, 0f, travel);
             groundHit = new WheelHit { point = hit.point, normal = hit.normal, collider = hit.collider, force = body != null ? body.mass * PhysicsWorld.gravity.magnitude : 0f };
             return Mathf.Max(0f, r + travel * 0.5f - hit.distance);
+        }
+
+        /// <summary>Stops the rolling at the contact, up to what the brake torque holds in this step.</summary>
+        void Brake(Rigidbody body, float dt)
+        {
+            if (!grounded || brake <= 0f || brakeDir == Vector3.zero)
+                return;
+            float most = brake / Mathf.Max(1e-3f, wheelRadius * Scale(transform)) * dt;
+            float stop = -Vector3.Dot(body.PointVelocity(brakeAt), brakeDir) * body.EffectiveMass(brakeAt, brakeDir);
+            body.ApplyImpulse(brakeDir * Mathf.Clamp(stop, -most, most), brakeAt);
         }
 
         void Drive(Rigidbody body, int onGround, float dt, List<KeyValuePair<Vector3, Vector3>> pushes)
@@ -633,12 +647,8 @@ namespace UnityEngine
             float share = 1f / Mathf.Max(1, onGround);
 
             float push = motor / r * dt;
-            if (brake > 0f)
-            {
-                float stop = -along * body.EffectiveMass(at, fwd) * share;
-                float most = brake / r * dt;
-                push += Mathf.Clamp(stop, -most, most);
-            }
+            brakeAt = at;
+            brakeDir = fwd;
             float grip = -across * body.EffectiveMass(at, side) * share;
             pushes.Add(new KeyValuePair<Vector3, Vector3>(fwd * push + side * grip, at));
 

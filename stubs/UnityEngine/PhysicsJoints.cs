@@ -4,9 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>A joint holds its body to the connected body (or to the world when there is none) from the pose
-    /// they had when it first acted. It breaks - OnJointBreak(force) to its object, then destroyed - when the
-    /// force it needs (mass x correction / step squared) passes breakForce, or the torque passes breakTorque.</summary>
+    /// <summary>A joint holds its body to the connected body (to the world when there is none); the connected body
+    /// is not pulled back. Each fixed step, before the bodies move, the body's velocities are corrected to what the
+    /// joint allows; after they moved, its pose is put back exactly. The force of that correction (impulse / step)
+    /// is compared with breakForce, the torque with breakTorque: a joint that breaks sends OnJointBreak(force) to
+    /// its object and is destroyed.</summary>
     [RequireComponent(typeof(Rigidbody))]
     public class Joint : Component
     {
@@ -19,10 +21,8 @@ namespace UnityEngine
         bool autoConfigure = true;
         bool collideConnected;
         bool preprocessing = true;
-        Vector3 lastForce;
-        Vector3 lastTorque;
 
-        // The pose relative to the connected frame, taken when the joint first acts.
+        // The body's pose relative to the connected frame, taken when the joint first acts.
         internal bool bound;
         internal Vector3 relativePosition;
         internal Quaternion relativeRotation = Quaternion.identity;
@@ -44,10 +44,9 @@ namespace UnityEngine
         public bool autoConfigureConnectedAnchor { get { return autoConfigure; } set { autoConfigure = value; } }
         public bool enableCollision { get { return collideConnected; } set { collideConnected = value; } }
         public bool enablePreprocessing { get { return preprocessing; } set { preprocessing = value; } }
-        public Vector3 currentForce { get { return lastForce; } }
-        public Vector3 currentTorque { get { return lastTorque; } }
 
-        /// <summary>In the connected body's space (world space without one); worked out from the anchor while auto-configured.</summary>
+        /// <summary>In the connected body's space (world space without one); while auto-configured it is where the
+        /// anchor was when the joint first acted.</summary>
         public Vector3 connectedAnchor
         {
             get
@@ -68,6 +67,8 @@ namespace UnityEngine
 
         internal Rigidbody Connected { get { return connected != null ? connected : null; } }
 
+        internal Vector3 AnchorWorld { get { return transform.TransformPoint(localAnchor); } }
+
         internal Vector3 ConnectedAnchorWorld
         {
             get
@@ -87,7 +88,7 @@ namespace UnityEngine
 
         internal override void OnDestroyedInternal() { PhysicsWorld.Unregister(this); }
 
-        static void Frame(Rigidbody other, out Vector3 position, out Quaternion rotation)
+        internal static void Frame(Rigidbody other, out Vector3 position, out Quaternion rotation)
         {
             if (other != null)
             {
@@ -101,12 +102,11 @@ namespace UnityEngine
             }
         }
 
-        internal void Bind()
+        void Bind()
         {
-            Rigidbody other = Connected;
             Vector3 fp;
             Quaternion fr;
-            Frame(other, out fp, out fr);
+            Frame(Connected, out fp, out fr);
             Transform t = transform;
             Quaternion inv = Quaternion.Inverse(fr);
             relativePosition = inv * (t.position - fp);
@@ -116,64 +116,60 @@ namespace UnityEngine
             bound = true;
         }
 
-        /// <summary>Where the body should be this step; the default keeps the whole relative pose.</summary>
-        internal virtual void Target(Rigidbody body, Vector3 framePosition, Quaternion frameRotation, out Vector3 position, out Quaternion rotation)
+        /// <summary>Fixed: the body takes the connected body's motion.</summary>
+        internal virtual void SolveVelocity(Rigidbody body, Rigidbody other, float dt)
         {
-            rotation = frameRotation * relativeRotation;
-            position = framePosition + frameRotation * relativePosition;
+            Vector3 v = other != null ? other.PointVelocity(body.worldCenterOfMass) : Vector3.zero;
+            Vector3 w = other != null ? other.angularVelocity : Vector3.zero;
+            float force = body.mass * (v - body.velocity).magnitude / dt;
+            float torque = body.AverageInertia * (w - body.angularVelocity).magnitude / dt;
+            if (!Breaks(force, torque))
+                body.SetVelocities(v, w);
         }
 
-        /// <summary>The velocities the body takes on after being set to its target.</summary>
-        internal virtual void FollowVelocity(Rigidbody body, Rigidbody other, out Vector3 v, out Vector3 w)
+        /// <summary>Fixed: the whole relative pose.</summary>
+        internal virtual void Project(Rigidbody body, Rigidbody other)
         {
-            v = other != null ? other.PointVelocity(body.worldCenterOfMass) : Vector3.zero;
-            w = other != null ? other.angularVelocity : Vector3.zero;
-        }
-
-        internal virtual void Solve(Rigidbody body, float dt)
-        {
-            Rigidbody other = Connected;
             Vector3 fp;
             Quaternion fr;
             Frame(other, out fp, out fr);
-            Vector3 pos;
-            Quaternion rot;
-            Target(body, fp, fr, out pos, out rot);
             Transform t = transform;
-            Vector3 correction = pos - t.position;
-            float angle;
-            Vector3 turnAxis;
-            (rot * Quaternion.Inverse(t.rotation)).ToAngleAxis(out angle, out turnAxis);
-            if (angle > 180f)
-                angle -= 360f;
-            float force = body.mass * correction.magnitude / (dt * dt);
-            float torque = body.AverageInertia * Mathf.Abs(angle) * Mathf.Deg2Rad / (dt * dt);
-            lastForce = correction.sqrMagnitude > 0f ? correction.normalized * force : Vector3.zero;
-            lastTorque = float.IsNaN(turnAxis.x) ? Vector3.zero : turnAxis * torque;
-            if (Breaks(force, torque))
-                return;
-            t.rotation = rot;
-            t.position = pos;
-            Vector3 v, w;
-            FollowVelocity(body, other, out v, out w);
-            body.SetVelocities(v, w);
+            t.rotation = fr * relativeRotation;
+            t.position = fp + fr * relativePosition;
+        }
+
+        /// <summary>The impulse that makes the anchor move with the connected anchor.</summary>
+        internal Vector3 AnchorImpulse(Rigidbody body, Rigidbody other)
+        {
+            Vector3 a = AnchorWorld;
+            Vector3 target = other != null ? other.PointVelocity(ConnectedAnchorWorld) : Vector3.zero;
+            return body.ImpulseFor(a, target - body.PointVelocity(a));
+        }
+
+        /// <summary>Moves the body so its anchor sits on the connected anchor.</summary>
+        internal void PinAnchor()
+        {
+            Transform t = transform;
+            t.position += ConnectedAnchorWorld - AnchorWorld;
         }
 
         internal bool Breaks(float force, float torque)
         {
             if (!(force > forceLimit) && !(torque > torqueLimit))
                 return false;
-            GameObject go = gameObject;
-            go.SendMessage("OnJointBreak", force, SendMessageOptions.DontRequireReceiver);
+            gameObject.SendMessage("OnJointBreak", force, SendMessageOptions.DontRequireReceiver);
             if (!destroyed)
                 DestroyImmediate(this);
             return true;
         }
 
-        /// <summary>Bodies held rigidly (fixed, character, hinge) this step, to the body holding them.</summary>
+        // ---- the fixed step ----
+        static readonly List<Joint> active = new List<Joint>();
+
+        /// <summary>Bodies held by a fixed, character or hinge joint this step, to the body holding them.</summary>
         internal static readonly Dictionary<Rigidbody, Rigidbody> heldTo = new Dictionary<Rigidbody, Rigidbody>(ReferenceEqualityComparer.Instance);
 
-        /// <summary>The body at the top of a chain of rigid holds.</summary>
+        /// <summary>The body at the top of a chain of holds.</summary>
         internal static Rigidbody Root(Rigidbody body)
         {
             Rigidbody next;
@@ -182,44 +178,55 @@ namespace UnityEngine
             return body;
         }
 
-        /// <summary>Before the bodies move: joints whose body just became dynamic take their pose; joints on a
-        /// kinematic body let go of it, to take it again when the body is dynamic.</summary>
+        static bool Usable(Joint j, out Rigidbody body, out Rigidbody other)
+        {
+            body = j.GetComponent<Rigidbody>();
+            other = j.Connected;
+            return !j.destroyed && PhysicsWorld.Live(j) && body != null && PhysicsWorld.Live(body) && !body.isKinematic
+                && (other == null || PhysicsWorld.Live(other)) && !ReferenceEquals(body, other);
+        }
+
+        /// <summary>Before the velocities: a jointed body is kept awake and takes its relative pose the first time
+        /// it is dynamic; a joint on a kinematic body lets go, to take the pose again later.</summary>
         internal static void BindJoints()
         {
             foreach (Joint j in PhysicsWorld.joints.ToArray())
             {
-                if (!PhysicsWorld.Live(j))
+                Rigidbody body, other;
+                if (!Usable(j, out body, out other))
+                {
+                    if (PhysicsWorld.Live(j) && (body == null || body.isKinematic))
+                        j.bound = false;
                     continue;
-                Rigidbody body = j.GetComponent<Rigidbody>();
-                Rigidbody other = j.Connected;
-                if (body == null || !PhysicsWorld.Live(body) || body.isKinematic)
-                    j.bound = false;
-                else if (!j.bound && (other == null || PhysicsWorld.Live(other)))
+                }
+                if (body.IsSleeping())
+                    body.WakeUp();
+                if (!j.bound)
                     j.Bind();
             }
         }
 
-        /// <summary>Joints act after the bodies moved, those holding to a jointed body after its own joint.</summary>
-        internal static void StepJoints(float dt)
+        /// <summary>After gravity and forces: the joints correct the velocities, those holding to a jointed body
+        /// after that body's own joint.</summary>
+        internal static void SolveVelocities(float dt)
         {
             PhysicsWorld.jointedPairs.Clear();
             heldTo.Clear();
-            var live = new List<Joint>();
+            active.Clear();
             var byBody = new Dictionary<Rigidbody, Joint>(ReferenceEqualityComparer.Instance);
             foreach (Joint j in PhysicsWorld.joints.ToArray())
             {
-                if (!PhysicsWorld.Live(j))
+                Rigidbody body, other;
+                if (!Usable(j, out body, out other) || !j.bound)
                     continue;
-                live.Add(j);
-                Rigidbody body = j.GetComponent<Rigidbody>();
-                if (body != null && !byBody.ContainsKey(body))
+                active.Add(j);
+                if (!byBody.ContainsKey(body))
                     byBody[body] = j;
-                Rigidbody other = j.Connected;
-                if (body != null && other != null && !j.collideConnected)
+                if (other != null && !j.collideConnected)
                     PhysicsWorld.jointedPairs.Add(PhysicsWorld.Key(body, other));
             }
             var depth = new Dictionary<Joint, int>(ReferenceEqualityComparer.Instance);
-            foreach (Joint j in live)
+            foreach (Joint j in active)
             {
                 int d = 0;
                 Joint k = j;
@@ -234,25 +241,27 @@ namespace UnityEngine
                 }
                 depth[j] = d;
             }
-            live.Sort((a, b) => depth[a].CompareTo(depth[b]));
-            foreach (Joint j in live)
+            active.Sort((a, b) => depth[a].CompareTo(depth[b]));
+            foreach (Joint j in active.ToArray())
             {
-                if (j.destroyed)
+                Rigidbody body, other;
+                if (!Usable(j, out body, out other))
                     continue;
-                Rigidbody body = j.GetComponent<Rigidbody>();
-                if (body == null || !PhysicsWorld.Live(body) || body.isKinematic)
-                    continue;
-                Rigidbody other = j.Connected;
-                if (other != null && !PhysicsWorld.Live(other))
-                    continue;
-                if (!j.bound)
-                    j.Bind();
-                if (body.IsSleeping())
-                    body.WakeUp();
                 body.jointStep = PhysicsWorld.stepIndex;
-                j.Solve(body, dt);
-                if (!j.destroyed && !(j is SpringJoint) && other != null && !other.isKinematic && !ReferenceEquals(other, body))
+                j.SolveVelocity(body, other, dt);
+                if (!j.destroyed && !(j is SpringJoint) && other != null && !other.isKinematic)
                     heldTo[body] = other;
+            }
+        }
+
+        /// <summary>After the bodies moved: each joint puts its body back where the joint holds it.</summary>
+        internal static void ProjectPoses()
+        {
+            foreach (Joint j in active.ToArray())
+            {
+                Rigidbody body, other;
+                if (Usable(j, out body, out other))
+                    j.Project(body, other);
             }
         }
     }
@@ -261,38 +270,68 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Held like a fixed joint.</summary>
+    /// <summary>A ball joint: the anchor stays on the connected anchor and the body turns freely about it.</summary>
     public class CharacterJoint : Joint
     {
+        internal override void SolveVelocity(Rigidbody body, Rigidbody other, float dt)
+        {
+            Vector3 impulse = AnchorImpulse(body, other);
+            if (!Breaks(impulse.magnitude / dt, 0f))
+                body.ApplyImpulse(impulse, AnchorWorld);
+        }
+
+        internal override void Project(Rigidbody body, Rigidbody other)
+        {
+            PinAnchor();
+        }
     }
 
-    /// <summary>The anchor stays on the connected anchor and the body turns only about the axis.</summary>
+    /// <summary>The anchor stays on the connected anchor and the body turns only about the axis (fixed in the
+    /// connected body's frame).</summary>
     public class HingeJoint : Joint
     {
-        internal override void Target(Rigidbody body, Vector3 framePosition, Quaternion frameRotation, out Vector3 position, out Quaternion rotation)
+        Vector3 LocalAxis { get { return axis.sqrMagnitude > 1e-12f ? axis.normalized : Vector3.right; } }
+
+        Vector3 WorldAxis(Rigidbody other)
         {
+            Vector3 fp;
+            Quaternion fr;
+            Frame(other, out fp, out fr);
+            return fr * (relativeRotation * LocalAxis);
+        }
+
+        internal override void SolveVelocity(Rigidbody body, Rigidbody other, float dt)
+        {
+            Vector3 v0 = body.velocity, w0 = body.angularVelocity;
+            Vector3 hinge = WorldAxis(other);
+            Vector3 baseSpin = other != null ? other.angularVelocity : Vector3.zero;
+            Vector3 rel = w0 - baseSpin;
+            Vector3 off = rel - hinge * Vector3.Dot(rel, hinge);
+            body.SetVelocities(v0, w0 - off);
+            Vector3 impulse = AnchorImpulse(body, other);
+            body.ApplyImpulse(impulse, AnchorWorld);
+            rel = body.angularVelocity - baseSpin;
+            Vector3 off2 = rel - hinge * Vector3.Dot(rel, hinge);
+            body.SetVelocities(body.velocity, body.angularVelocity - off2);
+            float torque = body.AverageInertia * (off + off2).magnitude / dt;
+            if (Breaks(impulse.magnitude / dt, torque))
+                body.SetVelocities(v0, w0);
+        }
+
+        internal override void Project(Rigidbody body, Rigidbody other)
+        {
+            Vector3 fp;
+            Quaternion fr;
+            Frame(other, out fp, out fr);
             Transform t = transform;
-            Vector3 localAxis = axis.sqrMagnitude > 1e-12f ? axis.normalized : Vector3.right;
-            Vector3 hinge = relativeRotation * localAxis;
-            Quaternion turn = (Quaternion.Inverse(frameRotation) * t.rotation) * Quaternion.Inverse(relativeRotation);
+            Vector3 hinge = relativeRotation * LocalAxis;
+            Quaternion turn = (Quaternion.Inverse(fr) * t.rotation) * Quaternion.Inverse(relativeRotation);
             float along = turn.x * hinge.x + turn.y * hinge.y + turn.z * hinge.z;
             var twist = new Quaternion(hinge.x * along, hinge.y * along, hinge.z * along, turn.w);
             float len = Mathf.Sqrt(twist.x * twist.x + twist.y * twist.y + twist.z * twist.z + twist.w * twist.w);
             twist = len > 1e-9f ? new Quaternion(twist.x / len, twist.y / len, twist.z / len, twist.w / len) : Quaternion.identity;
-            rotation = frameRotation * twist * relativeRotation;
-            Vector3 offset = rotation * Vector3.Scale(anchor, t.lossyScale);
-            position = ConnectedAnchorWorld - offset;
-        }
-
-        internal override void FollowVelocity(Rigidbody body, Rigidbody other, out Vector3 v, out Vector3 w)
-        {
-            Vector3 hinge = transform.rotation * (axis.sqrMagnitude > 1e-12f ? axis.normalized : Vector3.right);
-            Vector3 baseSpin = other != null ? other.angularVelocity : Vector3.zero;
-            float rate = Vector3.Dot(body.angularVelocity - baseSpin, hinge);
-            Vector3 pivot = ConnectedAnchorWorld;
-            Vector3 com = body.worldCenterOfMass;
-            v = (other != null ? other.PointVelocity(com) : Vector3.zero) + Vector3.Cross(hinge * rate, com - pivot);
-            w = baseSpin + hinge * rate;
+            t.rotation = fr * twist * relativeRotation;
+            PinAnchor();
         }
     }
 
@@ -309,10 +348,9 @@ namespace UnityEngine
         public float minDistance { get { return nearest; } set { nearest = value; } }
         public float maxDistance { get { return farthest; } set { farthest = value; } }
 
-        internal override void Solve(Rigidbody body, float dt)
+        internal override void SolveVelocity(Rigidbody body, Rigidbody other, float dt)
         {
-            Rigidbody other = Connected;
-            Vector3 a = transform.TransformPoint(anchor);
+            Vector3 a = AnchorWorld;
             Vector3 b = ConnectedAnchorWorld;
             Vector3 gap = b - a;
             float distance = gap.magnitude;
@@ -330,12 +368,15 @@ namespace UnityEngine
             if (both)
                 mass = 1f / (1f / mass + 1f / Mathf.Max(1e-6f, other.EffectiveMass(b, dir)));
             // No more than closes the stretch in one step, so stiff springs stay stable.
-            float impulse = force * dt;
             float most = mass * Mathf.Abs(stretch) / dt;
-            impulse = Mathf.Clamp(impulse, -most, most);
+            float impulse = Mathf.Clamp(force * dt, -most, most);
             body.ApplyImpulse(dir * impulse, a);
             if (both)
                 other.ApplyImpulse(-dir * impulse, b);
+        }
+
+        internal override void Project(Rigidbody body, Rigidbody other)
+        {
         }
     }
 }

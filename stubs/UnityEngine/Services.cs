@@ -100,8 +100,9 @@ namespace UnityEngine
         };
 
         public static Vector3 mousePosition { get; set; }
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static int touchCount { get { return 0; } }
+        internal static Touch[] touchList = new Touch[0];
+        public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
+        public static int touchCount { get { return touchList.Length; } }
         public static bool anyKey { get { return held.Count > 0; } }
         public static bool anyKeyDown { get { return down.Count > 0; } }
         public static string inputString { get { return ""; } }
@@ -133,6 +134,8 @@ namespace UnityEngine
             EndFrame();
             axes.Clear();
             mousePosition = Vector3.zero;
+            joysticks = new string[0];
+            touchList = new Touch[0];
         }
 
         static KeyCode ParseKey(string name)
@@ -197,7 +200,9 @@ namespace UnityEngine
             return 0f;
         }
 
-        public static string[] GetJoystickNames() { return new string[0]; }
+        internal static string[] joysticks = new string[0];
+
+        public static string[] GetJoystickNames() { return joysticks; }
         public static Touch GetTouch(int index) { return touches[index]; }
         public static void ResetInputAxes() { ResetAll(); }
     }

@@ -204,6 +204,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;

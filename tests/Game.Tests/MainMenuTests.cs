@@ -40,11 +40,15 @@ public class MainMenuTests
 		Assert.Equal(1f, AudioListener.volume);
 
 		Press("MainMenu/Start");
+		Image fade = Maximum_GameManager.Instance.LoadingScreen.fade;
+		Assert.True(EngineHost.RunUntil(() => fade.color.a == 1f, 1f));
+		Assert.Equal("MainMenu", EngineHost.ActiveScene);
 		Text loading = Maximum_GameManager.Instance.LoadingScreen.loadingText;
 		Assert.True(EngineHost.RunUntil(() => loading.text.StartsWith("LOADING "), 2f));
 		Assert.True(Maximum_GameManager.Instance.LoadingScreen.gameObject.activeSelf);
 		Assert.True(EngineHost.RunUntil(() => EngineHost.ActiveScene == "LevelSelect", 5f));
 		EngineHost.Run(1f);
+		Assert.Equal(0f, fade.color.a);
 		Assert.False(Maximum_GameManager.Instance.LoadingScreen.gameObject.activeSelf);
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -62,6 +66,34 @@ public class MainMenuTests
 		Assert.NotNull(GameObject.Find("MainMenu"));
 		Press("MainMenu/Quit");
 		Assert.True(EngineHost.QuitRequested);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void StoredSettingsAreKeptAndTheMusicFadesInTheMenuTrackThenCrossFades()
+	{
+		NewPrefsFile();
+		PlayerPrefs.SetFloat("MusicVolume", 0.4f);
+		PlayerPrefs.SetInt("InvertControls", 1);
+		EngineHost.LoadScene("MainMenu");
+		Assert.NotNull(GameObject.Find("SplashScreenGUI(Clone)"));
+		Assert.Equal(0.75f, PlayerPrefs.GetFloat("Volume"));
+		Assert.True(Maximum_GameManager.Instance.InvertControls);
+		AudioSource audio = Music.Instance.Audio;
+		Assert.True(EngineHost.RunUntil(() => Music.Instance.CurrentTrack == Music.Instance.MenuMusic, 1f));
+		Assert.True(audio.isPlaying);
+		Assert.True(audio.volume < 0.1f);
+		EngineHost.Run(0.5f);
+		Assert.Equal(0.4f, audio.volume, 2);
+
+		Music.Instance.GoToNextTrack();
+		EngineHost.Frames(6);
+		Assert.Equal("MenuMusic", audio.clip.name);
+		Assert.InRange(audio.volume, 0.1f, 0.3f);
+		Assert.True(EngineHost.RunUntil(() => audio.clip.name == "Track1", 1f));
+		Assert.True(audio.isPlaying);
+		EngineHost.Run(0.5f);
+		Assert.Equal(0.4f, audio.volume, 2);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
