@@ -332,7 +332,9 @@ public class Person : MonoBehaviour
 		theName.text = "+1";
 		if (Engine.Instance.TotalPopulation > 0 && MainGameUI.Instance != null)
 			MainGameUI.Instance.AddConsoleMessage(Engine.Instance.TotalPopulation + " Gman Remaining", 3);
-		UISounds.CreateAudioSource(transform, UISounds.Instance.OnGManDeath, false);
+		AudioSource gmanDeathSound = UISounds.CreateAudioSource(transform, UISounds.Instance.OnGManDeath, false);
+		if (gmanDeathSound != null)
+			gmanDeathSound.Play();
 	}
 
 	void OnDestroy()

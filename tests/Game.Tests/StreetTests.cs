@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -337,6 +338,7 @@ public class StreetTests
 			Assert.Equal(guy.IsGMan ? 1 : 0, GameSettings.Instance.statKills);
 			Assert.Equal(guy.IsGMan, GameObject.Find("ScoreTagLarge(Clone)") != null);
 			Assert.Equal(guy.IsGMan ? "1 Gman Remaining" : "", MainGameUI.Instance.ConsoleText.text);
+			Assert.Equal(guy.IsGMan, guy.GetComponents<AudioSource>().Any(a => a.clip == UISounds.Instance.OnGManDeath && a.isPlaying));
 			Assert.Empty(Exceptions);
 		}
 	}
