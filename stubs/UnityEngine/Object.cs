@@ -155,13 +155,13 @@ namespace UnityEngine
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
-        static void CopyFields(object source, object target, Dictionary<object, object> map, bool all)
+        static void CopyFields(object source, object target, Dictionary<object, object> map, bool engine)
         {
             foreach (FieldInfo f in FieldsOf(source.GetType()))
-                f.SetValue(target, CopyValue(f.GetValue(source), f.FieldType, map, all));
+                f.SetValue(target, CopyValue(f.GetValue(source), map, engine));
         }
 
-        static object CopyValue(object value, Type declared, Dictionary<object, object> map, bool engine)
+        static object CopyValue(object value, Dictionary<object, object> map, bool engine)
         {
             if (value == null)
                 return null;
@@ -175,14 +175,14 @@ namespace UnityEngine
                 var src = (Array)value;
                 var arr = Array.CreateInstance(type.GetElementType(), src.Length);
                 for (int i = 0; i < src.Length; i++)
-                    arr.SetValue(CopyValue(src.GetValue(i), type.GetElementType(), map, engine), i);
+                    arr.SetValue(CopyValue(src.GetValue(i), map, engine), i);
                 return arr;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (object item in (IList)value)
-                    list.Add(CopyValue(item, type.GetGenericArguments()[0], map, engine));
+                    list.Add(CopyValue(item, map, engine));
                 return list;
             }
             if (type.IsValueType)
@@ -198,7 +198,7 @@ namespace UnityEngine
                 for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (!f.IsNotSerialized)
-                            f.SetValue(copy, CopyValue(f.GetValue(value), f.FieldType, map, engine));
+                            f.SetValue(copy, CopyValue(f.GetValue(value), map, engine));
                 return copy;
             }
             return value;

@@ -118,7 +118,7 @@ namespace UnityEngine
             foreach (GameObject go in list)
                 go.pending = false;
             foreach (GameObject go in list)
-                Refresh(go, false);
+                Refresh(go);
         }
 
         internal static void MakePrefab(GameObject go)
@@ -133,12 +133,10 @@ namespace UnityEngine
         internal static void ComponentAdded(Component c)
         {
             if (c is MonoBehaviour)
-                Refresh(c.gameObject, false);
+                Refresh(c.gameObject);
         }
 
-        internal static void Refresh(GameObject go) { Refresh(go, true); }
-
-        static void Refresh(GameObject go, bool recurse)
+        internal static void Refresh(GameObject go)
         {
             if (go.pending || go.isPrefab || go.destroyed)
                 return;
@@ -180,7 +178,7 @@ namespace UnityEngine
                 }
             }
             foreach (Transform child in go.transform.children.ToArray())
-                    Refresh(child.gameObject, recurse);
+                    Refresh(child.gameObject);
         }
 
         // ---- messages ----

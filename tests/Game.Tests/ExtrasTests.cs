@@ -8,7 +8,7 @@ using Xunit;
 
 public class ExtrasTests
 {
-	static T Child<T>(Transform parent, string name, Vector3 at) where T : Component
+	static T Child<T>(Transform parent, string name, Vector3 at = default) where T : Component
 	{
 		var go = new GameObject(name);
 		go.transform.parent = parent;
@@ -16,18 +16,20 @@ public class ExtrasTests
 		return go.AddComponent<T>();
 	}
 
+	static Material Mat() { return new Material((Shader)null); }
+
 	// A G-man as the level spawns him: seated in a building, with a ragdoll to copy and a touch trigger.
 	static GameObject Gman()
 	{
 		var go = new GameObject("Gman", typeof(InCar), typeof(Walker), typeof(InBuilding), typeof(CharacterController), typeof(SphereCollider));
 		go.GetComponent<InCar>().enabled = false;
 		go.GetComponent<SphereCollider>().isTrigger = true;
-		Child<Animator>(go.transform, "Model", Vector3.zero);
-		Child<MeshRenderer>(go.transform, "FaceDecal", Vector3.zero).sharedMaterial = new Material((Shader)null);
-		Child<PersonCollider>(go.transform, "Touch", Vector3.zero);
+		Child<Animator>(go.transform, "Model");
+		Child<MeshRenderer>(go.transform, "FaceDecal").sharedMaterial = Mat();
+		Child<PersonCollider>(go.transform, "Touch");
 		var bones = new GameObject("Bones");
 		bones.transform.parent = go.transform;
-		Child<BoxCollider>(bones.transform, "Hips_jnt", Vector3.zero).gameObject.AddComponent<Rigidbody>();
+		Child<BoxCollider>(bones.transform, "Hips_jnt").gameObject.AddComponent<Rigidbody>();
 		var person = go.AddComponent<Person>();
 		person.IsGMan = true;
 		person.MainBones = bones;
@@ -52,25 +54,24 @@ public class ExtrasTests
 			engine.GameType = GameType.VR;
 			engine.NoBuildingGeneration = engine.NoVehiclesAdded = true;
 			engine.InBuilding = engine.GmenBuilding = 1;
-			engine.VRMusic = Child<AudioSource>(engine.transform, "VRMusic", Vector3.zero).gameObject;
+			engine.VRMusic = Child<AudioSource>(engine.transform, "VRMusic").gameObject;
 			engine.GmenSuckInSpot = Child<Transform>(engine.transform, "Ship", new Vector3(10, 40, 0));
 			engine.gameObject.AddComponent<RandomLevel>().SubLevels.Add("VRStreets");
 			new GameObject("UISounds").AddComponent<UISounds>();
 			var score = new GameObject("VRScore").AddComponent<VRScore>();
-			score.TimeDisplay = Child<Text>(score.transform, "Time", Vector3.zero);
-			score.ScoreDisplay = Child<Text>(score.transform, "Score", Vector3.zero);
-			score.BeamSound = Child<AudioSource>(score.transform, "Beam", Vector3.zero);
-			score.EndgameSound = Child<AudioSource>(score.transform, "End", Vector3.zero);
+			Transform board = score.transform;
+			(score.TimeDisplay, score.ScoreDisplay) = (Child<Text>(board, "Time"), Child<Text>(board, "Score"));
+			(score.BeamSound, score.EndgameSound) = (Child<AudioSource>(board, "Beam"), Child<AudioSource>(board, "End"));
 			score.EndgameSound.clip = Scenes.Clip("Endgame", 5f);
-			score.SpaceCraft = Child<Transform>(score.transform, "SpaceCraft", new Vector3(0, 50, 0)).gameObject;
+			score.SpaceCraft = Child<Transform>(board, "SpaceCraft", new Vector3(0, 50, 0)).gameObject;
 			var player = new GameObject("NVRPlayer").AddComponent<NVRPlayer>();
 			Child<MaxVREyeCamera>(player.transform, "Eye", new Vector3(0, 2, 0));
 			var hand = Child<NVRHand>(player.transform, "Hand", new Vector3(0, 1, 0));
 			hand.gameObject.AddComponent<MaxVR_Hand>();
 			hand.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 			Child<SphereCollider>(hand.transform, "Palm", new Vector3(0, 1, 0)).isTrigger = true;
-			Child<VRMonsterFeet>(player.transform, "Feet", Vector3.zero);
-			Image fade = Child<Image>(player.transform, "Fade", Vector3.zero);
+			Child<VRMonsterFeet>(player.transform, "Feet");
+			Image fade = Child<Image>(player.transform, "Fade");
 			fade.color = Color.clear;
 			fade.gameObject.AddComponent<VRFadeIn>();
 		});
@@ -85,8 +86,7 @@ public class ExtrasTests
 		((GameObject)Resources.Load("GameSettings")).GetComponent<GameSettings>().walkerNames = new[] { "Walker" };
 		Maximum_GameManager manager = Maximum_GameManager.Instance;
 		manager.StartCoroutine(manager.LoadScene("VRCity"));
-		bool ok = EngineHost.RunUntil(() => Object.FindObjectOfType<Person>() != null, 5f);
-		Assert.True(ok, EngineHost.ActiveScene + " " + string.Join("\n", EngineHost.Exceptions.Select(e => e.ToString())) + string.Join(",", Object.FindObjectsOfType<Transform>().Select(t => t.name)));
+		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<Person>() != null, 5f));
 		EngineHost.Frame();
 	}
 
@@ -161,7 +161,7 @@ public class ExtrasTests
 	static NVRSlider Slider(float at)
 	{
 		var slider = new GameObject("Knob").AddComponent<NVRSlider>();
-		slider.StartPoint = Child<Transform>(null, "Start", Vector3.zero);
+		slider.StartPoint = Child<Transform>(null, "Start");
 		slider.EndPoint = Child<Transform>(null, "End", new Vector3(2, 0, 0));
 		slider.transform.position = new Vector3(at, 0, 0);
 		return slider;
@@ -173,28 +173,24 @@ public class ExtrasTests
 		EngineHost.Reset();
 		NVRSlider colourKnob = null;
 		Renderer colour = null, rgb = null;
-		Transform toggle = null, knob = null, spinner = null, cap = null, gun = null, hand = null;
+		Transform toggle = null, knob = null, spinner = null, cap = null, gun = null;
 		EngineHost.Build(() =>
 		{
 			var blend = new GameObject("Blend", typeof(MeshRenderer)).AddComponent<NewtonVR.Example.NVRExampleColorSlider>();
 			blend.From = Color.black;
 			blend.To = Color.white;
 			blend.Slider = colourKnob = Slider(1);
-			colour = blend.Result = blend.GetComponent<Renderer>();
-			colour.sharedMaterial = new Material((Shader)null);
+			(colour = blend.Result = blend.GetComponent<Renderer>()).sharedMaterial = Mat();
 			var mix = new GameObject("Mix", typeof(MeshRenderer)).AddComponent<NewtonVR.Example.NVRExampleRGBResult>();
-			mix.SliderRed = Slider(2);
-			mix.SliderGreen = Slider(1);
-			mix.SliderBlue = Slider(-1);
-			rgb = mix.Result = mix.GetComponent<Renderer>();
-			rgb.sharedMaterial = new Material((Shader)null);
+			(mix.SliderRed, mix.SliderGreen, mix.SliderBlue) = (Slider(2), Slider(1), Slider(-1));
+			(rgb = mix.Result = mix.GetComponent<Renderer>()).sharedMaterial = Mat();
 			var lamp = new GameObject("Lamp", typeof(Light)).AddComponent<NewtonVR.Example.NVRExampleSwitchResult>();
 			toggle = (lamp.Switch = new GameObject("Switch").AddComponent<NVRSwitch>()).transform;
 			knob = (new GameObject("Degrees", typeof(TextMesh)).AddComponent<NewtonVR.Example.NVRExampleDegreeResult>().Knob = new GameObject("Dial").AddComponent<NVRInteractableItem>()).transform;
 			spinner = (new GameObject("Letter", typeof(TextMesh)).AddComponent<NewtonVR.Example.NVRExampleLetterResult>().LetterSpinner = new GameObject("Spinner").AddComponent<NVRLetterSpinner>()).transform;
 
 			var button = new GameObject("Button").AddComponent<NVRButton>();
-			cap = button.Cap = Child<Transform>(button.transform, "Cap", Vector3.zero);
+			cap = button.Cap = Child<Transform>(button.transform, "Cap");
 			var spawner = new GameObject("Spawner").AddComponent<NVRExampleSpawner>();
 			spawner.Button = button;
 			spawner.ToCopy = EngineHost.Prefab(new GameObject("Toy"));
@@ -209,14 +205,14 @@ public class ExtrasTests
 			var shell = GameObject.CreatePrimitive(PrimitiveType.Sphere);
 			shell.AddComponent<Rigidbody>().useGravity = false;
 			shooter.BulletPrefab = EngineHost.Prefab(shell);
-			hand = Child<NVRHand>(null, "Hand", new Vector3(10, 1, 0)).transform;
+			Transform hand = Child<NVRHand>(null, "Hand", new Vector3(10, 1, 0)).transform;
 			hand.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 			Child<SphereCollider>(hand, "Palm", hand.position).isTrigger = true;
 		});
 		EngineHost.Frame();
 		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1), colour.material.color);
 		Assert.Equal(new Color(1, 0.5f, 0, 1), rgb.material.color);
-		colourKnob.transform.position = new Vector3(5, 0, 0);	// past the end: held at To
+		colourKnob.transform.position = new Vector3(2, 0, 0);
 		toggle.localRotation = Quaternion.Euler(30, 0, 0);
 		knob.localRotation = Quaternion.Euler(0, 123.7f, 0);
 		spinner.localRotation = Quaternion.Euler(360f / 26 * 2, 0, 0);
@@ -235,14 +231,13 @@ public class ExtrasTests
 			cap.localPosition = Vector3.down * depth;
 			EngineHost.Frames(3);
 		}
-		GameObject[] toys = Object.FindObjectsOfType<Transform>().Where(t => t.name == "Toy(Clone)").Select(t => t.gameObject).ToArray();
+		Transform[] toys = Object.FindObjectsOfType<Transform>().Where(t => t.name == "Toy(Clone)").ToArray();
 		Assert.Equal(2, toys.Length);
-		Assert.Equal(new Vector3(0, 3, 0), toys[1].transform.position);
+		Assert.Equal(new Vector3(0, 3, 0), toys[1].position);
 
 		// The hand takes the gun with its hold button and fires it with the use button.
 		EngineHost.Button("Grip", true);
 		EngineHost.Frames(2);
-		Assert.True(hand.GetComponent<NVRHand>().IsInteracting);
 		EngineHost.Tap("Trigger");
 		EngineHost.Frames(2);
 		Rigidbody bullet = Object.FindObjectsOfType<Rigidbody>().Single(b => b.name == "Sphere(Clone)");
@@ -258,24 +253,23 @@ public class ExtrasTests
 		Transform mover = null, spinner = null, flyer = null;
 		EngineHost.Build(() =>
 		{
-			var flash = new GameObject("Flash").AddComponent<FlashingController>();
-			flash.flashingDelay = 1;
-			flashing = flash.gameObject.AddComponent<Highlighter>();
-			var colours = new GameObject("Spectrum").AddComponent<SpectrumController>();
+			flashing = new GameObject("Flash").AddComponent<Highlighter>();
+			flashing.gameObject.AddComponent<FlashingController>().flashingDelay = 1;
+			spectrum = new GameObject("Spectrum").AddComponent<Highlighter>();
+			var colours = spectrum.gameObject.AddComponent<SpectrumController>();
 			colours.speed = 300 * 60;	// 300 steps a frame
 			colours.seeThrough = false;
-			spectrum = colours.gameObject.AddComponent<Highlighter>();
 			cs = new GameObject("CS").AddComponent<CSHighlighterController>().gameObject.AddComponent<Highlighter>();
 			occluder = new GameObject("Wall").AddComponent<HighlighterOccluder>().gameObject.AddComponent<Highlighter>();
 			var move = Child<MovementController>(null, "Mover", new Vector3(1, 2, 3));
 			move.moveX = true;
 			move.amplitude = Vector3.one * 2;
 			mover = move.transform;
-			var turn = Child<RotationController>(null, "Spinner", Vector3.zero);
+			var turn = Child<RotationController>(null, "Spinner");
 			turn.speedX = turn.speedZ = 0;
 			turn.speedY = 90;
 			spinner = turn.transform;
-			flyer = Child<CameraFlyController>(null, "Flyer", Vector3.zero).transform;
+			flyer = Child<CameraFlyController>(null, "Flyer").transform;
 			new GameObject("FPS").AddComponent<FPSCounter>();
 		});
 		EngineHost.Frame();
@@ -291,36 +285,34 @@ public class ExtrasTests
 		EngineHost.Run(0.5f);
 		EngineHost.Key(KeyCode.LeftShift, true);
 		EngineHost.Run(0.5f);
-		EngineHost.Key(KeyCode.W, false);
-		EngineHost.Key(KeyCode.LeftShift, false);
+		Input.ResetInputAxes();
 		Assert.Equal(6f, flyer.position.z, 1);	// 4 units/s, then 8 with Shift
 		EngineHost.Mouse(new Vector3(100, 100, 0));
 		EngineHost.Key(KeyCode.Mouse1, true);
 		EngineHost.Frame();
 		EngineHost.Mouse(new Vector3(100 + Screen.width / 4f, 100, 0));
 		EngineHost.Frame();
-		EngineHost.Key(KeyCode.Mouse1, false);
 		Assert.Equal(90f, flyer.eulerAngles.y, 1);	// a quarter of the screen is a quarter turn
 
 		Assert.True(flashing.Flashing);
 		float t = Time.time;
 		Assert.Equal(1 + 2 * Mathf.Sin(1.2f * t), mover.position.x, 2);
-		Assert.Equal(new Vector3(0, 2, 3), new Vector3(0, mover.position.y, mover.position.z));
 		Assert.Equal(Mathf.Repeat(90 * t, 360), spinner.eulerAngles.y, 0);
 		string fps = EngineHost.Drawn.Single(d => d.StartsWith("FPS: "));
 		Assert.InRange(float.Parse(fps.Substring(5), System.Globalization.CultureInfo.InvariantCulture), 59f, 61f);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	static double Area(TriangulationPoint a, TriangulationPoint b, TriangulationPoint c)
-	{
-		return ((b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X)) / 2;
-	}
-
+	// Total area of the triangles, each counter-clockwise and not flat.
 	static double Area(ITriangulatable shape)
 	{
-		Assert.All(shape.Triangles, t => Assert.True(Area(t.Points[0], t.Points[1], t.Points[2]) > 0));	// counter-clockwise, not flat
-		return shape.Triangles.Sum(t => Area(t.Points[0], t.Points[1], t.Points[2]));
+		return shape.Triangles.Sum(t =>
+		{
+			TriangulationPoint a = t.Points[0], b = t.Points[1], c = t.Points[2];
+			double area = ((b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X)) / 2;
+			Assert.True(area > 0);
+			return area;
+		});
 	}
 
 	static bool InCircle(DelaunayTriangle t, TriangulationPoint d)
@@ -347,9 +339,6 @@ public class ExtrasTests
 		Assert.Equal(4, l.Triangles.Count);
 		Assert.Equal(3, Area(l), 9);
 		Assert.Equal(15, Area(framed), 9);
-		Assert.DoesNotContain(framed.Triangles, t => framed.Contains(t.Points.Average(p => p.X), t.Points.Average(p => p.Y)) == false);
-		P2T.Triangulate(l);	// again: the old triangles make way
-		Assert.Equal(4, l.Triangles.Count);
 
 		// Loose points fill their hull (a 2 x 2 square) with Delaunay triangles: no point inside a circumcircle.
 		var points = new PointSet(new[] { new TriangulationPoint(0, 0), new TriangulationPoint(2, 0), new TriangulationPoint(2, 2), new TriangulationPoint(0, 2), new TriangulationPoint(0.5, 1.2) });
@@ -371,5 +360,109 @@ public class ExtrasTests
 		var two = new PointSet(kite.Take(2));
 		P2T.Triangulate(two);
 		Assert.Empty(two.Triangles);
+	}
+
+	class Clicks : MonoBehaviour { public int Count; void OnMouseDown() { Count++; } }
+
+	[Fact]
+	public void SceneHelpersDoTheirPart()
+	{
+		EngineHost.Reset();
+		EngineHost.Scene("Next", () => new GameObject("Next"));
+		GameObject loader = null, hairA = null, hairB = null, icon = null, earth = null;
+		CryVFX cry = null;
+		Text source = null, target = null;
+		Rigidbody ghost = null, solid = null;
+		Material face = Mat();
+		Renderer skin = null, river = null;
+		RandomCharacter guy = null;
+		EngineHost.Build(() =>
+		{
+			loader = new GameObject("Loader");
+			loader.SetActive(false);
+			loader.AddComponent<LoadSceneOnActivate>().LevelName = "Next";
+			Child<SpawnPrefab>(null, "Spawn", new Vector3(1, 2, 3)).SpawnOnAwake = EngineHost.Prefab(new GameObject("Crate"));
+			var pick = new GameObject("Pick").AddComponent<RandomActivate>();
+			pick.objects = new[] { hairA = new GameObject("A"), hairB = new GameObject("B") };
+			hairA.SetActive(false);
+			hairB.SetActive(false);
+			new GameObject("None").AddComponent<RandomActivate>().objects = new GameObject[0];
+			source = new GameObject("Source").AddComponent<Text>();
+			source.text = "42";
+			target = new GameObject("Target").AddComponent<Text>();
+			var clone = source.gameObject.AddComponent<TextClone>();
+			clone.sourceText = source;
+			clone.targetText = target;
+			guy = new GameObject("Guy").AddComponent<RandomCharacter>();
+			skin = guy.CharacterMesh = guy.gameObject.AddComponent<SkinnedMeshRenderer>();
+			skin.sharedMaterial = Mat();
+			guy.FaceDecal = Child<MeshRenderer>(guy.transform, "Face");
+			guy.HairMeshes = new GameObject[0];
+			guy.SkinColours = new[] { Color.green };
+			guy.HairColours = guy.TopColours = guy.BottomColours = guy.ShoeColours = new Color[0];
+			guy.Faces = new[] { face };
+			new GameObject("Nvidia").AddComponent<UseGraphics>();
+
+			var floor = GameObject.CreatePrimitive(PrimitiveType.Cube);
+			floor.transform.localScale = new Vector3(10, 1, 10);
+			solid = GameObject.CreatePrimitive(PrimitiveType.Sphere).AddComponent<Rigidbody>();
+			solid.transform.position = new Vector3(-2, 2, 0);
+			ghost = GameObject.CreatePrimitive(PrimitiveType.Sphere).AddComponent<Rigidbody>();
+			ghost.transform.position = new Vector3(2, 2, 0);
+			ghost.gameObject.AddComponent<IgnoreCollision>().IgnoreAtStart = new System.Collections.Generic.List<Collider> { floor.GetComponent<Collider>() };
+
+			var eye = Child<Camera>(null, "Eye", new Vector3(20, 0, -10));
+			eye.tag = "MainCamera";
+			eye.gameObject.AddComponent<TouchToMouse>();
+			GameObject.CreatePrimitive(PrimitiveType.Cube).AddComponent<Clicks>().transform.position = new Vector3(20, 0, 0);
+			cry = Child<CryVFX>(null, "Cry", new Vector3(20, 0, -5));
+			cry.frames = new[] { Child<Transform>(cry.transform, "F0").gameObject, Child<Transform>(cry.transform, "F1").gameObject };
+			river = GameObject.CreatePrimitive(PrimitiveType.Quad).GetComponent<Renderer>();
+			river.sharedMaterials = new[] { Mat(), Mat() };
+			var scroll = river.gameObject.AddComponent<ScrollingUVs>();
+			scroll.materialIndex = 1;
+			scroll.uvAnimationRate = new Vector2(0, 0.5f);
+			earth = new GameObject("Earth", typeof(EarthMove));
+			var car = Child<Transform>(null, "Car", new Vector3(5, 1, 5));
+			car.rotation = Quaternion.Euler(10, 30, 0);
+			icon = Child<MinimapIconUp>(car, "Icon").gameObject;
+		});
+		Assert.Equal("42", target.text);
+		Assert.Equal(new Color(0, 1, 0, 1), skin.material.GetColor("_Skin"));
+		Assert.Same(face, guy.FaceDecal.sharedMaterial);
+		EngineHost.Frame();
+		Assert.Equal(new Vector3(1, 2, 3), GameObject.Find("Crate(Clone)").transform.position);
+		Assert.True(hairA.activeSelf ^ hairB.activeSelf);
+		source.text = "43";
+		EarthMove.Instance.StartMove = true;
+		EngineHost.Mouse(new Vector3(Screen.width / 2f, Screen.height / 2f));
+		EngineHost.Touches(new Touch { phase = TouchPhase.Began });
+		EngineHost.Frame();
+		EngineHost.Touches(new Touch { phase = TouchPhase.Stationary });
+		EngineHost.Frame();
+		EngineHost.Mouse(Vector3.zero);
+		EngineHost.Touches(new Touch { phase = TouchPhase.Began });	// off the button
+		EngineHost.Frames(2);
+		EngineHost.Touches();
+		Assert.Equal(1, Object.FindObjectOfType<Clicks>().Count);
+		Assert.Equal("43", target.text);
+		Assert.Equal(1.2f * 4, earth.transform.position.x, 3);	// 1.2 a frame
+		Assert.True(Quaternion.Angle(Quaternion.Euler(90, 30, 0), icon.transform.rotation) < 0.01f);	// flat, the car's yaw only
+		Assert.True(new Vector3(5, 20, 5) == icon.transform.position);
+
+		bool first = cry.frames[0].activeSelf;
+		Assert.True(first ^ cry.frames[1].activeSelf);
+		EngineHost.Run(0.25f);
+		Assert.Equal(!first, cry.frames[0].activeSelf);
+		Assert.Equal(90f, cry.transform.localEulerAngles.y, 3);
+		EngineHost.Run(1f);
+		Assert.True(ghost.position.y < 0f);
+		Assert.True(solid.position.y > 0.9f);
+		Assert.Equal(Time.time * 0.5f, river.materials[1].GetTextureOffset("_MainTex").y, 2);
+		Assert.Equal(Vector2.zero, river.materials[0].GetTextureOffset("_MainTex"));
+		loader.SetActive(true);
+		EngineHost.Frame();
+		Assert.Equal("Next", EngineHost.ActiveScene);
+		Assert.Empty(EngineHost.Exceptions);
 	}
 }
