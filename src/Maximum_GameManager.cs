@@ -211,7 +211,7 @@ public class Maximum_GameManager : MonoBehaviour
 
                 yield return null;
 
-                if ( async.isDone && Engine.Instance != null )
+                if ( Engine.Instance != null )
                 {
                     if ( !Engine.Instance.IsQuiting )
                     {

@@ -189,10 +189,12 @@ public class PopulationTests
 		return lane;
 	}
 
-	/// <summary>Loads the level as level select and Restart do, until its new Engine has generated it.</summary>
+	/// <summary>Loads the level as level select and Restart do (Restart marks the old Engine as quitting), until its new Engine has generated it.</summary>
 	static Engine Load(string scene)
 	{
 		Engine old = Engine.Instance;
+		if (old != null)
+			typeof(Engine).GetField("IsQuiting", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(old, true);
 		Maximum_GameManager.Instance.StartCoroutine("LoadScene", scene);
 		Assert.True(EngineHost.RunUntil(() => Engine.Instance != null && Engine.Instance != old && Field<bool>(Engine.Instance, "LevelGenerated"), 10));
 		return Engine.Instance;
