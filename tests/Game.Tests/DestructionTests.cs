@@ -106,8 +106,7 @@ public class DestructionTests
 		Scenes.Register(System.IO.Path.GetTempFileName());
 		EngineHost.Build(() =>
 		{
-			EngineHost.Prefab(new GameObject("BloodyHit"), "Blood/BloodyHit");
-			EngineHost.Prefab(new GameObject("OnFire"), "Fire/OnFire");
+			TestLevel.Bare("Blood/BloodyHit", "Fire/OnFire");
 			var holder = new GameObject("Engine");
 			holder.SetActive(false);
 			Engine.Instance = holder.AddComponent<Engine>();

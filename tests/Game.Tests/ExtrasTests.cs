@@ -42,8 +42,7 @@ public class ExtrasTests
 		Scenes.Register(System.IO.Path.GetTempFileName());
 		EngineHost.Build(() =>
 		{
-			foreach (string path in new[] { "Vehicle_GlobalControl", "Destruct_GameManager", "Blood/BloodyHit", "BeamupEffects", "CapturedEffect" })
-				EngineHost.Prefab(new GameObject(path), path);
+			TestLevel.Bare("Vehicle_GlobalControl", "Destruct_GameManager", "Blood/BloodyHit", "BeamupEffects", "CapturedEffect");
 			EngineHost.Prefab(new GameObject("ScoreTagLarge", typeof(GUIText), typeof(ObjectLabel)), "ScoreTagLarge");
 			EngineHost.Prefab(new GameObject("FeetCollider", typeof(BoxCollider), typeof(Rigidbody)), "FeetCollider");
 			EngineHost.Prefab(Gman(), "People/Gman");

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using static UnityEngine.EngineHost;
 using DestroyIt;
 using Xunit;
+using static TestLevel;
 
 public class FlyingTests
 {
@@ -14,17 +13,12 @@ public class FlyingTests
 	// on a ground whose top is y = 0; the entity built is then taken over as Fire1 on it does.
 	static Entity Level(Func<Entity> build, bool follow = true)
 	{
-		Scenes.Register(Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName()));
+		NewPrefs();
 		PlayerPrefs.SetInt("ShowTutorials", 0);
 		Build(() =>
 		{
-			Prefab(new GameObject("NameTag", typeof(GUIText)), "NameTag");
-			Prefab(new GameObject("IngameMenu", typeof(IngameMenu)), "GUI/IngameMenu");
-			var cam = new GameObject("RTSCamera", typeof(Camera), typeof(AudioListener), typeof(RtsCamera), typeof(RtsCameraMouse), typeof(RTSCameraGamepad)) { tag = "MainCamera" };
-			Child(Child(cam, "PlayerParticle", typeof(PlayerParticle)), "CFX_GroundAura");
-			Prefab(cam, "RTSCamera");
-			foreach (string name in new[] { "Vehicle_GlobalControl", "Destruct_GameManager", "Tutorial", "MainGameUI", "FirstPersonCamera" })
-				Prefab(new GameObject(name), name);
+			RtsPrefabs(false, true);
+			Bare("Tutorial", "MainGameUI");
 		});
 		Entity ent = Build(() =>
 		{
@@ -70,11 +64,6 @@ public class FlyingTests
 		foreach (Type t in followScripts)
 			ent.EnableOnFollowList.Add((MonoBehaviour)go.AddComponent(t));
 		return ent;
-	}
-
-	static float Field(object o, string name)
-	{
-		return (float)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 	}
 
 	static float Angle(float euler) { return Mathf.DeltaAngle(0, euler); }
@@ -223,9 +212,9 @@ public class FlyingTests
 		CockpitCam cam = ent.GetComponentInChildren<CockpitCam>();
 		CockpitLook look = cam.GetComponent<CockpitLook>();
 		Run(0.3f);
-		Assert.Equal(Field(cam, "tiltAngle"), Field(cam, "yawAngle"));	// both ease toward the bank
+		Assert.Equal(Field<float>(cam, "tiltAngle"), Field<float>(cam, "yawAngle"));	// both ease toward the bank
 		Run(2f);
-		Assert.InRange(Field(cam, "yawAngle"), -9.5f, -7.5f);	// -10 reached in steps
+		Assert.InRange(Field<float>(cam, "yawAngle"), -9.5f, -7.5f);	// -10 reached in steps
 		Assert.InRange(cam.GetComponent<Camera>().fieldOfView, 65f, 74f);	// easing toward 3 x 25
 
 		Axis("Horizontal2", 1);
@@ -279,14 +268,14 @@ public class FlyingTests
 		Entity ent = Level(() =>
 		{
 			Entity e = MakeEntity("Jet", new Vector3(0, 0.5f, 0), 100, new Vector3(2, 1, 6), type);
-			type.GetField("JetClip").SetValue(e.GetComponent(type), Clip("Jet"));
+			Set(e.GetComponent(type), "JetClip", Clip("Jet"));
 			return e;
 		});
 		Component jet = ent.GetComponent(type);
 		Rigidbody body = ent.GetComponent<Rigidbody>();
 		Key(KeyCode.D, true);	// no turn while standing still
 		Run(0.5f);
-		Assert.True(body.angularVelocity.magnitude < 0.01f && Field(jet, "thrust") == 0);
+		Assert.True(body.angularVelocity.magnitude < 0.01f && Field<float>(jet, "thrust") == 0);
 		Key(KeyCode.D, false);
 		Key(KeyCode.UpArrow, true);
 		Assert.True(RunUntil(() => body.position.y > 5, 5f));
@@ -303,15 +292,15 @@ public class FlyingTests
 		// Knocked past 50, thrust drops back only while the up arrow is let go.
 		body.velocity = ent.transform.forward * 70;
 		Frames(2);
-		Assert.Equal(50 * body.mass, Field(jet, "thrust"));
+		Assert.Equal(50 * body.mass, Field<float>(jet, "thrust"));
 		Key(KeyCode.UpArrow, false);
 		Key(KeyCode.W, true);
 		body.velocity = ent.transform.forward * 70;
 		Frames(2);
-		Assert.True(Field(jet, "thrust") < 50 * body.mass);
+		Assert.True(Field<float>(jet, "thrust") < 50 * body.mass);
 		Key(KeyCode.W, false);
 		Key(KeyCode.Space, true);
-		Assert.True(RunUntil(() => Field(jet, "thrust") == 0, 5f));
+		Assert.True(RunUntil(() => Field<float>(jet, "thrust") == 0, 5f));
 		Assert.Empty(Exceptions);
 	}
 
@@ -350,7 +339,7 @@ public class FlyingTests
 		Person guy = null;
 		Entity ent = Level(() =>
 		{
-			Prefab(new GameObject("BloodyHit"), "Blood/BloodyHit");
+			Bare("Blood/BloodyHit");
 			var go = new GameObject("Tornado", typeof(Rigidbody), typeof(CapsuleCollider), typeof(Entity), typeof(Tornado));
 			go.transform.position = new Vector3(100, 2, 0);
 			Entity e = go.GetComponent<Entity>();

@@ -1,30 +1,20 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestLevel;
 using static UnityEngine.EngineHost;
 using D = DestroyIt.Destructible;
 
 /// <summary>Jobs 15-19: the Robosaur, robot weapons, water, rides and machines, animals.</summary>
 public class MachineTests
 {
-	static T Add<T>(string name, Component parent = null) where T : Component
-	{
-		var go = new GameObject(name);
-		if (parent != null)
-			go.transform.SetParent(parent.transform, false);
-		return go.AddComponent<T>();
-	}
-
 	static T Put<T>(Component c) where T : Component { return c.gameObject.AddComponent<T>(); }
 
 	static GameObject Child(string name, Component parent, float x = 0, float y = 0, float z = 0)
 	{
-		Transform t = Add<Transform>(name, parent);
-		t.localPosition = new Vector3(x, y, z);
-		return t.gameObject;
+		return TestLevel.Child(name, parent, new Vector3(x, y, z));
 	}
 
 	/// <summary>Registers the prefabs the Engine loads, loads an RTS level (Engine, UISounds, a
@@ -32,22 +22,11 @@ public class MachineTests
 	static T Level<T>(System.Func<T> build)
 	{
 		T made = default(T);
-		Scenes.Register(Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName()));
+		NewPrefs();
 		Build(() =>
 		{
-			foreach (string path in new[] { "Vehicle_GlobalControl", "Destruct_GameManager" })
-				Prefab(new GameObject(path), path);
-			Prefab(Add<IngameMenu>("IngameMenu").gameObject, "GUI/IngameMenu");
-			Prefab(Add<GUIText>("NameTag").gameObject, "NameTag");
-			Prefab(Put<ObjectLabel>(Add<GUIText>("ScoreTag")).gameObject, "ScoreTag");
+			RtsPrefabs();
 			Prefab(Add<Tutorial>("Tutorial").gameObject, "Tutorial");
-			Camera cam = Add<Camera>("RTSCamera"), fp = Add<Camera>("FirstPersonCamera");
-			foreach (System.Type t in new[] { typeof(AudioListener), typeof(RtsCamera), typeof(RtsCameraMouse), typeof(RtsCameraKeys), typeof(RTSCameraGamepad), typeof(EndOfLevelOrbit) })
-				cam.gameObject.AddComponent(t);
-			Put<FirstPersonCamera>(fp);
-			cam.tag = fp.tag = "MainCamera";
-			Prefab(cam.gameObject, "RTSCamera");
-			Prefab(fp.gameObject, "FirstPersonCamera");
 			MainGameUI ui = Add<MainGameUI>("MainGameUI");
 			ui.ScoreText = ui.MultiplierText = ui.TimeText = ui.InstructionsText = ui.ConsoleText = Scenes.Label(ui.transform, "Text");
 			ui.InstructionTexts = new string[0];
@@ -120,13 +99,6 @@ public class MachineTests
 		Run(seconds);
 		Button(name, false);
 		Axis(name, 0);
-	}
-
-	static void Hold(KeyCode key, float seconds)
-	{
-		Key(key, true);
-		Run(seconds);
-		Key(key, false);
 	}
 
 	static Material Mat(string name) { return new Material(Shader.Find("Standard")) { name = name }; }
@@ -518,16 +490,16 @@ public class MachineTests
 			return sc;
 		});
 		Transform hook = s.Rope.RopeNodes[0].goNode.transform;
-		Hold(KeyCode.O, 1f);
+		HoldKey(KeyCode.O, 1f);
 		Assert.Equal(0, s.Rope.m_fCurrentExtension);
 		Follow(s.GetComponent<Entity>());
-		Hold(KeyCode.O, 2f);
+		HoldKey(KeyCode.O, 2f);
 		Assert.Equal(4, s.Rope.m_fCurrentExtension, 1);
 		Run(1f);
 		Assert.Equal(11, hook.position.y, 0);
-		Hold(KeyCode.I, 3f);
+		HoldKey(KeyCode.I, 3f);
 		Assert.Equal(0, s.Rope.m_fCurrentExtension);
-		Hold(KeyCode.V, 3f);
+		HoldKey(KeyCode.V, 3f);
 		Assert.Equal(-8, s.CranePart.localPosition.x);
 		Assert.Empty(Exceptions);
 	}
@@ -553,9 +525,9 @@ public class MachineTests
 		});
 		System.Func<GameObject, float, float, bool> tilted = (leaf, yaw, tilt) => Quaternion.Angle(Quaternion.Euler(0, yaw, tilt), leaf.transform.rotation) < 0.1f;
 		Follow(dozer.GetComponent<Entity>());
-		Hold(KeyCode.Alpha1, 1f);
+		HoldKey(KeyCode.Alpha1, 1f);
 		Assert.InRange(dozer.Shield.localEulerAngles.x, 10f, 11f);
-		Hold(KeyCode.Alpha3, 4f);
+		HoldKey(KeyCode.Alpha3, 4f);
 		Assert.InRange(dozer.Shield.localEulerAngles.x, 314f, 315f);
 
 		Hold("Raise", 0.5f, 1);

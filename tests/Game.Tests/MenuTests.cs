@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,7 +7,7 @@ public class MenuTests
 {
 	static void Start(string scene, System.Action before = null)
 	{
-		Scenes.Register(Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName()));
+		TestLevel.NewPrefs();
 		if (before != null)
 			before();
 		EngineHost.LoadScene(scene);
@@ -250,8 +249,7 @@ public class MenuTests
 		{
 			EngineHost.Build(() =>
 			{
-				EngineHost.Prefab(new GameObject("Vehicle_GlobalControl"), "Vehicle_GlobalControl");
-				EngineHost.Prefab(new GameObject("Destruct_FPS_GameManager"), "Destruct_FPS_GameManager");
+				TestLevel.Bare("Vehicle_GlobalControl", "Destruct_FPS_GameManager");
 			});
 			EngineHost.Scene("Downtown", Level);
 		});

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using NewtonVR;
 using UnityEngine;
 using Xunit;
+using static TestLevel;
 using static BlockSizeType;
 using static LimitedBlockType;
 using Object = UnityEngine.Object;
@@ -17,11 +16,6 @@ public class PopulationTests
 	static T[] All<T>() where T : Object
 	{
 		return Object.FindObjectsOfType<T>();
-	}
-
-	static T Field<T>(object o, string name)
-	{
-		return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 	}
 
 	static GameObject Child(GameObject parent, string name, Vector3 local)
@@ -114,17 +108,16 @@ public class PopulationTests
 	/// <summary>The start's prefabs and scenes, the people, vehicles and blocks a level loads, and the Downtown city.</summary>
 	static void Setup()
 	{
-		Scenes.Register(Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName()));
+		NewPrefs();
 		GameSettings settings = Resources.Load<GameObject>("GameSettings").GetComponent<GameSettings>();
 		settings.walkerNames = new[] { "Bob", "Ann" };
 		settings.incarNames = new[] { "Bob" };
 		Configure = null;
 		EngineHost.Build(() =>
 		{
-			foreach (string name in new[] { "Vehicle_GlobalControl", "Destruct_FPS_GameManager", "Destruct_GameManager" })
-				EngineHost.Prefab(new GameObject(name), name);
-			EngineHost.Prefab(new GameObject("IngameMenu").AddComponent<IngameMenu>().gameObject, "GUI/IngameMenu");
-			EngineHost.Prefab(new GameObject("NameTag").AddComponent<GUIText>().gameObject, "NameTag");
+			Bare("Vehicle_GlobalControl", "Destruct_FPS_GameManager", "Destruct_GameManager");
+			EngineHost.Prefab(Add<IngameMenu>("IngameMenu").gameObject, "GUI/IngameMenu");
+			EngineHost.Prefab(Add<GUIText>("NameTag").gameObject, "NameTag");
 			foreach (string name in new[] { "Bob", "Ann", "Gman" })
 				EngineHost.Prefab(Guy(name), "People/" + name);
 			foreach (string name in new[] { "Sedan", "Sedan_Gman", "Bike" })
@@ -194,7 +187,7 @@ public class PopulationTests
 	{
 		Engine old = Engine.Instance;
 		if (old != null)
-			typeof(Engine).GetField("IsQuiting", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(old, true);
+			Set(old, "IsQuiting", true);
 		Maximum_GameManager.Instance.StartCoroutine("LoadScene", scene);
 		Assert.True(EngineHost.RunUntil(() => Engine.Instance != null && Engine.Instance != old && Field<bool>(Engine.Instance, "LevelGenerated"), 10));
 		return Engine.Instance;

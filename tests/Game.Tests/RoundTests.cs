@@ -1,37 +1,22 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using HighlightingSystem;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static TestLevel;
 
 /// <summary>Jobs 6 and 7: the RTS camera and taking over machines, and the round with its score.</summary>
 public class RoundTests
 {
-	static T Add<T>(string name, Transform parent = null) where T : Component
-	{
-		var go = new GameObject(name);
-		if (parent != null)
-			go.transform.SetParent(parent, false);
-		return go.AddComponent<T>();
-	}
-
-	static GameObject Child(string name, Transform parent)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		return go;
-	}
-
 	static void Prefab(Component c, string path) { EngineHost.Prefab(c.gameObject, path); }
 
 	/// <summary>The start's scenes and prefabs, the prefabs Engine loads, and a "Downtown" level with a
 	/// ground, a machine "Truck" at the origin and a "FarTruck" out of the Optimizer's range.</summary>
 	static void Register(float roundSeconds, System.Action<Engine> level = null)
 	{
-		Scenes.Register(Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName()));
+		NewPrefs();
 		GameSettings settings = Resources.Load<GameObject>("GameSettings").GetComponent<GameSettings>();
 		settings.IncludeOptimizer = true;
 		settings.TimeLeftInSeconds = roundSeconds;
@@ -40,25 +25,9 @@ public class RoundTests
 		settings.PlayerParticleIgnoreLayers = 1;
 		EngineHost.Build(() =>
 		{
-			Prefab(Add<IngameMenu>("IngameMenu"), "GUI/IngameMenu");
-			EngineHost.Prefab(new GameObject("Vehicle_GlobalControl"), "Vehicle_GlobalControl");
-			EngineHost.Prefab(new GameObject("Destruct_GameManager"), "Destruct_GameManager");
-			Prefab(Add<Optimizer>("Optimizer"), "Optimizer");
-			Prefab(Add<GUIText>("NameTag"), "NameTag");
-			foreach (string tag in new[] { "ScoreTag", "ScoreTagLarge" })
-				Prefab(Add<GUIText>(tag).gameObject.AddComponent<ObjectLabel>(), tag);
-			Camera cam = Add<Camera>("RTSCamera");
-			cam.tag = "MainCamera";
-			foreach (System.Type t in new[] { typeof(AudioListener), typeof(RtsCamera), typeof(RtsCameraMouse), typeof(RtsCameraKeys), typeof(EndOfLevelOrbit) })
-				cam.gameObject.AddComponent(t);
-			RTSCameraGamepad pad = cam.gameObject.AddComponent<RTSCameraGamepad>();
+			RTSCameraGamepad pad = RtsPrefabs().GetComponent<RTSCameraGamepad>();
 			pad.ZoomSpeed = pad.RotateSpeed = pad.TiltSpeed = 60;
-			Prefab(cam, "RTSCamera");
-			Camera fp = Add<Camera>("FirstPersonCamera");
-			fp.tag = "MainCamera";
-			fp.gameObject.AddComponent<FirstPersonCamera>();
-			fp.gameObject.AddComponent<SimpleSmoothMouseLook>();
-			Prefab(fp, "FirstPersonCamera");
+			Prefab(Add<Optimizer>("Optimizer"), "Optimizer");
 
 			Tutorial tutorial = Add<Tutorial>("Tutorial");
 			tutorial.gameObject.AddComponent<bl_NotifierManager>();
@@ -142,20 +111,6 @@ public class RoundTests
 	}
 
 	static Entity Truck { get { return GameObject.Find("Truck").GetComponent<Entity>(); } }
-
-	static void Hold(string axis, float value, float seconds)
-	{
-		EngineHost.Axis(axis, value);
-		EngineHost.Run(seconds);
-		EngineHost.Axis(axis, 0);
-	}
-
-	static void HoldKey(KeyCode key, float seconds)
-	{
-		EngineHost.Key(key, true);
-		EngineHost.Run(seconds);
-		EngineHost.Key(key, false);
-	}
 
 	static List<string> Tutorials() { return bl_NotifierManager.Instance.Current.Select(n => n.m_Text).ToList(); }
 

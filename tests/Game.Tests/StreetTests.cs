@@ -1,64 +1,30 @@
 using System.Linq;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using DestroyIt;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.Vehicles.Car;
 using Xunit;
+using static TestLevel;
 using static UnityEngine.EngineHost;
 
 public class StreetTests
 {
 	static Vector3 V(float x, float y, float z) { return new Vector3(x, y, z); }
 
-	static GameObject Obj(string name, Transform parent = null, Vector3 position = default)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		go.transform.localPosition = position;
-		return go;
-	}
-
-	static T Add<T>(string name, Transform parent = null, Vector3 position = default) where T : Component
-	{
-		return Obj(name, parent, position).AddComponent<T>();
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
-
 	/// <summary>A city level: the prefabs Engine.Awake and Person load, the Engine (RTS or VR), sounds, ground and pedestrian graph.</summary>
 	static void Level(SelectedMode mode, GameType type = GameType.RTS)
 	{
-		Scenes.Register(Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName()));
+		NewPrefs();
 		Build(() =>
 		{
-			Prefab(Add<IngameMenu>("IngameMenu").gameObject, "GUI/IngameMenu");
-			foreach (string path in new[] { "Vehicle_GlobalControl", "Destruct_GameManager", "Blood/BloodyHit", "Blood/Puddle", "NameTag", "ScoreTag", "ScoreTagLarge" })
-			{
-				GameObject go = Obj(Path.GetFileName(path));
-				if (path.Contains("Tag"))
-					go.AddComponent<GUIText>();
-				if (path.StartsWith("Score"))
-					go.AddComponent<ObjectLabel>();
-				Prefab(go, path);
-			}
-			GameObject cam = Obj("RTSCamera");
-			cam.tag = "MainCamera";
-			foreach (System.Type t in new[] { typeof(Camera), typeof(AudioListener), typeof(RtsCamera), typeof(RtsCameraMouse), typeof(RtsCameraKeys), typeof(RTSCameraGamepad), typeof(EndOfLevelOrbit), typeof(SimpleCrosshair) })
-				cam.AddComponent(t);
-			Obj("CFX_GroundAura", Add<PlayerParticle>("PlayerParticle", cam.transform).transform);
-			Prefab(cam, "RTSCamera");
+			Bare("Blood/BloodyHit", "Blood/Puddle");
+			RtsPrefabs(true, true, typeof(SimpleCrosshair));
 			Prefab(Add<Tutorial>("Tutorial").gameObject, "Tutorial");
-			Prefab(Add<FirstPersonCamera>("FirstPersonCamera").gameObject, "FirstPersonCamera");
 			MainGameUI ui = Add<MainGameUI>("MainGameUI");
 			ui.ScoreText = ui.MultiplierText = ui.TimeText = ui.InstructionsText = ui.ConsoleText = Add<Text>("Text", ui.transform);
 			ui.InstructionTexts = new string[0];
-			ui.Fullmap = ui.FullmapPlayerIcon = ui.MinimapPlayerIcon = Obj("Map", ui.transform);
+			ui.Fullmap = ui.FullmapPlayerIcon = ui.MinimapPlayerIcon = Child("Map", ui.transform);
 			HealthBar bar = Add<HealthBar>("HealthBar", ui.transform);
 			bar.bar = Add<Image>("Bar", bar.transform);
 			bar.sparks = bar.fire = Add<ParticleSystem>("Fx", bar.transform);
@@ -83,7 +49,7 @@ public class StreetTests
 	/// <summary>A person as the People prefabs hold one: Walker, InBuilding, InCar, a model with its face, a trigger collider and ragdoll bones.</summary>
 	static GameObject Guy()
 	{
-		GameObject root = Obj("Guy");
+		GameObject root = Child("Guy");
 		root.AddComponent<CharacterController>().center = Vector3.up;
 		root.AddComponent<AudioSource>();
 		Person person = root.AddComponent<Person>();
@@ -99,12 +65,12 @@ public class StreetTests
 		trigger.center = Vector3.up;
 		trigger.gameObject.AddComponent<PersonCollider>();
 		Add<MinimapIconUp>("Minimap", root.transform).gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Icon"));
-		person.MainBones = Obj("Bones", model);
+		person.MainBones = Child("Bones", model);
 		Rigidbody hips = Add<Rigidbody>("Hips_jnt", person.MainBones.transform, Vector3.up);
 		hips.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
 		Add<SphereCollider>("Head", hips.transform, Vector3.up * 0.6f).gameObject.AddComponent<CharacterJoint>().connectedBody = hips;
 		person.BulletPrefab = Prefab(new GameObject("Bullet"));
-		person.GunEnd = Obj("GunEnd", root.transform, V(0, 1.5f, 0.5f));
+		person.GunEnd = Child("GunEnd", root.transform, V(0, 1.5f, 0.5f));
 		return root;
 	}
 
@@ -145,7 +111,7 @@ public class StreetTests
 	/// <summary>A car as the vehicle prefabs hold one: body, four wheels, CarController, Entity and the given parts.</summary>
 	static T Car<T>(Vector3 position, params System.Type[] parts) where T : Component
 	{
-		GameObject car = Obj("Car", null, position);
+		GameObject car = Child("Car", null, position);
 		car.AddComponent<Rigidbody>().mass = 1000;
 		BoxCollider box = car.AddComponent<BoxCollider>();
 		box.center = V(0, 1.2f, 0);
@@ -260,7 +226,7 @@ public class StreetTests
 		var floors = new List<Destructible>();
 		Build(() =>
 		{
-			Transform building = Obj("Building", null, V(20, 0, 0)).transform;
+			Transform building = Child("Building", null, V(20, 0, 0)).transform;
 			for (int i = 0; i < 2; i++)
 			{
 				floors.Add(Add<Destructible>("Floor", building, V(0, 4 * i, 0)));
@@ -471,7 +437,7 @@ public class StreetTests
 			calm = Car<Max_CarAIControl>(Vector3.zero, typeof(Max_CarAIControl));
 			attacker = Car<Max_CarAIControl>(V(40, 0, 0), typeof(Max_CarAIControl));
 			attacker.Attacker = true;
-			siren = Obj("Siren", attacker.transform);
+			siren = Child("Siren", attacker.transform);
 			siren.SetActive(false);
 			attacker.ActivateOnAttack = new List<GameObject> { siren };
 			stuck = Car<Max_CarAIControl>(V(80, 0.45f, 0), typeof(Max_CarAIControl));
@@ -508,7 +474,7 @@ public class StreetTests
 		VehicleParent rig = null, bike = null;
 		Build(() =>
 		{
-			GameObject trailer = Obj("Trailer");
+			GameObject trailer = Child("Trailer");
 			trailer.AddComponent<VehicleParent>();
 			FixedJoint hitch = trailer.AddComponent<FixedJoint>();
 			hitch.anchor = V(0, 1, 4);
