@@ -71,92 +71,24 @@ namespace UnityEngine
             return a < b ? a : b;
         }
 
-        public static float Min(params float[] values)
-        {
-            int length = values.Length;
-            if (length == 0)
-            {
-                return 0f;
-            }
-            float result = values[0];
-            for (int i = 1; i < length; i++)
-            {
-                if (values[i] < result)
-                {
-                    result = values[i];
-                }
-            }
-            return result;
-        }
 
         public static int Min(int a, int b)
         {
             return a < b ? a : b;
         }
 
-        public static int Min(params int[] values)
-        {
-            int length = values.Length;
-            if (length == 0)
-            {
-                return 0;
-            }
-            int result = values[0];
-            for (int i = 1; i < length; i++)
-            {
-                if (values[i] < result)
-                {
-                    result = values[i];
-                }
-            }
-            return result;
-        }
 
         public static float Max(float a, float b)
         {
             return a > b ? a : b;
         }
 
-        public static float Max(params float[] values)
-        {
-            int length = values.Length;
-            if (length == 0)
-            {
-                return 0f;
-            }
-            float result = values[0];
-            for (int i = 1; i < length; i++)
-            {
-                if (values[i] > result)
-                {
-                    result = values[i];
-                }
-            }
-            return result;
-        }
 
         public static int Max(int a, int b)
         {
             return a > b ? a : b;
         }
 
-        public static int Max(params int[] values)
-        {
-            int length = values.Length;
-            if (length == 0)
-            {
-                return 0;
-            }
-            int result = values[0];
-            for (int i = 1; i < length; i++)
-            {
-                if (values[i] > result)
-                {
-                    result = values[i];
-                }
-            }
-            return result;
-        }
 
         public static float Pow(float f, float p)
         {
