@@ -316,6 +316,7 @@ namespace UnityEngine
                 return;
             quitRequested = true;
             World.SendToAll("OnApplicationQuit");
+            PlayerPrefs.Save();
         }
 
         public static int loadedLevel { get { return SceneLoader.ActiveIndex; } }
@@ -411,6 +412,8 @@ namespace UnityEngine
             }
             loaded.Add(index);
             World.Building(() => { scenes[index].Value(); return 0; }, null);
+            // What the scene's Awakes destroyed is gone before the next frame's Start and Update.
+            World.RunDestroys();
         }
 
         public static void EndOfFrame()

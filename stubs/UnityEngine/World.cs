@@ -130,10 +130,12 @@ namespace UnityEngine
                 MakePrefab(child.gameObject);
         }
 
+        /// <summary>AddComponent runs only the new behaviour's Awake and OnEnable, as Unity.</summary>
         internal static void ComponentAdded(Component c)
         {
-            if (c is MonoBehaviour)
-                Refresh(c.gameObject);
+            GameObject go = c.gameObject;
+            if (c is MonoBehaviour mb && !go.pending && !go.isPrefab && !go.destroyed)
+                Refresh(mb, go.activeInHierarchy);
         }
 
         internal static void Refresh(GameObject go)
@@ -142,43 +144,46 @@ namespace UnityEngine
                 return;
             bool active = go.activeInHierarchy;
             foreach (Component c in go.components.ToArray())
+                if (c is MonoBehaviour mb && !mb.destroyed)
+                    Refresh(mb, active);
+            foreach (Transform child in go.transform.children.ToArray())
+                Refresh(child.gameObject);
+        }
+
+        static void Refresh(MonoBehaviour mb, bool active)
+        {
+            GameObject go = mb.gameObject;
+            if (active)
             {
-                if (!(c is MonoBehaviour mb) || mb.destroyed)
-                    continue;
-                if (active)
+                if (!mb.awoken)
                 {
-                    if (!mb.awoken)
-                    {
-                        mb.awoken = true;
-                        Call(mb, "Awake", null, false);
-                    }
-                    if (mb.destroyed || !go.activeInHierarchy)
-                        continue;
-                    if (mb.enabledSelf && !mb.enableCalled)
-                    {
-                        mb.enableCalled = true;
-                        if (!mb.started && !startQueue.Contains(mb))
-                            startQueue.Add(mb);
-                        Call(mb, "OnEnable", null, false);
-                    }
-                    else if (!mb.enabledSelf && mb.enableCalled)
-                    {
-                        mb.enableCalled = false;
-                        Call(mb, "OnDisable", null, false);
-                    }
+                    mb.awoken = true;
+                    Call(mb, "Awake", null, false);
                 }
-                else
+                if (mb.destroyed || !go.activeInHierarchy)
+                    return;
+                if (mb.enabledSelf && !mb.enableCalled)
                 {
-                    if (mb.enableCalled)
-                    {
-                        mb.enableCalled = false;
-                        Call(mb, "OnDisable", null, false);
-                    }
-                    mb.StopAllCoroutines();
+                    mb.enableCalled = true;
+                    if (!mb.started && !startQueue.Contains(mb))
+                        startQueue.Add(mb);
+                    Call(mb, "OnEnable", null, false);
+                }
+                else if (!mb.enabledSelf && mb.enableCalled)
+                {
+                    mb.enableCalled = false;
+                    Call(mb, "OnDisable", null, false);
                 }
             }
-            foreach (Transform child in go.transform.children.ToArray())
-                    Refresh(child.gameObject);
+            else
+            {
+                if (mb.enableCalled)
+                {
+                    mb.enableCalled = false;
+                    Call(mb, "OnDisable", null, false);
+                }
+                mb.StopAllCoroutines();
+            }
         }
 
         // ---- messages ----
@@ -332,7 +337,7 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        static void RunDestroys()
+        internal static void RunDestroys()
         {
             foreach (KeyValuePair<Object, float> e in destroyQueue.ToArray())
                 if (e.Value <= Time.time)

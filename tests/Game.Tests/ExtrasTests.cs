@@ -248,7 +248,7 @@ public class ExtrasTests
 	public void HighlightingDemoControllersDriveTheirHighlighterAndTheDemoObjectsMove()
 	{
 		EngineHost.Reset();
-		Highlighter flashing = null, spectrum = null, cs = null, occluder = null;
+		Highlighter flashing = null, spectrum = null, cs = null;
 		Transform mover = null, spinner = null, flyer = null;
 		EngineHost.Build(() =>
 		{
@@ -259,7 +259,7 @@ public class ExtrasTests
 			colours.speed = 300 * 60;	// 300 steps a frame
 			colours.seeThrough = false;
 			cs = new GameObject("CS").AddComponent<CSHighlighterController>().gameObject.AddComponent<Highlighter>();
-			occluder = new GameObject("Wall").AddComponent<HighlighterOccluder>().gameObject.AddComponent<Highlighter>();
+			new GameObject("Wall").AddComponent<HighlighterOccluder>();
 			var move = Child<MovementController>(null, "Mover", new Vector3(1, 2, 3));
 			move.moveX = true;
 			move.amplitude = Vector3.one * 2;
@@ -277,7 +277,7 @@ public class ExtrasTests
 		Assert.Equal(new Color(1, 0, 0, 1), spectrum.CurrentColor);
 		EngineHost.Frame();
 		Assert.Equal(new Color(210 / 255f, 1, 0, 1), spectrum.CurrentColor);
-		Assert.True(cs.Flashing && occluder.Occluder);
+		Assert.True(cs.Flashing && GameObject.Find("Wall").GetComponent<Highlighter>().Occluder);
 		Assert.Equal(1f, cs.CurrentColor.r);	// red, flashing in alpha
 
 		EngineHost.Key(KeyCode.W, true);

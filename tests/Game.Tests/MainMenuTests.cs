@@ -56,16 +56,20 @@ public class MainMenuTests
 	[Fact]
 	public void SettingsSwapsTheMenusAndQuitQuits()
 	{
-		NewPrefsFile();
+		string file = NewPrefsFile();
 		EngineHost.LoadScene("MainMenu");
 		EngineHost.Frame();
 		Press("MainMenu/Settings");
 		Assert.Null(GameObject.Find("MainMenu"));
 		Assert.NotNull(GameObject.Find("SettingsMenuGUI(Clone)"));
+		GameObject.Find("SettingsMenuGUI(Clone)/Audio/MusicVolume").GetComponent<Slider>().value = 0.3f;
 		Press("SettingsMenuGUI(Clone)/Done");
 		Assert.NotNull(GameObject.Find("MainMenu"));
 		Press("MainMenu/Quit");
 		Assert.True(EngineHost.QuitRequested);
+		// Quitting wrote the saved settings to the prefs file.
+		EngineHost.PlayerPrefsFile = file;
+		Assert.Equal(0.3f, PlayerPrefs.GetFloat("MusicVolume"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

@@ -226,13 +226,16 @@ public class MenuTests
 	[Fact]
 	public void MenuLevelSelectCancelStepsBackAndReturnsToTheMainMenu()
 	{
-		Start("LevelSelect");
+		Start("MainMenu");
+		EngineHost.LoadScene("LevelSelect");
+		EngineHost.Frame();
 		Press("LevelSelect/Accept");
 		EngineHost.Tap("Cancel");
 		Assert.True(Shown("LevelSelect/Prev"));
 		Assert.False(Shown("LevelSelect/GameModes"));
 		Press("LevelSelect/Back");
 		Assert.True(EngineHost.RunUntil(() => EngineHost.ActiveScene == "MainMenu", 1f));
+		EngineHost.Frames(2);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -295,6 +298,7 @@ public class MenuTests
 		Press("IngameMenu(Clone)/Quit");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(EngineHost.RunUntil(() => EngineHost.ActiveScene == "MainMenu", 5f));
+		EngineHost.Frames(2);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
