@@ -110,8 +110,8 @@ public class SettingsMenuGUI : MonoBehaviour
     {
         // Populate the resolution options based on the possible/supported resolutions
         List<string> resolutionOptions = new List<string>();
-        // "Current" takes index 0, so menu index n refers to ResolutionOptions[n - 1] in
-        // ApplySettings.
+        // "Current" takes index 0, so menu index n refers to the n-th option listed here (the
+        // 0x0 options left out) in ApplySettings.
         resolutionOptions.Add("Current");
         // Format each option as WIDTHxHEIGHT then add it to the list
         foreach (Vector2 resOption in Maximum_GameManager.Instance.ResolutionOptions)
@@ -158,15 +158,8 @@ public class SettingsMenuGUI : MonoBehaviour
         }
         else
         {
-            // Then the submenu are never showing so just close the settings page without saving;
-            // the live volumes go back to the saved ones
-            Maximum_GameManager.Instance.EffectsVolume = PlayerPrefs.GetFloat("Volume");
-            Maximum_GameManager.Instance.MusicVolume = PlayerPrefs.GetFloat("MusicVolume");
-            if (CallerMenu != null)
-            {
-                CallerMenu.SetActive(true);
-            }
-            gameObject.SetActive(false);
+            // Then the submenu are never showing so just close the settings page
+            Done();
         }
     }
 
@@ -224,7 +217,8 @@ public class SettingsMenuGUI : MonoBehaviour
         if (initialResolutionIndex != ResolutionScrollMenu.CurrentIndex && ResolutionScrollMenu.CurrentIndex != 0)
         {
             // This is from resolution list (offset by 1 which we added)
-            int amendedResolutionIndex = ResolutionScrollMenu.CurrentIndex - 1;
+            Vector2 shownOption = Maximum_GameManager.Instance.ResolutionOptions.FindAll(r => r.x != 0 && r.y != 0)[ResolutionScrollMenu.CurrentIndex - 1];
+            int amendedResolutionIndex = Maximum_GameManager.Instance.ResolutionOptions.IndexOf(shownOption);
             Debug.Log("Applying resolution: " + (int)Maximum_GameManager.Instance.ResolutionOptions[amendedResolutionIndex].x + "x" + (int)Maximum_GameManager.Instance.ResolutionOptions[amendedResolutionIndex].y);
             // SetResolution carries the fullscreen flag itself, so the else branch is only needed
             // when no resolution is set.

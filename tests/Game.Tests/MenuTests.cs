@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -28,10 +29,11 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void MenuSettingsDoneSavesEveryControlAndCancelLeavesThemAsTheyWere()
+	public void MenuSettingsDoneAndBackSaveEveryControl()
 	{
 		Start("MainMenu");
 		EngineHost.Run(1f);
+		Maximum_GameManager.Instance.ResolutionOptions = new List<Vector2> { new Vector2(1600, 900), Vector2.zero, new Vector2(2560, 1440) };
 		Press("MainMenu/Settings");
 		Get<Slider>("Audio/SFXVolume").value = 0.2f;
 		Get<Slider>("Audio/MusicVolume").value = 0.4f;
@@ -45,7 +47,7 @@ public class MenuTests
 		Press("SettingsMenuGUI(Clone)/Graphics/AntiAliasing/<");
 		Press("SettingsMenuGUI(Clone)/Graphics/VSync/>");
 		Assert.Equal("MOUSE SENSITIVITY: 8", Get<Text>("Controls/MouseSensLabel").text);
-		Assert.Equal("1920x1080", Get<Text>("Graphics/Resolution/Value").text);
+		Assert.Equal("2560x1440", Get<Text>("Graphics/Resolution/Value").text);
 		Assert.Equal(0.4f, Music.Instance.Audio.volume);
 		Press("SettingsMenuGUI(Clone)/Done");
 
@@ -57,12 +59,12 @@ public class MenuTests
 		Assert.Equal(1f, PlayerPrefs.GetFloat("CheatMode"));
 		Assert.False(Maximum_GameManager.Instance.ShowTutorials);
 		Assert.True(Maximum_GameManager.Instance.InvertControls);
-		Assert.Equal(new[] { 1920, 1080 }, new[] { Screen.width, Screen.height });
+		Assert.Equal(new[] { 2560, 1440 }, new[] { Screen.width, Screen.height });
 		Assert.False(Screen.fullScreen);
 		Assert.Equal(8, QualitySettings.antiAliasing);
 		Assert.Equal(2, QualitySettings.vSyncCount);
 
-		// Opened again it shows the saved values; Cancel (button, then the Cancel input) keeps them.
+		// Opened again it shows the saved values; Back (button, then the Cancel input) saves as Done.
 		Press("MainMenu/Settings");
 		Assert.Equal(0.2f, Get<Slider>("Audio/SFXVolume").value);
 		Assert.True(Get<Toggle>("Controls/InvertMouse").isOn);
@@ -84,14 +86,14 @@ public class MenuTests
 		EngineHost.Tap("Cancel");
 
 		Assert.Null(Settings);
-		Assert.Equal(0.4f, PlayerPrefs.GetFloat("MusicVolume"));
-		Assert.Equal(0.4f, Music.Instance.Audio.volume);
-		Assert.Equal(8f, PlayerPrefs.GetFloat("MouseSens"));
-		Assert.True(Maximum_GameManager.Instance.InvertControls);
-		Assert.Equal(new[] { 1920, 1080 }, new[] { Screen.width, Screen.height });
-		Assert.False(Screen.fullScreen);
-		Assert.Equal(8, QualitySettings.antiAliasing);
-		Assert.Equal(2, QualitySettings.vSyncCount);
+		Assert.Equal(1f, PlayerPrefs.GetFloat("MusicVolume"));
+		Assert.Equal(1f, Music.Instance.Audio.volume);
+		Assert.Equal(3f, PlayerPrefs.GetFloat("MouseSens"));
+		Assert.False(Maximum_GameManager.Instance.InvertControls);
+		Assert.Equal(new[] { 1600, 900 }, new[] { Screen.width, Screen.height });
+		Assert.True(Screen.fullScreen);
+		Assert.Equal(0, QualitySettings.antiAliasing);
+		Assert.Equal(1, QualitySettings.vSyncCount);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -117,6 +119,12 @@ public class MenuTests
 		Assert.False(Get<Transform>("Confirmation").gameObject.activeSelf);
 		foreach (string key in new[] { "HighScores_Downtown_Classic_Count", "Volume", "MusicVolume", "MouseSens", "ShowTutorials", "InvertControls" })
 			Assert.False(PlayerPrefs.HasKey(key), key);
+		// Back then saves what the page shows, so the sound stays on.
+		EngineHost.Tap("Cancel");
+		Assert.Null(Settings);
+		Assert.Equal(0.75f, PlayerPrefs.GetFloat("Volume"));
+		EngineHost.Run(0.5f);
+		Assert.Equal(0.75f, Music.Instance.Audio.volume);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
