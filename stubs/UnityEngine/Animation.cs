@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine API (animation): a plain engine stand-in, not Unity. No pose is
-// computed: animators keep their parameters and current state, legacy animations their clip times,
-// advanced once per frame on the game clock.
+// computed: animators keep their parameters and current state; legacy animations keep their clip
+// times, advanced once per frame on the game clock.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,20 +12,14 @@ namespace UnityEngine
     [Serializable]
     public struct Keyframe
     {
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
+        public Keyframe(float time, float value)
         {
             this.time = time;
             this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
         }
 
         public float time { get; set; }
         public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
     }
 
     /// <summary>A curve through keyframes, evaluated by straight lines between them and held flat outside them.</summary>
@@ -80,7 +74,6 @@ namespace UnityEngine
 
         /// <summary>The time of the last key of its curves.</summary>
         public float length { get { return curveEnd; } }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; }
 
@@ -98,33 +91,23 @@ namespace UnityEngine
         public string name { get; set; }
         public AnimationClip clip { get; internal set; }
         public bool enabled { get; set; }
-        public float weight { get; set; }
         public float speed { get; set; } = 1f;
         public float time { get; set; }
         public WrapMode wrapMode { get; set; }
         public float length { get { return clip == null ? 0f : clip.length; } }
-
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
     }
 
     /// <summary>Legacy animation player: clips by name, one playing at a time.</summary>
     public sealed class Animation : Behaviour, IEnumerable
     {
-        static readonly List<Animation> all = new List<Animation>();
-        bool registered;
         List<AnimationState> states = new List<AnimationState>();
         AnimationClip defaultClip;
 
         static Animation()
         {
-            World.Reset += () => all.Clear();
             World.FrameStart += () =>
             {
-                foreach (Animation a in all.ToArray())
+                foreach (Animation a in Live<Animation>.All.ToArray())
                     a.Advance(Time.deltaTime);
             };
         }
@@ -142,8 +125,6 @@ namespace UnityEngine
                     AddClip(value, value.name);
             }
         }
-
-        public AnimationState this[string name] { get { return Find(name); } }
 
         public bool isPlaying
         {
@@ -170,14 +151,12 @@ namespace UnityEngine
             return s != null && s.enabled;
         }
 
-        public int GetClipCount() { return states.Count; }
-
         public void AddClip(AnimationClip clip, string newName)
         {
             if (clip == null)
                 throw new NullReferenceException("AddClip: the clip is null");
             states.RemoveAll(s => s.name == newName);
-            states.Add(new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode, weight = 1f });
+            states.Add(new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode });
         }
 
         public bool Play() { return defaultClip != null && Play(defaultClip.name); }
@@ -200,31 +179,7 @@ namespace UnityEngine
                     s.time = 0f;
                 }
             target.enabled = true;
-            target.weight = 1f;
             return true;
-        }
-
-        public void CrossFade(string animation) { CrossFade(animation, 0.3f); }
-
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
-
-        public void Stop()
-        {
-            foreach (AnimationState s in states)
-            {
-                s.enabled = false;
-                s.time = 0f;
-            }
-        }
-
-        public void Stop(string name)
-        {
-            AnimationState s = Find(name);
-            if (s != null)
-            {
-                s.enabled = false;
-                s.time = 0f;
-            }
         }
 
         public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
@@ -247,28 +202,19 @@ namespace UnityEngine
             }
         }
 
-        void Register()
-        {
-            if (registered)
-                return;
-            registered = true;
-            all.Add(this);
-        }
-
-        internal override void OnAddedInternal() { Register(); }
+        internal override void OnAddedInternal() { Live<Animation>.All.Add(this); }
 
         internal override void OnCopied(Component source)
         {
-            registered = false;
             foreach (AnimationState s in states)
             {
                 s.enabled = false;
                 s.time = 0f;
             }
-            Register();
+            Live<Animation>.All.Add(this);
         }
 
-        internal override void OnDestroyedInternal() { all.RemoveAll(a => ReferenceEquals(a, this)); }
+        internal override void OnDestroyedInternal() { Live<Animation>.All.Remove(this); }
     }
 
     /// <summary>What an Animator reports about its current state (each state lasts one second).</summary>
@@ -276,14 +222,7 @@ namespace UnityEngine
     {
         readonly string stateName;
 
-        internal AnimatorStateInfo(string stateName, float normalizedTime)
-        {
-            this.stateName = stateName;
-            this.normalizedTime = normalizedTime;
-        }
-
-        public float normalizedTime { get; }
-        public float length { get { return 1f; } }
+        internal AnimatorStateInfo(string stateName) { this.stateName = stateName; }
 
         public bool IsName(string name)
         {
@@ -292,14 +231,11 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Animator without a controller: parameters kept by name, the state last given to Play or
-    /// CrossFade is the current one, its normalized time advancing at speed per second.
+    /// Animator without a controller: parameters kept by name, the state last given to Play is the
+    /// current one.
     /// </summary>
     public sealed class Animator : Behaviour
     {
-        static readonly List<Animator> all = new List<Animator>();
-        bool registered;
-
         [Serializable]
         sealed class Parameter
         {
@@ -309,21 +245,8 @@ namespace UnityEngine
 
         List<Parameter> parameters = new List<Parameter>();
         string stateName = "";
-        float stateTime;
-        float transitionLeft;
-
-        static Animator()
-        {
-            World.Reset += () => all.Clear();
-            World.FrameStart += () =>
-            {
-                foreach (Animator a in all.ToArray())
-                    a.Advance(Time.deltaTime);
-            };
-        }
 
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
 
         Parameter Find(string name)
         {
@@ -351,76 +274,12 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { Set(name, value ? 1f : 0f); }
         public bool GetBool(string name) { return Get(name) != 0f; }
         public void SetFloat(string name, float value) { Set(name, value); }
-        public float GetFloat(string name) { return Get(name); }
-        public void SetInteger(string name, int value) { Set(name, value); }
-        public int GetInteger(string name) { return (int)Get(name); }
         public void SetTrigger(string name) { Set(name, 1f); }
-        public void ResetTrigger(string name) { Set(name, 0f); }
 
-        public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
+        public void Play(string stateName) { this.stateName = stateName; }
 
-        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
+        public bool IsInTransition(int layerIndex) { return false; }
 
-        public void Play(string stateName, int layer, float normalizedTime)
-        {
-            Enter(stateName, normalizedTime);
-            transitionLeft = 0f;
-        }
-
-        public void CrossFade(string stateName, float transitionDuration) { CrossFade(stateName, transitionDuration, -1, float.NegativeInfinity); }
-
-        public void CrossFade(string stateName, float transitionDuration, int layer) { CrossFade(stateName, transitionDuration, layer, float.NegativeInfinity); }
-
-        /// <summary>The duration is a fraction of the state's one-second length.</summary>
-        public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
-        {
-            Enter(stateName, normalizedTime);
-            transitionLeft = Mathf.Max(0f, transitionDuration);
-        }
-
-        void Enter(string name, float normalizedTime)
-        {
-            if (float.IsNegativeInfinity(normalizedTime))
-            {
-                if (name != stateName)
-                    stateTime = 0f;
-            }
-            else
-            {
-                stateTime = normalizedTime;
-            }
-            stateName = name;
-        }
-
-        public bool IsInTransition(int layerIndex) { return transitionLeft > 0f; }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(stateName, stateTime); }
-
-        void Advance(float dt)
-        {
-            if (destroyed || gameObject == null || gameObject.isPrefab || gameObject.pending || !isActiveAndEnabled)
-                return;
-            stateTime += dt * speed;
-            if (transitionLeft > 0f)
-                transitionLeft = Mathf.Max(0f, transitionLeft - dt * Mathf.Abs(speed));
-        }
-
-        void Register()
-        {
-            if (registered)
-                return;
-            registered = true;
-            all.Add(this);
-        }
-
-        internal override void OnAddedInternal() { Register(); }
-
-        internal override void OnCopied(Component source)
-        {
-            registered = false;
-            Register();
-        }
-
-        internal override void OnDestroyedInternal() { all.RemoveAll(a => ReferenceEquals(a, this)); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(stateName); }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 
         public int samples { get; private set; }
         public int frequency { get; private set; }
-        public int channels { get; private set; }
         public float length { get { return frequency <= 0 ? 0f : (float)samples / frequency; } }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
@@ -25,7 +24,7 @@ namespace UnityEngine
                 throw new ArgumentException("Number of channels in created clip must be greater than 0");
             if (frequency <= 0)
                 throw new ArgumentException("Frequency in created clip must be greater than 0");
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 
@@ -33,15 +32,10 @@ namespace UnityEngine
     {
         static AudioListener()
         {
-            World.Reset += () =>
-            {
-                volume = 1f;
-                pause = false;
-            };
+            World.Reset += () => volume = 1f;
         }
 
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     /// <summary>
@@ -76,14 +70,11 @@ namespace UnityEngine
 
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
         public AudioRolloffMode rolloffMode { get; set; } = AudioRolloffMode.Logarithmic;
-        public float dopplerLevel { get; set; } = 1f;
-        public int priority { get; set; } = 128;
         public bool ignoreListenerVolume { get; set; }
         public bool bypassEffects { get; set; }
 
@@ -161,8 +152,6 @@ namespace UnityEngine
 
         public void Play() { Begin(0f); }
 
-        public void PlayDelayed(float delay) { Begin(delay); }
-
         void Begin(float delay)
         {
             everStarted = true;
@@ -213,8 +202,6 @@ namespace UnityEngine
             }
             oneShots.Add(clip);
         }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
         {

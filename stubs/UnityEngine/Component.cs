@@ -5,6 +5,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    /// <summary>The live components of one kind that the player loop steps or looks up: each joins
+    /// when added or copied and leaves when destroyed.</summary>
+    internal static class Live<T> where T : Component
+    {
+        internal static readonly List<T> All = new List<T>();
+
+        static Live() { World.Reset += () => All.Clear(); }
+    }
+
     public class Component : Object
     {
         GameObject owner;
@@ -25,27 +34,12 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(string type) { return owner.GetComponent(type); }
-        public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-        public void GetComponents<T>(List<T> results) { owner.GetComponents(results); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren(type, includeInactive); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
-
-        public void SendMessage(string methodName) { owner.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessageUpwards(methodName, value, options); }
-        public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object parameter) { owner.BroadcastMessage(methodName, parameter); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { owner.BroadcastMessage(methodName, parameter, options); }
     }
 
     public class Behaviour : Component
@@ -78,16 +72,8 @@ namespace UnityEngine
         internal bool enableCalled;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; } = true;
-
-        public static void print(object message) { Debug.Log(message); }
-
         public void Invoke(string methodName, float time) { World.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { World.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { World.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { World.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return World.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return World.IsInvoking(this, methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -98,7 +84,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine(this, routine, null);
+            var co = new Coroutine(this, routine);
             coroutines.Add(co);
             co.Resume(World.Phase.Immediate);
             return co;
@@ -111,32 +97,7 @@ namespace UnityEngine
             object result = World.Invoke(this, methodName, value);
             if (!(result is IEnumerator routine))
                 return null;
-            Coroutine co = StartCoroutine(routine);
-            if (co != null)
-                co.methodName = methodName;
-            return co;
-        }
-
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in coroutines.ToArray())
-                if (co.Root == routine)
-                    co.Stop();
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-                routine.Stop();
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in coroutines.ToArray())
-                if (co.methodName == methodName)
-                    co.Stop();
+            return StartCoroutine(routine);
         }
 
         public void StopAllCoroutines()
@@ -164,51 +125,25 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
-
     public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
 
     /// <summary>A running coroutine: a stack of nested enumerators and what the top one waits for.</summary>
     public sealed class Coroutine : YieldInstruction
     {
         readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal string methodName;
         object waitingFor;
         float resumeAt;
         int ranFrame = -1;
         internal bool done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.methodName = methodName;
             stack.Push(routine);
-            Root = routine;
         }
-
-        internal IEnumerator Root { get; }
 
         internal void Stop()
         {

@@ -20,9 +20,6 @@ namespace UnityEngine
         /// <summary>Everything Debug.Log* wrote.</summary>
         public static IReadOnlyList<string> Log { get { return Debug.lines; } }
 
-        /// <summary>Whether Debug.Log* also prints to standard output.</summary>
-        public static bool Verbose { get { return Debug.Verbose; } set { Debug.Verbose = value; } }
-
         /// <summary>Clears the world: objects, scenes, prefabs, time, input and the in-memory player prefs.</summary>
         public static void Reset()
         {
@@ -57,9 +54,6 @@ namespace UnityEngine
                 Resources.assets[resourcesPath] = go;
             return go;
         }
-
-        /// <summary>Registers any asset (audio clip, material, ...) under a Resources path.</summary>
-        public static void Asset(string resourcesPath, Object asset) { Resources.assets[resourcesPath] = asset; }
 
         /// <summary>Registers a scene builder; registration order is the build index.</summary>
         public static void Scene(string name, Action build) { SceneLoader.Register(name, build); }

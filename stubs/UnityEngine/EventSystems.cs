@@ -20,22 +20,14 @@ namespace UnityEngine.EventSystems
     public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
     public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
 
-    public abstract class AbstractEventData
-    {
-        protected bool m_Used;
-
-        public virtual void Reset() { m_Used = false; }
-        public virtual void Use() { m_Used = true; }
-        public virtual bool used { get { return m_Used; } }
-    }
-
-    public class BaseEventData : AbstractEventData
+    public class BaseEventData
     {
         readonly EventSystem m_EventSystem;
 
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
 
-        public BaseInputModule currentInputModule { get { return m_EventSystem == null ? null : m_EventSystem.currentInputModule; } }
+        /// <summary>Marks the event used; nothing in the stand-in asks whether it was.</summary>
+        public void Use() { }
 
         public GameObject selectedObject
         {
@@ -54,21 +46,13 @@ namespace UnityEngine.EventSystems
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public Vector2 position { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerEnter { get; set; }
     }
 
     public class AxisEventData : BaseEventData
     {
-        public AxisEventData(EventSystem eventSystem) : base(eventSystem)
-        {
-            moveVector = Vector2.zero;
-            moveDir = MoveDirection.None;
-        }
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveDir = MoveDirection.None; }
 
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
     }
 
@@ -83,11 +67,6 @@ namespace UnityEngine.EventSystems
             return result;
         }
 
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
         public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
@@ -174,7 +153,6 @@ namespace UnityEngine.EventSystems
         }
 
         public bool sendNavigationEvents { get; set; } = true;
-        public GameObject firstSelectedGameObject { get; set; }
         public GameObject currentSelectedGameObject { get { return selected; } }
         public bool alreadySelecting { get { return selectionGuard; } }
 
@@ -230,14 +208,6 @@ namespace UnityEngine.EventSystems
             this.selected = selected;
             ExecuteEvents.Execute(this.selected, pointer, ExecuteEvents.selectHandler);
             selectionGuard = false;
-        }
-
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            BaseInputModule module = currentInputModule;
-            return module != null && module.IsPointerOverGameObject(pointerId);
         }
 
         protected override void OnEnable()
@@ -356,8 +326,6 @@ namespace UnityEngine.EventSystems
         {
             if (m_AxisEventData == null)
                 m_AxisEventData = new AxisEventData(eventSystem);
-            m_AxisEventData.Reset();
-            m_AxisEventData.moveVector = new Vector2(x, y);
             m_AxisEventData.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
             return m_AxisEventData;
         }
@@ -366,11 +334,9 @@ namespace UnityEngine.EventSystems
         {
             if (m_BaseEventData == null)
                 m_BaseEventData = new BaseEventData(eventSystem);
-            m_BaseEventData.Reset();
             return m_BaseEventData;
         }
 
-        public virtual bool IsPointerOverGameObject(int pointerId) { return false; }
         public virtual bool ShouldActivateModule() { return enabled && gameObject.activeInHierarchy; }
         public virtual void DeactivateModule() { }
         public virtual void ActivateModule() { }

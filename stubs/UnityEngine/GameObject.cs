@@ -23,8 +23,6 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, true, false) { }
 
         public GameObject(string name, params Type[] components) : this(name, true, false)
@@ -53,8 +51,6 @@ namespace UnityEngine
 
         public bool activeSelf { get { return activeSelfInternal; } }
 
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-
         public bool activeInHierarchy
         {
             get
@@ -72,13 +68,6 @@ namespace UnityEngine
                 return;
             activeSelfInternal = value;
             World.Refresh(this);
-        }
-
-        public void SetActiveRecursively(bool value)
-        {
-            foreach (Transform t in transform.children.ToArray())
-                t.gameObject.SetActiveRecursively(value);
-            SetActive(value);
         }
 
         // ---- components ----
@@ -109,9 +98,8 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type))
                 return ReplaceTransform(type);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (needed != null && GetComponent(needed) == null)
-                        AddComponent(needed);
+                if (req.m_Type0 != null && GetComponent(req.m_Type0) == null)
+                    AddComponent(req.m_Type0);
             Component c = AttachNew(type);
             c.OnAddedInternal();
             World.ComponentAdded(c);
@@ -130,26 +118,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-                if (c.GetType().Name == type && !c.destroyed)
-                    return c;
-            return null;
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
-        }
-
         public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
 
         internal IEnumerable<Component> InChildren(bool includeInactive)
         {
@@ -170,21 +139,11 @@ namespace UnityEngine
             return InChildren(includeInactive).OfType<T>().FirstOrDefault();
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return InChildren(false).FirstOrDefault(type.IsInstanceOfType);
-        }
-
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return InChildren(includeInactive).OfType<T>().ToArray();
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return InChildren(includeInactive).Where(type.IsInstanceOfType).ToArray();
         }
 
         public T GetComponentInParent<T>()
@@ -198,18 +157,9 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent)
-                list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
-
         // ---- messages ----
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -219,25 +169,6 @@ namespace UnityEngine
                     received |= World.Call(mb, methodName, value, true);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-                t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            if (!activeInHierarchy)
-                return;
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in transform.children.ToArray())
-                child.gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
 
         // ---- finding ----
@@ -256,13 +187,6 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return World.SceneObjects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return World.SceneObjects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
 
         public static GameObject CreatePrimitive(PrimitiveType type)

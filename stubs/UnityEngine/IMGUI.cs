@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
     public sealed class GUISkin : Object
@@ -52,20 +50,12 @@ namespace UnityEngine
         {
             color = Color.white;
             backgroundColor = Color.white;
-            contentColor = Color.white;
             enabled = true;
-            depth = 0;
-            skin = null;
-            matrix = Matrix4x4.identity;
         }
 
         public static Color color { get; set; } = Color.white;
         public static Color backgroundColor { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
-        public static int depth { get; set; }
-        public static GUISkin skin { get; set; }
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
         public static void Label(Rect position, string text) { GUIRecord.Add(text); }
 
@@ -75,24 +65,6 @@ namespace UnityEngine
         {
             GUIRecord.Add(text);
             return enabled && GUIRecord.Clicked(text);
-        }
-
-        /// <summary>Recorded by its text; a host click on that text flips it.</summary>
-        public static bool Toggle(Rect position, bool value, string text)
-        {
-            GUIRecord.Add(text);
-            return enabled && GUIRecord.Clicked(text) ? !value : value;
-        }
-
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
-        {
-            return Mathf.Clamp(value, Mathf.Min(leftValue, rightValue), Mathf.Max(leftValue, rightValue));
-        }
-
-        public static string TextField(Rect position, string text)
-        {
-            GUIRecord.Add(text);
-            return text;
         }
 
         public static void DrawTexture(Rect position, Texture image) { }

@@ -91,11 +91,6 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 zero
-        {
-            get { return new Matrix4x4(); }
-        }
-
         public static Matrix4x4 identity
         {
             get
@@ -112,27 +107,6 @@ namespace UnityEngine
         public Vector4 GetColumn(int index)
         {
             return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        }
-
-        public Vector4 GetRow(int index)
-        {
-            return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-        }
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 t = new Matrix4x4();
-                for (int r = 0; r < 4; r++)
-                {
-                    for (int c = 0; c < 4; c++)
-                    {
-                        t[r, c] = this[c, r];
-                    }
-                }
-                return t;
-            }
         }
 
         /// <summary>Translation, then rotation, then scale: M * p == pos + q * Scale(s, p).</summary>
@@ -206,21 +180,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Transforms a point, with the perspective divide.</summary>
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector3 v;
-            v.x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            v.y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            v.z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            w = 1f / w;
-            v.x *= w;
-            v.y *= w;
-            v.z *= w;
-            return v;
-        }
-
         /// <summary>Transforms a point by an affine matrix (no perspective divide).</summary>
         public Vector3 MultiplyPoint3x4(Vector3 point)
         {
@@ -261,27 +220,6 @@ namespace UnityEngine
             m.m32 = lhs.m30 * rhs.m02 + lhs.m31 * rhs.m12 + lhs.m32 * rhs.m22 + lhs.m33 * rhs.m32;
             m.m33 = lhs.m30 * rhs.m03 + lhs.m31 * rhs.m13 + lhs.m32 * rhs.m23 + lhs.m33 * rhs.m33;
             return m;
-        }
-
-        public static Vector4 operator *(Matrix4x4 lhs, Vector4 vector)
-        {
-            Vector4 v;
-            v.x = lhs.m00 * vector.x + lhs.m01 * vector.y + lhs.m02 * vector.z + lhs.m03 * vector.w;
-            v.y = lhs.m10 * vector.x + lhs.m11 * vector.y + lhs.m12 * vector.z + lhs.m13 * vector.w;
-            v.z = lhs.m20 * vector.x + lhs.m21 * vector.y + lhs.m22 * vector.z + lhs.m23 * vector.w;
-            v.w = lhs.m30 * vector.x + lhs.m31 * vector.y + lhs.m32 * vector.z + lhs.m33 * vector.w;
-            return v;
-        }
-
-        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
-        {
-            return lhs.GetColumn(0) == rhs.GetColumn(0) && lhs.GetColumn(1) == rhs.GetColumn(1)
-                && lhs.GetColumn(2) == rhs.GetColumn(2) && lhs.GetColumn(3) == rhs.GetColumn(3);
-        }
-
-        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs)
-        {
-            return !(lhs == rhs);
         }
 
         public bool Equals(Matrix4x4 other)

@@ -75,57 +75,5 @@ namespace UnityEngine
             }
             return min;
         }
-
-        /// <summary>A uniformly distributed point on the unit sphere's surface.</summary>
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f);
-                float angle = Range(0f, 2f * Mathf.PI);
-                float r = (float)Math.Sqrt(Math.Max(0f, 1f - z * z));
-                return new Vector3(r * (float)Math.Cos(angle), r * (float)Math.Sin(angle), z);
-            }
-        }
-
-        /// <summary>A uniformly distributed point inside the unit sphere.</summary>
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 direction = onUnitSphere;
-                float radius = (float)Math.Pow(value, 1.0 / 3.0);
-                return direction * radius;
-            }
-        }
-
-        /// <summary>A uniformly distributed point inside the unit circle.</summary>
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = Range(0f, 2f * Mathf.PI);
-                float radius = (float)Math.Sqrt(value);
-                return new Vector2(radius * (float)Math.Cos(angle), radius * (float)Math.Sin(angle));
-            }
-        }
-
-        /// <summary>A uniformly distributed random rotation.</summary>
-        public static Quaternion rotation
-        {
-            get
-            {
-                double u1 = value;
-                double u2 = value * 2.0 * Math.PI;
-                double u3 = value * 2.0 * Math.PI;
-                double a = Math.Sqrt(1.0 - u1);
-                double b = Math.Sqrt(u1);
-                return new Quaternion(
-                    (float)(a * Math.Sin(u2)),
-                    (float)(a * Math.Cos(u2)),
-                    (float)(b * Math.Sin(u3)),
-                    (float)(b * Math.Cos(u3)));
-            }
-        }
     }
 }

@@ -24,18 +24,10 @@ namespace UnityEngine
             clock += dt;
             deaths.RemoveAll(d => d <= clock);
         }
-
-        public void Clear()
-        {
-            deaths.Clear();
-            carry = 0f;
-        }
     }
 
     public sealed class ParticleSystem : Component
     {
-        static readonly List<ParticleSystem> all = new List<ParticleSystem>();
-        bool registered;
         ParticleCount count = new ParticleCount();
         bool playing;
         bool paused;
@@ -45,10 +37,9 @@ namespace UnityEngine
 
         static ParticleSystem()
         {
-            World.Reset += () => all.Clear();
             World.FrameStart += () =>
             {
-                foreach (ParticleSystem ps in all.ToArray())
+                foreach (ParticleSystem ps in Live<ParticleSystem>.All.ToArray())
                     ps.Step(Time.deltaTime);
             };
         }
@@ -74,17 +65,11 @@ namespace UnityEngine
         public float duration { get; set; } = 5f;
         public float emissionRate { get; set; } = 10f;
         public float startLifetime { get; set; } = 5f;
-        public float startSize { get; set; } = 1f;
-        public float startSpeed { get; set; } = 5f;
-        public Color startColor { get; set; } = Color.white;
         public int maxParticles { get; set; } = 1000;
 
         bool Live { get { return !destroyed && gameObject != null && !gameObject.isPrefab && !gameObject.pending && gameObject.activeInHierarchy; } }
 
         public bool isPlaying { get { CheckAwake(); return playing && !paused; } }
-        public bool isPaused { get { CheckAwake(); return paused; } }
-        public bool isStopped { get { CheckAwake(); return !playing && !paused; } }
-        public int particleCount { get { CheckAwake(); return count.deaths.Count; } }
 
         IEnumerable<ParticleSystem> WithChildren(bool withChildren)
         {
@@ -128,23 +113,6 @@ namespace UnityEngine
             }
         }
 
-        public void Pause() { Pause(true); }
-
-        public void Pause(bool withChildren)
-        {
-            foreach (ParticleSystem ps in WithChildren(withChildren))
-                if (ps.playing)
-                    ps.paused = true;
-        }
-
-        public void Clear() { Clear(true); }
-
-        public void Clear(bool withChildren)
-        {
-            foreach (ParticleSystem ps in WithChildren(withChildren))
-                ps.count.Clear();
-        }
-
         public void Emit(int count)
         {
             this.count.Add(count, startLifetime, maxParticles);
@@ -181,43 +149,31 @@ namespace UnityEngine
                 Begin();
         }
 
-        void Register()
-        {
-            if (registered)
-                return;
-            registered = true;
-            all.Add(this);
-        }
-
-        internal override void OnAddedInternal() { Register(); }
+        internal override void OnAddedInternal() { Live<ParticleSystem>.All.Add(this); }
 
         internal override void OnCopied(Component source)
         {
-            registered = false;
             count = new ParticleCount();
             playing = false;
             paused = false;
             awoken = false;
             playTime = 0f;
-            Register();
+            Live<ParticleSystem>.All.Add(this);
         }
 
-        internal override void OnDestroyedInternal() { all.RemoveAll(p => ReferenceEquals(p, this)); }
+        internal override void OnDestroyedInternal() { Live<ParticleSystem>.All.Remove(this); }
     }
 
     /// <summary>Legacy particle emitter: while emit is on it adds minEmission..maxEmission particles a second.</summary>
     public class ParticleEmitter : Component
     {
-        static readonly List<ParticleEmitter> all = new List<ParticleEmitter>();
-        bool registered;
         ParticleCount count = new ParticleCount();
 
         static ParticleEmitter()
         {
-            World.Reset += () => all.Clear();
             World.FrameStart += () =>
             {
-                foreach (ParticleEmitter e in all.ToArray())
+                foreach (ParticleEmitter e in Live<ParticleEmitter>.All.ToArray())
                     e.Step(Time.deltaTime);
             };
         }
@@ -229,15 +185,7 @@ namespace UnityEngine
         public float maxEnergy { get; set; } = 3f;
         public bool enabled { get; set; } = true;
 
-        public int particleCount { get { return count.deaths.Count; } }
-
         float Energy { get { return (minEnergy + maxEnergy) * 0.5f; } }
-
-        public void Emit() { Emit(Mathf.RoundToInt(Random.Range(minEmission, maxEmission))); }
-
-        public void Emit(int count) { this.count.Add(count, Energy, int.MaxValue); }
-
-        public void ClearParticles() { count.Clear(); }
 
         void Step(float dt)
         {
@@ -252,23 +200,14 @@ namespace UnityEngine
             count.Add(n, Energy, int.MaxValue);
         }
 
-        void Register()
-        {
-            if (registered)
-                return;
-            registered = true;
-            all.Add(this);
-        }
-
-        internal override void OnAddedInternal() { Register(); }
+        internal override void OnAddedInternal() { Live<ParticleEmitter>.All.Add(this); }
 
         internal override void OnCopied(Component source)
         {
-            registered = false;
             count = new ParticleCount();
-            Register();
+            Live<ParticleEmitter>.All.Add(this);
         }
 
-        internal override void OnDestroyedInternal() { all.RemoveAll(e => ReferenceEquals(e, this)); }
+        internal override void OnDestroyedInternal() { Live<ParticleEmitter>.All.Remove(this); }
     }
 }

@@ -104,12 +104,6 @@ namespace UnityEngine
             return PhysicsWorld.Cast(origin, direction, maxDistance, 0f, layerMask, queryTriggerInteraction, null, null, out hitInfo);
         }
 
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return PhysicsWorld.Cast(ray.origin, ray.direction, maxDistance, 0f, layerMask, queryTriggerInteraction, null, null, out hit);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return PhysicsWorld.Cast(ray.origin, ray.direction, maxDistance, 0f, layerMask, queryTriggerInteraction, null, null, out hitInfo);
@@ -174,8 +168,6 @@ namespace UnityEngine
         Vector3 pendingVelocityChange;
         Vector3 pendingSpinAcceleration;
         Vector3 pendingSpinChange;
-        bool hasMovePosition;
-        Vector3 movePosition;
         bool hasMoveRotation;
         Quaternion moveRotation = Quaternion.identity;
 
@@ -279,12 +271,6 @@ namespace UnityEngine
             set { transform.position = value; }
         }
 
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
-        }
-
         // ---- forces ----
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -380,13 +366,6 @@ namespace UnityEngine
             Vector3 dir = com - from;
             dir = dir.sqrMagnitude > 1e-12f ? dir.normalized : Vector3.up;
             AddForce(dir * (explosionForce * scale), mode);
-        }
-
-        public void MovePosition(Vector3 position)
-        {
-            hasMovePosition = true;
-            movePosition = position;
-            WakeUp();
         }
 
         public void MoveRotation(Quaternion rot)
@@ -520,15 +499,6 @@ namespace UnityEngine
             return rot * local;
         }
 
-        internal float AverageInertia
-        {
-            get
-            {
-                RefreshMass();
-                return (inertia.x + inertia.y + inertia.z) / 3f * bodyMass;
-            }
-        }
-
         internal Vector3 PointVelocity(Vector3 worldPoint)
         {
             return linearVelocity + Vector3.Cross(spin, worldPoint - worldCenterOfMass);
@@ -593,18 +563,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>MovePosition/MoveRotation take effect at the step; a kinematic body gets the move's speed for contacts.</summary>
+        /// <summary>MoveRotation takes effect at the step.</summary>
         internal void ApplyMoves(float dt)
         {
             contactVelocity = kinematic ? Vector3.zero : linearVelocity;
             Transform t = transform;
-            if (hasMovePosition)
-            {
-                if (kinematic)
-                    contactVelocity = (movePosition - t.position) / dt;
-                t.position = movePosition;
-                hasMovePosition = false;
-            }
             if (hasMoveRotation)
             {
                 t.rotation = moveRotation;

@@ -235,20 +235,6 @@ namespace UnityEngine
         /// <summary>World axis-aligned bounds of the collider's shape under its transform.</summary>
         public Bounds bounds { get { return Shape().Aabb(); } }
 
-        public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default(RaycastHit);
-            float t;
-            Vector3 n;
-            Vector3 dir = ray.direction.normalized;
-            if (!PhysicsWorld.LiveCollider(this) || dir == Vector3.zero || !Shape().Raycast(ray.origin, dir, maxDistance, 0f, out t, out n))
-                return false;
-            hitInfo = new RaycastHit { m_Collider = this, m_Distance = t, m_Normal = n, m_Point = ray.origin + dir * t };
-            return true;
-        }
-
         internal virtual PhysicsShape GetShape()
         {
             return PhysicsShape.Box(transform.localToWorldMatrix, Vector3.zero, Vector3.one * 0.5f);
@@ -340,10 +326,7 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        Vector3 sphereCenter;
         float sphereRadius = 0.5f;
-
-        public Vector3 center { get { return sphereCenter; } set { sphereCenter = value; shapeVersion++; } }
         public float radius { get { return sphereRadius; } set { sphereRadius = value; shapeVersion++; } }
 
         internal override PhysicsShape GetShape()
@@ -351,7 +334,7 @@ namespace UnityEngine
             Transform t = transform;
             Vector3 s = t.lossyScale;
             float scale = Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-            return PhysicsShape.Sphere(t.TransformPoint(sphereCenter), sphereRadius * scale);
+            return PhysicsShape.Sphere(t.position, sphereRadius * scale);
         }
     }
 
@@ -380,34 +363,6 @@ namespace UnityEngine
             else
                 size.y = half;
             return PhysicsShape.Box(transform.localToWorldMatrix, capsuleCenter, size);
-        }
-    }
-
-    /// <summary>Tested as the box of its mesh's bounds (a unit box without a mesh).</summary>
-    public class MeshCollider : Collider
-    {
-        Mesh mesh;
-        bool isConvex;
-
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
-        public bool convex { get { return isConvex; } set { isConvex = value; } }
-
-        internal override void OnAddedInternal()
-        {
-            base.OnAddedInternal();
-            MeshFilter filter = GetComponent<MeshFilter>();
-            if (filter != null && mesh == null)
-                mesh = filter.sharedMesh;
-        }
-
-        internal override bool CacheShape { get { return false; } }
-
-        internal override PhysicsShape GetShape()
-        {
-            if (mesh == null)
-                return base.GetShape();
-            Bounds b = mesh.bounds;
-            return PhysicsShape.Box(transform.localToWorldMatrix, b.center, b.extents);
         }
     }
 
@@ -445,12 +400,6 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public Vector3 forwardDir { get; set; }
-        public Vector3 sidewaysDir { get; set; }
-        public float force { get; set; }
-        public float forwardSlip { get; set; }
-        public float sidewaysSlip { get; set; }
-        public Collider collider { get; set; }
     }
 
     /// <summary>A ray-suspended wheel: a ray down finds the ground, the wheel holds its body up at half
@@ -467,15 +416,11 @@ namespace UnityEngine
         float spinAngle;
         bool grounded;
         WheelHit groundHit;
-        float compression;
         Vector3 brakeAt, brakeDir;  // contact point and rolling direction of the last drive step
 
         public Vector3 center { get { return wheelCenter; } set { wheelCenter = value; shapeVersion++; } }
         public float radius { get { return wheelRadius; } set { wheelRadius = value; shapeVersion++; } }
-        public float suspensionDistance { get { return suspension; } set { suspension = value; } }
         public float steerAngle { get { return steer; } set { steer = value; } }
-        public float rpm { get { return wheelRpm; } }
-        public bool isGrounded { get { return grounded; } }
 
         public float motorTorque
         {
@@ -504,20 +449,6 @@ namespace UnityEngine
             Rigidbody body = attachedRigidbody;
             if (body != null && body.IsSleeping())
                 body.WakeUp();
-        }
-
-        public bool GetGroundHit(out WheelHit hit)
-        {
-            hit = groundHit;
-            return grounded;
-        }
-
-        public void GetWorldPose(out Vector3 pos, out Quaternion quat)
-        {
-            Transform t = transform;
-            float scale = Scale(t);
-            pos = t.TransformPoint(wheelCenter) - t.up * (grounded ? compression : suspension * scale);
-            quat = t.rotation * Quaternion.Euler(0f, steer, 0f) * Quaternion.Euler(spinAngle, 0f, 0f);
         }
 
         static float Scale(Transform t)
@@ -604,12 +535,8 @@ namespace UnityEngine
             grounded = PhysicsWorld.Cast(origin, down, r + travel, 0f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore, null,
                 c => c is WheelCollider || (body != null && ReferenceEquals(c.attachedRigidbody, body)) || PhysicsWorld.IsIgnored(this, c), out hit);
             if (!grounded)
-            {
-                compression = travel;
                 return 0f;
-            }
-            compression = Mathf.Clamp(hit.distance - r, 0f, travel);
-            groundHit = new WheelHit { point = hit.point, normal = hit.normal, collider = hit.collider, force = body != null ? body.mass * PhysicsWorld.gravity.magnitude : 0f };
+            groundHit = new WheelHit { point = hit.point, normal = hit.normal };
             return Mathf.Max(0f, r + travel * 0.5f - hit.distance);
         }
 
@@ -654,11 +581,6 @@ namespace UnityEngine
 
             wheelRpm = brake > 0f && Mathf.Abs(along) < 0.01f ? 0f : along / (2f * Mathf.PI * r) * 60f;
             spinAngle = Mathf.Repeat(spinAngle + wheelRpm * 6f * dt, 360f);
-            WheelHit h = groundHit;
-            h.forwardDir = fwd;
-            h.sidewaysDir = side;
-            h.sidewaysSlip = across;
-            groundHit = h;
         }
     }
 
@@ -669,7 +591,6 @@ namespace UnityEngine
         Vector3 controllerCenter;
         float controllerRadius = 0.5f;
         float controllerHeight = 2f;
-        float slope = 45f;
         float step = 0.3f;
         const float Skin = 0.08f;
         Vector3 moveVelocity;
@@ -677,12 +598,7 @@ namespace UnityEngine
         float fallSpeed;
 
         public Vector3 center { get { return controllerCenter; } set { controllerCenter = value; shapeVersion++; } }
-        public float radius { get { return controllerRadius; } set { controllerRadius = value; shapeVersion++; } }
-        public float height { get { return controllerHeight; } set { controllerHeight = value; shapeVersion++; } }
-        public float slopeLimit { get { return slope; } set { slope = value; } }
-        public float stepOffset { get { return step; } set { step = value; } }
         public Vector3 velocity { get { return moveVelocity; } }
-        public bool isGrounded { get { return grounded; } }
 
         void Extents(out Vector3 worldCenter, out float halfHeight, out float r)
         {

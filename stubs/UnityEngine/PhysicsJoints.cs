@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine API (physics: joints): a plain engine stand-in, not Unity.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,19 +6,16 @@ namespace UnityEngine
     /// <summary>A joint holds its body to the connected body (to the world when there is none); the connected body
     /// is not pulled back. Each fixed step, before the bodies move, the body's velocities are corrected to what the
     /// joint allows; after they moved, its pose is put back exactly. The force of that correction (impulse / step)
-    /// is compared with breakForce, the torque with breakTorque: a joint that breaks sends OnJointBreak(force) to
-    /// its object and is destroyed.</summary>
+    /// is compared with breakForce: a joint that breaks sends OnJointBreak(force) to its object and is destroyed.</summary>
     [RequireComponent(typeof(Rigidbody))]
     public class Joint : Component
     {
         Rigidbody connected;
         float forceLimit = float.PositiveInfinity;
-        float torqueLimit = float.PositiveInfinity;
         Vector3 localAnchor;
         Vector3 otherAnchor;
         Vector3 jointAxis = Vector3.right;
         bool autoConfigure = true;
-        bool collideConnected;
         bool preprocessing = true;
 
         // The body's pose relative to the connected frame, taken when the joint first acts.
@@ -38,11 +34,9 @@ namespace UnityEngine
         }
 
         public float breakForce { get { return forceLimit; } set { forceLimit = value; } }
-        public float breakTorque { get { return torqueLimit; } set { torqueLimit = value; } }
         public Vector3 anchor { get { return localAnchor; } set { localAnchor = value; } }
         public Vector3 axis { get { return jointAxis; } set { jointAxis = value; } }
         public bool autoConfigureConnectedAnchor { get { return autoConfigure; } set { autoConfigure = value; } }
-        public bool enableCollision { get { return collideConnected; } set { collideConnected = value; } }
         public bool enablePreprocessing { get { return preprocessing; } set { preprocessing = value; } }
 
         /// <summary>In the connected body's space (world space without one); while auto-configured it is where the
@@ -122,8 +116,7 @@ namespace UnityEngine
             Vector3 v = other != null ? other.PointVelocity(body.worldCenterOfMass) : Vector3.zero;
             Vector3 w = other != null ? other.angularVelocity : Vector3.zero;
             float force = body.mass * (v - body.velocity).magnitude / dt;
-            float torque = body.AverageInertia * (w - body.angularVelocity).magnitude / dt;
-            if (!Breaks(force, torque))
+            if (!Breaks(force))
                 body.SetVelocities(v, w);
         }
 
@@ -153,9 +146,9 @@ namespace UnityEngine
             t.position += ConnectedAnchorWorld - AnchorWorld;
         }
 
-        internal bool Breaks(float force, float torque)
+        internal bool Breaks(float force)
         {
-            if (!(force > forceLimit) && !(torque > torqueLimit))
+            if (!(force > forceLimit))
                 return false;
             gameObject.SendMessage("OnJointBreak", force, SendMessageOptions.DontRequireReceiver);
             if (!destroyed)
@@ -222,7 +215,7 @@ namespace UnityEngine
                 active.Add(j);
                 if (!byBody.ContainsKey(body))
                     byBody[body] = j;
-                if (other != null && !j.collideConnected)
+                if (other != null)
                     PhysicsWorld.jointedPairs.Add(PhysicsWorld.Key(body, other));
             }
             var depth = new Dictionary<Joint, int>(ReferenceEqualityComparer.Instance);
@@ -276,7 +269,7 @@ namespace UnityEngine
         internal override void SolveVelocity(Rigidbody body, Rigidbody other, float dt)
         {
             Vector3 impulse = AnchorImpulse(body, other);
-            if (!Breaks(impulse.magnitude / dt, 0f))
+            if (!Breaks(impulse.magnitude / dt))
                 body.ApplyImpulse(impulse, AnchorWorld);
         }
 
@@ -313,8 +306,7 @@ namespace UnityEngine
             rel = body.angularVelocity - baseSpin;
             Vector3 off2 = rel - hinge * Vector3.Dot(rel, hinge);
             body.SetVelocities(body.velocity, body.angularVelocity - off2);
-            float torque = body.AverageInertia * (off + off2).magnitude / dt;
-            if (Breaks(impulse.magnitude / dt, torque))
+            if (Breaks(impulse.magnitude / dt))
                 body.SetVelocities(v0, w0);
         }
 
@@ -335,18 +327,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Pulls the anchors together with spring and damper once their distance leaves [minDistance, maxDistance].</summary>
+    /// <summary>Pulls the anchors together with spring and damper.</summary>
     public class SpringJoint : Joint
     {
         float springRate = 10f;
         float damping = 0.2f;
-        float nearest;
-        float farthest;
-
-        public float spring { get { return springRate; } set { springRate = value; } }
-        public float damper { get { return damping; } set { damping = value; } }
-        public float minDistance { get { return nearest; } set { nearest = value; } }
-        public float maxDistance { get { return farthest; } set { farthest = value; } }
 
         internal override void SolveVelocity(Rigidbody body, Rigidbody other, float dt)
         {
@@ -354,14 +339,14 @@ namespace UnityEngine
             Vector3 b = ConnectedAnchorWorld;
             Vector3 gap = b - a;
             float distance = gap.magnitude;
-            float stretch = distance > farthest ? distance - farthest : distance < nearest ? distance - nearest : 0f;
-            if (stretch == 0f || distance < 1e-6f)
+            float stretch = distance;
+            if (distance < 1e-6f)
                 return;
             Vector3 dir = gap / distance;
             Vector3 otherVelocity = other != null ? other.PointVelocity(b) : Vector3.zero;
             float closing = Vector3.Dot(otherVelocity - body.PointVelocity(a), dir);
             float force = springRate * stretch + damping * closing;
-            if (Breaks(Mathf.Abs(force), 0f))
+            if (Breaks(Mathf.Abs(force)))
                 return;
             bool both = other != null && !other.isKinematic;
             float mass = body.EffectiveMass(a, dir);

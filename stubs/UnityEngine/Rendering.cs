@@ -5,46 +5,28 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
-    public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
-
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
 
-    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
 
     /// <summary>A camera: projection from its transform, field of view and the screen size. Draws nothing.</summary>
     public sealed class Camera : Behaviour
     {
-        static readonly List<Camera> cameras = new List<Camera>();
-        bool registered;
         float aspectOverride = -1f;
 
         public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-
-        static Camera()
-        {
-            World.Reset += () => cameras.Clear();
-        }
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main
         {
             get
             {
-                foreach (Camera c in cameras)
+                foreach (Camera c in Live<Camera>.All)
                     if (c.InScene && c.isActiveAndEnabled && c.CompareTag("MainCamera"))
                         return c;
                 return null;
@@ -65,23 +47,11 @@ namespace UnityEngine
 
         bool InScene { get { return !destroyed && gameObject != null && !gameObject.isPrefab && !gameObject.pending; } }
 
-        void Register()
-        {
-            if (registered)
-                return;
-            registered = true;
-            cameras.Add(this);
-        }
+        internal override void OnAddedInternal() { Live<Camera>.All.Add(this); }
 
-        internal override void OnAddedInternal() { Register(); }
+        internal override void OnCopied(Component source) { Live<Camera>.All.Add(this); }
 
-        internal override void OnCopied(Component source)
-        {
-            registered = false;
-            Register();
-        }
-
-        internal override void OnDestroyedInternal() { cameras.RemoveAll(c => ReferenceEquals(c, this)); }
+        internal override void OnDestroyedInternal() { Live<Camera>.All.Remove(this); }
 
         // Camera space: x right, y up, z forward from the camera, without the transform's scale.
         Vector3 ToCameraSpace(Vector3 world)
@@ -117,15 +87,6 @@ namespace UnityEngine
         }
     }
 
-    public struct Resolution
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-        public int refreshRate { get; set; }
-
-        public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
-    }
-
     public static class Screen
     {
         static int w = 1280;
@@ -145,7 +106,6 @@ namespace UnityEngine
         public static int width { get { return w; } }
         public static int height { get { return h; } }
         public static bool fullScreen { get; set; } = true;
-        public static float dpi { get { return 96f; } }
 
         public static bool lockCursor
         {
@@ -156,22 +116,6 @@ namespace UnityEngine
                 Cursor.visible = !value;
             }
         }
-
-        public static Resolution[] resolutions
-        {
-            get
-            {
-                return new[]
-                {
-                    new Resolution { width = 1024, height = 768, refreshRate = 60 },
-                    new Resolution { width = 1280, height = 720, refreshRate = 60 },
-                    new Resolution { width = 1600, height = 900, refreshRate = 60 },
-                    new Resolution { width = 1920, height = 1080, refreshRate = 60 },
-                };
-            }
-        }
-
-        public static Resolution currentResolution { get { return new Resolution { width = w, height = h, refreshRate = 60 }; } }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
@@ -199,7 +143,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         static int level = 3;
-        static readonly string[] levelNames = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
 
         static QualitySettings()
         {
@@ -213,16 +156,8 @@ namespace UnityEngine
 
         public static int antiAliasing { get; set; }
         public static int vSyncCount { get; set; } = 1;
-        public static string[] names { get { return (string[])levelNames.Clone(); } }
 
         public static int GetQualityLevel() { return level; }
-
-        public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
-
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges)
-        {
-            level = Mathf.Clamp(index, 0, levelNames.Length - 1);
-        }
     }
 
     public static class RenderSettings
@@ -233,19 +168,11 @@ namespace UnityEngine
             {
                 ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
                 skybox = null;
-                fog = false;
-                fogColor = Color.gray;
-                fogDensity = 0.01f;
-                fogMode = FogMode.ExponentialSquared;
             };
         }
 
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
         public static Material skybox { get; set; }
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = Color.gray;
-        public static float fogDensity { get; set; } = 0.01f;
-        public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
     }
 
     public sealed class Shader : Object
@@ -319,9 +246,6 @@ namespace UnityEngine
         }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
         public bool HasProperty(string propertyName)
         {
@@ -346,18 +270,6 @@ namespace UnityEngine
 
         public void SetFloat(string propertyName, float value) { Get(propertyName).number = value; }
 
-        public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
-
-        public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
-
-        public Texture GetTexture(string propertyName)
-        {
-            Property p = Find(propertyName);
-            return p == null ? null : p.texture;
-        }
-
-        public void SetTexture(string propertyName, Texture value) { Get(propertyName).texture = value; }
-
         public Vector2 GetTextureOffset(string propertyName)
         {
             Property p = Find(propertyName);
@@ -365,14 +277,6 @@ namespace UnityEngine
         }
 
         public void SetTextureOffset(string propertyName, Vector2 value) { Get(propertyName).offset = value; }
-
-        public Vector2 GetTextureScale(string propertyName)
-        {
-            Property p = Find(propertyName);
-            return p == null ? new Vector2(1f, 1f) : p.scale;
-        }
-
-        public void SetTextureScale(string propertyName, Vector2 value) { Get(propertyName).scale = value; }
 
         public void CopyPropertiesFromMaterial(Material mat)
         {
@@ -404,11 +308,9 @@ namespace UnityEngine
         {
             texWidth = width;
             texHeight = height;
-            this.format = format;
             pixels = new Color[Math.Max(0, width * height)];
         }
 
-        public TextureFormat format { get; private set; }
         public override int width { get { return texWidth; } set { throw new InvalidOperationException("Texture2D width is read-only."); } }
         public override int height { get { return texHeight; } set { throw new InvalidOperationException("Texture2D height is read-only."); } }
 
@@ -416,15 +318,6 @@ namespace UnityEngine
         {
             if (x >= 0 && y >= 0 && x < texWidth && y < texHeight)
                 pixels[y * texWidth + x] = color;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            if (texWidth == 0 || texHeight == 0)
-                return new Color(0f, 0f, 0f, 0f);
-            x = Mathf.Clamp(x, 0, texWidth - 1);
-            y = Mathf.Clamp(y, 0, texHeight - 1);
-            return pixels[y * texWidth + x];
         }
 
         public void Apply() { }
@@ -438,21 +331,6 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         Sprite() { }
-
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, name = texture == null ? "" : texture.name };
-        }
-    }
-
-    public sealed class Font : Object
-    {
-        public Font() { }
-
-        public Font(string name) { this.name = name; }
     }
 
     /// <summary>Mesh data only: vertices, triangles, normals, uv and bounds.</summary>
@@ -467,7 +345,6 @@ namespace UnityEngine
         public Mesh() { }
 
         public Bounds bounds { get; set; }
-        public int vertexCount { get { return vertexData.Length; } }
 
         public Vector3[] vertices
         {
@@ -489,27 +366,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3[] normals
-        {
-            get { return (Vector3[])normalData.Clone(); }
-            set { normalData = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
-        }
-
-        public Vector2[] uv
-        {
-            get { return (Vector2[])uvData.Clone(); }
-            set { uvData = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
-        }
-
-        public void Clear()
-        {
-            vertexData = new Vector3[0];
-            triangleData = new int[0];
-            normalData = new Vector3[0];
-            uvData = new Vector2[0];
-            bounds = new Bounds();
-        }
-
         public void RecalculateBounds()
         {
             if (vertexData.Length == 0)
@@ -521,22 +377,6 @@ namespace UnityEngine
             foreach (Vector3 v in vertexData)
                 b.Encapsulate(v);
             bounds = b;
-        }
-
-        public void RecalculateNormals()
-        {
-            var sums = new Vector3[vertexData.Length];
-            for (int i = 0; i + 2 < triangleData.Length; i += 3)
-            {
-                int a = triangleData[i], b = triangleData[i + 1], c = triangleData[i + 2];
-                Vector3 n = Vector3.Cross(vertexData[b] - vertexData[a], vertexData[c] - vertexData[a]);
-                sums[a] += n;
-                sums[b] += n;
-                sums[c] += n;
-            }
-            for (int i = 0; i < sums.Length; i++)
-                sums[i] = sums[i].normalized;
-            normalData = sums;
         }
 
         internal Mesh Copy()
@@ -656,24 +496,6 @@ namespace UnityEngine
                 return b;
             }
         }
-
-        /// <summary>True when enabled on an active object and its bounds' centre is inside an enabled camera's view.</summary>
-        public bool isVisible
-        {
-            get
-            {
-                if (!enabledSelf || gameObject == null || !gameObject.activeInHierarchy || gameObject.isPrefab)
-                    return false;
-                Vector3 centre = bounds.center;
-                foreach (Camera cam in World.FindComponents<Camera>(false))
-                {
-                    Vector3 v = cam.WorldToViewportPoint(centre);
-                    if (v.z > 0f && v.z < cam.farClipPlane && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f)
-                        return true;
-                }
-                return false;
-            }
-        }
     }
 
     public class MeshRenderer : Renderer
@@ -696,24 +518,6 @@ namespace UnityEngine
     {
         Vector3[] points = { Vector3.zero, new Vector3(0f, 0f, 1f) };
 
-        public bool useWorldSpace { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-
-        public int positionCount
-        {
-            get { return points.Length; }
-            set { Array.Resize(ref points, Math.Max(0, value)); }
-        }
-
-        public void SetVertexCount(int count) { positionCount = count; }
-
-        public void SetWidth(float start, float end)
-        {
-            startWidth = start;
-            endWidth = end;
-        }
-
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= points.Length)
@@ -723,62 +527,28 @@ namespace UnityEngine
             }
             points[index] = position;
         }
-
-        public Vector3 GetPosition(int index)
-        {
-            return index < 0 || index >= points.Length ? Vector3.zero : points[index];
-        }
-
-        public void SetPositions(Vector3[] positions)
-        {
-            for (int i = 0; i < positions.Length && i < points.Length; i++)
-                points[i] = positions[i];
-        }
     }
 
     public sealed class Light : Behaviour
     {
-        public LightType type { get; set; } = LightType.Point;
         public float intensity { get; set; } = 1f;
-        public Color color { get; set; } = Color.white;
-        public float range { get; set; } = 10f;
     }
 
     public sealed class LensFlare : Behaviour
     {
         public float brightness { get; set; } = 1f;
-        public Color color { get; set; } = Color.white;
     }
 
     /// <summary>Legacy screen text; its transform position is in viewport coordinates.</summary>
     public sealed class GUIText : Behaviour
     {
-        Material fontMaterial;
-
         public string text { get; set; } = "";
         public Color color { get; set; } = Color.white;
-        public int fontSize { get; set; }
-        public Vector2 pixelOffset { get; set; }
-        public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
-
-        public Material material
-        {
-            get
-            {
-                if (fontMaterial == null)
-                    fontMaterial = new Material(Shader.Find("GUI/Text Shader")) { name = "Font Material" };
-                return fontMaterial;
-            }
-            set { fontMaterial = value; }
-        }
     }
 
     public sealed class TextMesh : Component
     {
         public string text { get; set; } = "";
-        public Color color { get; set; } = Color.white;
-        public int fontSize { get; set; }
-        public float characterSize { get; set; } = 1f;
     }
 
     /// <summary>Editor drawing: nothing is drawn.</summary>
@@ -790,12 +560,7 @@ namespace UnityEngine
         public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawRay(Ray r) { }
-        public static void DrawIcon(Vector3 center, string name) { }
-        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
     }
 
     public static class Graphics

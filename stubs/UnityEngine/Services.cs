@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using UnityEngine.SceneManagement;
 
@@ -17,19 +16,14 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get { return fixedPhase ? fixedDeltaTime : frameDelta; } }
-        public static float smoothDeltaTime { get { return frameDelta; } }
-        public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return World.FixedTime; } }
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad { get; private set; }
         public static int frameCount { get; private set; }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         internal static void BeginFrame(float realDelta)
         {
-            unscaledDeltaTime = realDelta;
             frameDelta = realDelta * timeScale;
             time += frameDelta;
             unscaledTime += realDelta;
@@ -43,7 +37,7 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
-            time = unscaledTime = frameDelta = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+            time = unscaledTime = frameDelta = realtimeSinceStartup = timeSinceLevelLoad = 0f;
             frameCount = 0;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
@@ -67,11 +61,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     /// <summary>Input as Unity's input manager gives it; the host sets keys, buttons and axes.</summary>
@@ -102,10 +92,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         internal static Touch[] touchList = new Touch[0];
         public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
-        public static int touchCount { get { return touchList.Length; } }
-        public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
-        public static string inputString { get { return ""; } }
 
         static string KeyName(KeyCode k) { return "key:" + k; }
         static string ButtonName(string b) { return "button:" + b; }
@@ -169,10 +155,7 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return held.Contains(KeyName(key)); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(KeyName(key)); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(KeyName(key)); }
         public static bool GetKey(string name) { return GetKey(ParseKey(name)); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(ParseKey(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(ParseKey(name)); }
 
         public static bool GetButton(string name) { return held.Contains(ButtonName(name)) || AnyKey(name, held); }
         public static bool GetButtonDown(string name) { return down.Contains(ButtonName(name)) || AnyKey(name, down); }
@@ -180,7 +163,6 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         public static float GetAxis(string name) { return GetAxisRaw(name); }
 
@@ -203,7 +185,6 @@ namespace UnityEngine
         internal static string[] joysticks = new string[0];
 
         public static string[] GetJoystickNames() { return joysticks; }
-        public static Touch GetTouch(int index) { return touches[index]; }
         public static void ResetInputAxes() { ResetAll(); }
     }
 
@@ -251,7 +232,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) { return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
         public static void DeleteAll() { values.Clear(); }
 
         public static void Save()
@@ -270,10 +250,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
         public static Object Load(string path) { return assets.TryGetValue(path, out Object o) ? o : null; }
-        public static Object Load(string path, Type type) { Object o = Load(path); return type.IsInstanceOfType(o) ? o : null; }
         public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 
         public static Object[] LoadAll(string path, Type type)
         {
@@ -287,25 +264,11 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object { return (T[])LoadAll(path, typeof(T)); }
-
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { progress = 1f, isDone = true }; }
-        public static void UnloadAsset(Object asset) { }
     }
-
-    public enum RuntimePlatform { WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13 }
 
     public static class Application
     {
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string persistentDataPath { get { return Path.GetTempPath(); } }
-        public static string version { get { return "1.0"; } }
-        public static bool isLoadingLevel { get { return SceneLoader.Loading; } }
 
         /// <summary>Set once the game asked to quit; the host reads it.</summary>
         internal static bool quitRequested;
@@ -321,16 +284,11 @@ namespace UnityEngine
 
         public static int loadedLevel { get { return SceneLoader.ActiveIndex; } }
         public static string loadedLevelName { get { return SceneLoader.ActiveName; } }
-        public static int levelCount { get { return SceneLoader.Count; } }
 
         public static void LoadLevel(string name) { SceneLoader.Queue(SceneLoader.IndexOf(name), LoadSceneMode.Single, null); }
         public static void LoadLevel(int index) { SceneLoader.Queue(index, LoadSceneMode.Single, null); }
-        public static void LoadLevelAdditive(string name) { SceneLoader.Queue(SceneLoader.IndexOf(name), LoadSceneMode.Additive, null); }
         public static AsyncOperation LoadLevelAsync(string name) { return SceneLoader.QueueAsync(SceneLoader.IndexOf(name), LoadSceneMode.Single); }
         public static AsyncOperation LoadLevelAsync(int index) { return SceneLoader.QueueAsync(index, LoadSceneMode.Single); }
-        public static AsyncOperation LoadLevelAdditiveAsync(string name) { return SceneLoader.QueueAsync(SceneLoader.IndexOf(name), LoadSceneMode.Additive); }
-
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
 
     public class AsyncOperation : YieldInstruction
@@ -338,7 +296,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     /// <summary>The scenes the host registered (registration order is the build index) and their loading.</summary>
@@ -356,10 +313,7 @@ namespace UnityEngine
         internal static readonly List<int> loaded = new List<int>();
         public static int ActiveIndex = -1;
 
-        public static int Count { get { return scenes.Count; } }
         public static string ActiveName { get { return ActiveIndex >= 0 && ActiveIndex < scenes.Count ? scenes[ActiveIndex].Key : ""; } }
-        public static bool Loading { get { return queue.Count > 0; } }
-        public static string NameOf(int index) { return index >= 0 && index < scenes.Count ? scenes[index].Key : ""; }
 
         public static void Register(string name, Action build)
         {
@@ -446,19 +400,11 @@ namespace UnityEngine
         {
             string line = kind + Convert.ToString(message, CultureInfo.InvariantCulture);
             lines.Add(line);
-            if (Verbose)
-                Console.WriteLine(line);
         }
 
-        internal static bool Verbose;
-
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
 
         public static void LogException(Exception e)
         {
@@ -466,14 +412,7 @@ namespace UnityEngine
             Write("Exception: ", e);
         }
 
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void Break() { }
-        public static bool isDebugBuild { get { return true; } }
     }
 }
 
@@ -481,32 +420,10 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0, Additive = 1 }
 
-    public struct Scene
-    {
-        internal int index;
-
-        public string name { get { return SceneLoader.NameOf(index); } }
-        public int buildIndex { get { return index; } }
-        public bool isLoaded { get { return SceneLoader.loaded.Contains(index); } }
-        public bool IsValid() { return index >= 0; }
-    }
-
     public static class SceneManager
     {
-        public static int sceneCount { get { return SceneLoader.loaded.Count; } }
-        public static int sceneCountInBuildSettings { get { return SceneLoader.Count; } }
-
-        public static Scene GetActiveScene() { return new Scene { index = SceneLoader.ActiveIndex }; }
-        public static Scene GetSceneAt(int i) { return new Scene { index = SceneLoader.loaded[i] }; }
-        public static Scene GetSceneByName(string name) { return new Scene { index = SceneLoader.IndexOf(name) }; }
-
         public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
         public static void LoadScene(string name, LoadSceneMode mode) { SceneLoader.Queue(SceneLoader.IndexOf(name), mode, null); }
-        public static void LoadScene(int index) { LoadScene(index, LoadSceneMode.Single); }
-        public static void LoadScene(int index, LoadSceneMode mode) { SceneLoader.Queue(index, mode, null); }
-        public static AsyncOperation LoadSceneAsync(string name) { return LoadSceneAsync(name, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) { return SceneLoader.QueueAsync(SceneLoader.IndexOf(name), mode); }
-        public static AsyncOperation LoadSceneAsync(int index) { return LoadSceneAsync(index, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int index, LoadSceneMode mode) { return SceneLoader.QueueAsync(index, mode); }
     }
 }

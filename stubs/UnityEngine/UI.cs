@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine API (UI: RectTransform, Canvas, UnityEngine.Events, UnityEngine.UI):
+// Stand-in for Unity's UnityEngine API (UI: RectTransform, CanvasGroup, UnityEngine.Events, UnityEngine.UI):
 // a plain engine stand-in, not Unity. Nothing is drawn; the components keep their data, and the
 // selectables answer the events the event system sends them as Unity's do.
 using System;
@@ -8,8 +8,6 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-
     /// <summary>
     /// A transform with a rectangle: size from sizeDelta and the anchors' share of the parent's
     /// rectangle (the screen when the parent is not a RectTransform); anchoredPosition is the local
@@ -43,19 +41,6 @@ namespace UnityEngine
             }
         }
 
-        Vector2 AnchorReference
-        {
-            get
-            {
-                if (!(parent is RectTransform))
-                    return Vector2.zero;
-                Rect pr = ParentRect;
-                float ax = Mathf.Lerp(anchorMin.x, anchorMax.x, pivot.x);
-                float ay = Mathf.Lerp(anchorMin.y, anchorMax.y, pivot.y);
-                return new Vector2(pr.x + pr.width * ax, pr.y + pr.height * ay);
-            }
-        }
-
         public Rect rect
         {
             get
@@ -66,34 +51,12 @@ namespace UnityEngine
                 return new Rect(-pivot.x * w, -pivot.y * h, w, h);
             }
         }
-
-        public Vector2 anchoredPosition
-        {
-            get
-            {
-                Vector3 p = localPosition;
-                Vector2 r = AnchorReference;
-                return new Vector2(p.x - r.x, p.y - r.y);
-            }
-            set
-            {
-                Vector2 r = AnchorReference;
-                localPosition = new Vector3(value.x + r.x, value.y + r.y, localPosition.z);
-            }
-        }
-    }
-
-    public sealed class Canvas : Behaviour
-    {
-        public RenderMode renderMode { get; set; }
-        public int sortingOrder { get; set; }
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -111,11 +74,7 @@ namespace UnityEngine.Events
 
         internal void AddCall(Delegate call) { calls.Add(call); }
 
-        internal void RemoveCall(Delegate call) { calls.RemoveAll(d => d.Equals(call)); }
-
         internal Delegate[] Calls { get { return calls.ToArray(); } }
-
-        public void RemoveAllListeners() { calls.Clear(); }
 
         /// <summary>
         /// After Instantiate: listeners that are methods of objects inside the copied hierarchy are
@@ -178,8 +137,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { AddCall(call); }
 
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
-
         public void Invoke()
         {
             foreach (Delegate d in Calls)
@@ -190,10 +147,6 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { AddCall(call); }
-
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-
         public void Invoke(T0 arg0)
         {
             foreach (Delegate d in Calls)
@@ -208,8 +161,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
-        public virtual Material material { get; set; }
-        public bool raycastTarget { get; set; } = true;
 
         /// <summary>The object's transform when it is a RectTransform.</summary>
         public RectTransform rectTransform { get { return transform as RectTransform; } }
@@ -217,24 +168,11 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-
-        float fill = 1f;
-
         public Sprite sprite { get; set; }
-        public Type type { get; set; }
-        public bool preserveAspect { get; set; }
-        public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
     }
 
     public class Text : MaskableGraphic
@@ -242,11 +180,7 @@ namespace UnityEngine.UI
         string content = "";
 
         public string text { get { return content; } set { content = value ?? ""; } }
-        public Font font { get; set; }
-        public int fontSize { get; set; } = 14;
         public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
-        public bool resizeTextForBestFit { get; set; }
     }
 
     /// <summary>
@@ -266,10 +200,7 @@ namespace UnityEngine.UI
 
         protected Selectable() { }
 
-        public static List<Selectable> allSelectables { get { return s_List; } }
-
         public Graphic targetGraphic { get; set; }
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
         public virtual bool IsInteractable()
@@ -461,7 +392,6 @@ namespace UnityEngine.UI
 
         float m_MinValue;
         float m_MaxValue = 1f;
-        bool m_WholeNumbers;
         float m_Value;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
@@ -488,34 +418,17 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set
-            {
-                m_WholeNumbers = value;
-                Set(m_Value);
-            }
-        }
-
         public float value
         {
-            get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
+            get { return m_Value; }
             set { Set(value); }
         }
 
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-        }
-
-        float StepSize { get { return m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f; } }
+        float StepSize { get { return (m_MaxValue - m_MinValue) * 0.1f; } }
 
         float ClampValue(float input)
         {
-            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            return m_WholeNumbers ? Mathf.Round(v) : v;
+            return Mathf.Clamp(input, m_MinValue, m_MaxValue);
         }
 
         /// <summary>Clamps and stores the value; onValueChanged is called when it changed.</summary>

@@ -28,7 +28,6 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo[]> methods = new Dictionary<(Type, string), MethodInfo[]>();
         static int buildDepth;
         static float fixedAccumulator;
-        internal static bool inFixedStep;
 
         public static float FixedTime;
         public static int Frame;
@@ -41,11 +40,6 @@ namespace UnityEngine
         public static IEnumerable<GameObject> SceneObjects
         {
             get { return objects.Where(g => !g.destroyed && !g.isPrefab && !g.pending).ToArray(); }
-        }
-
-        public static List<T> FindComponents<T>(bool includeInactive) where T : class
-        {
-            return FindComponents(typeof(T), includeInactive).Cast<T>().ToList();
         }
 
         internal static List<Object> FindComponents(Type type, bool includeInactive)
@@ -255,11 +249,6 @@ namespace UnityEngine
             invokes.RemoveAll(e => e.target == (object)mb && (name == null || e.method == name));
         }
 
-        internal static bool IsInvoking(MonoBehaviour mb, string name)
-        {
-            return invokes.Any(e => e.target == (object)mb && (name == null || e.method == name));
-        }
-
         static void RunInvokes()
         {
             foreach (InvokeEntry e in invokes.ToArray())
@@ -404,11 +393,9 @@ namespace UnityEngine
                 fixedAccumulator -= Time.fixedDeltaTime;
                 FixedTime += Time.fixedDeltaTime;
                 Time.SetFixed(true);
-                inFixedStep = true;
                 Broadcast(Behaviours(), "FixedUpdate");
                 PhysicsStep?.Invoke(Time.fixedDeltaTime);
                 RunCoroutines(Phase.Fixed);
-                inFixedStep = false;
                 Time.SetFixed(false);
                 RunStarts();
             }
