@@ -198,11 +198,13 @@ public class Walker : MonoBehaviour
 
                 // A red Walkway between this node and the next holds the walker until it turns green.
                 foreach (Walkway walkway in FindObjectsOfType<Walkway>())
+                {
                     if (walkway.TrafficLightColour == TrafficLight.Red && ((walkway.PedestrianNode1 == currentNode && walkway.PedestrianNode2 == ppp) || (walkway.PedestrianNode2 == currentNode && walkway.PedestrianNode1 == ppp)))
                     {
                         stoppedAtLight = true;
                         currentWalkway = walkway;
                     }
+                }
 
                 currentNode = ppp; //set it as our current node, and carry on
             }

@@ -103,7 +103,7 @@ public class DestructionTests
 	// The city's stand-ins a person or an entity needs, with an Engine that never woke (RTS).
 	static void City()
 	{
-		Scenes.Register(System.IO.Path.GetTempFileName());
+		TestLevel.NewPrefs();
 		EngineHost.Build(() =>
 		{
 			TestLevel.Bare("Blood/BloodyHit", "Fire/OnFire");
@@ -313,7 +313,7 @@ public class DestructionTests
 	[Fact]
 	public void BeamsShatterOnHardHitsAndScoreTheTowerSplitsAboveABareFloorAndNewFloorForwardsHits()
 	{
-		Scenes.Register(System.IO.Path.GetTempFileName());
+		TestLevel.NewPrefs();
 		Tower tower = null;
 		Floor[] floors = new Floor[3];
 		Rigidbody pane = null;

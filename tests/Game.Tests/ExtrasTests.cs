@@ -39,7 +39,7 @@ public class ExtrasTests
 	// The VR city: Engine (VR) with its streets as a sub-level, the player's rig with one hand, the VR score board.
 	static void VRLevel()
 	{
-		Scenes.Register(System.IO.Path.GetTempFileName());
+		TestLevel.NewPrefs();
 		EngineHost.Build(() =>
 		{
 			TestLevel.Bare("Vehicle_GlobalControl", "Destruct_GameManager", "Blood/BloodyHit", "BeamupEffects", "CapturedEffect");
@@ -328,16 +328,13 @@ public class ExtrasTests
 	[Fact]
 	public void Poly2TriCoversPolygonsPointSetsAndKeepsConstraintEdges()
 	{
-		// A concave L (area 3) clockwise, and a 4 x 4 square with a 1 x 1 hole.
+		// A concave L (area 3) clockwise.
 		var l = new Polygon(Ring(0, 0, 0, 2, 1, 2, 1, 1, 2, 1, 2, 0));
-		var framed = new Polygon(Ring(0, 0, 4, 0, 4, 4, 0, 4));
-		framed.AddHole(new Polygon(Ring(1, 1, 2, 1, 2, 2, 1, 2)));
 		var set = new PolygonSet();
-		set.Polygons.AddRange(new[] { l, framed });
+		set.Polygons.Add(l);
 		P2T.Triangulate(set);
 		Assert.Equal(4, l.Triangles.Count);
 		Assert.Equal(3, Area(l), 9);
-		Assert.Equal(15, Area(framed), 9);
 
 		// Loose points fill their hull (a 2 x 2 square) with Delaunay triangles: no point inside a circumcircle.
 		var points = new PointSet(new[] { new TriangulationPoint(0, 0), new TriangulationPoint(2, 0), new TriangulationPoint(2, 2), new TriangulationPoint(0, 2), new TriangulationPoint(0.5, 1.2) });

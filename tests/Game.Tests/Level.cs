@@ -3,14 +3,18 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>What the level tests share: a new prefs file, the prefabs Engine.Awake loads for an RTS level,
-/// objects made in one call, held input and the fields the game keeps private.</summary>
+/// objects and materials made in one call, held input and the fields the game keeps private.</summary>
 public static class TestLevel
 {
-	/// <summary>Starts the game over with a new, empty player prefs file.</summary>
-	public static void NewPrefs()
+	/// <summary>Starts the game over with a new, empty player prefs file; returns the file.</summary>
+	public static string NewPrefs()
 	{
-		Scenes.Register(Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName()));
+		string file = Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName());
+		Scenes.Register(file);
+		return file;
 	}
+
+	public static Material Mat(string name) { return new Material(Shader.Find("Standard")) { name = name }; }
 
 	public static GameObject Child(string name, Component parent = null, Vector3 position = default)
 	{

@@ -7,7 +7,7 @@ using static TestLevel;
 using static UnityEngine.EngineHost;
 using D = DestroyIt.Destructible;
 
-/// <summary>Jobs 15-19: the Robosaur, robot weapons, water, rides and machines, animals.</summary>
+/// <summary>The Robosaur, robot weapons, water, rides and machines, and animals.</summary>
 public class MachineTests
 {
 	static T Put<T>(Component c) where T : Component { return c.gameObject.AddComponent<T>(); }
@@ -101,8 +101,6 @@ public class MachineTests
 		Axis(name, 0);
 	}
 
-	static Material Mat(string name) { return new Material(Shader.Find("Standard")) { name = name }; }
-
 	static Animation Anim(GameObject go, params string[] clips)
 	{
 		Animation a = go.AddComponent<Animation>();
@@ -118,7 +116,7 @@ public class MachineTests
 
 	static bool State(Component c, string name) { return c.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName(name); }
 
-	// Job 15
+	// The Robosaur
 	static Robosaur Robosaur()
 	{
 		Entity e = Machine("Robosaur", 0, 1);
@@ -212,7 +210,7 @@ public class MachineTests
 		Assert.Empty(Exceptions);
 	}
 
-	// Job 16: a first-person robot at the origin facing +z, the given part on a child
+	// Robot weapons: a first-person robot at the origin facing +z, the given part on a child
 	static T Robot<T>() where T : MonoBehaviour
 	{
 		Entity robot = Machine("Robot", 0, 1);
@@ -298,7 +296,7 @@ public class MachineTests
 		Assert.Empty(Exceptions);
 	}
 
-	// Job 17
+	// Water
 	[Fact]
 	public void MachineHydrantSpraysOnlyWhileFiringWhenFollowed()
 	{
@@ -389,7 +387,7 @@ public class MachineTests
 		Assert.Empty(Exceptions);
 	}
 
-	// Job 18
+	// Rides and machines
 	[Fact]
 	public void MachineFerrisWheelSpinsIdleRollsAndKeepsPodsOnDeath()
 	{
@@ -585,7 +583,7 @@ public class MachineTests
 		Assert.Empty(Exceptions);
 	}
 
-	// Job 19: an animal that wanders on its own and is run by the player while followed
+	// Animals: an animal that wanders on its own and is run by the player while followed
 	static Animal Dog()
 	{
 		Entity e = Machine("Dog");

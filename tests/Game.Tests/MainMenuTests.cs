@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,13 +7,6 @@ using Xunit;
 
 public class MainMenuTests
 {
-	static string NewPrefsFile()
-	{
-		string file = Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName());
-		Scenes.Register(file);
-		return file;
-	}
-
 	static void Press(string path)
 	{
 		GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
@@ -23,7 +15,7 @@ public class MainMenuTests
 	[Fact]
 	public void StartUpShowsTheVersionThenSoundAndStartLoadsLevelSelectBehindTheLoadingScreen()
 	{
-		NewPrefsFile();
+		TestLevel.NewPrefs();
 		EngineHost.LoadScene("MainMenu");
 		Assert.Equal(0.75f, PlayerPrefs.GetFloat("Volume"));
 		Assert.Equal(0.75f, PlayerPrefs.GetFloat("MusicVolume"));
@@ -56,7 +48,7 @@ public class MainMenuTests
 	[Fact]
 	public void SettingsSwapsTheMenusAndQuitQuits()
 	{
-		string file = NewPrefsFile();
+		string file = TestLevel.NewPrefs();
 		EngineHost.LoadScene("MainMenu");
 		EngineHost.Frame();
 		Press("MainMenu/Settings");
@@ -76,7 +68,7 @@ public class MainMenuTests
 	[Fact]
 	public void StoredSettingsAreKeptAndTheMusicFadesInTheMenuTrackThenCrossFades()
 	{
-		NewPrefsFile();
+		TestLevel.NewPrefs();
 		PlayerPrefs.SetFloat("MusicVolume", 0.4f);
 		PlayerPrefs.SetInt("InvertControls", 1);
 		EngineHost.LoadScene("MainMenu");

@@ -26,11 +26,6 @@ public class PopulationTests
 		return go;
 	}
 
-	static Material Mat(string name)
-	{
-		return new Material(Shader.Find("Standard")) { name = name };
-	}
-
 	static MeshRenderer Painted(GameObject go, params Material[] materials)
 	{
 		MeshRenderer r = go.AddComponent<MeshRenderer>();
@@ -182,13 +177,14 @@ public class PopulationTests
 		return lane;
 	}
 
-	/// <summary>Loads the level as level select and Restart do (Restart marks the old Engine as quitting), until its new Engine has generated it.</summary>
+	/// <summary>Loads the level as level select does, or reloads it with the pause menu's Restart, until its new Engine has generated it.</summary>
 	static Engine Load(string scene)
 	{
 		Engine old = Engine.Instance;
-		if (old != null)
-			Set(old, "IsQuiting", true);
-		Maximum_GameManager.Instance.StartCoroutine("LoadScene", scene);
+		if (old == null)
+			Maximum_GameManager.Instance.StartCoroutine("LoadScene", scene);
+		else
+			IngameMenu.Instance.RestartFloorButtonInteract();
 		Assert.True(EngineHost.RunUntil(() => Engine.Instance != null && Engine.Instance != old && Field<bool>(Engine.Instance, "LevelGenerated"), 10));
 		return Engine.Instance;
 	}

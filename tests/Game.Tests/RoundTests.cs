@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestLevel;
 
-/// <summary>Jobs 6 and 7: the RTS camera and taking over machines, and the round with its score.</summary>
+/// <summary>The RTS camera and taking over machines, and the round with its score.</summary>
 public class RoundTests
 {
 	static void Prefab(Component c, string path) { EngineHost.Prefab(c.gameObject, path); }

@@ -1,5 +1,4 @@
 // Replacement for the DestroyIt asset package (ObjectPool): a small working stand-in written from the game's calls.
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -31,10 +30,7 @@ namespace DestroyIt
 			instance = this;
 		}
 
-		/// <summary>
-		/// A copy of prefab at the given place, or null when there is no prefab. With
-		/// autoPoolSeconds above 0 the copy goes back to the pool after that time.
-		/// </summary>
+		/// <summary>A copy of prefab at the given place, or null when there is no prefab.</summary>
 		public GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation, float autoPoolSeconds = 0)
 		{
 			if (prefab == null)
@@ -57,8 +53,6 @@ namespace DestroyIt
 				obj.transform.rotation = rotation;
 				obj.SetActive(true);
 			}
-			if (autoPoolSeconds > 0)
-				StartCoroutine(PoolLater(obj, autoPoolSeconds));
 			return obj;
 		}
 
@@ -75,13 +69,6 @@ namespace DestroyIt
 			if (!pooled.ContainsKey(prefab))
 				pooled[prefab] = new Stack<GameObject>();
 			pooled[prefab].Push(obj);
-		}
-
-		IEnumerator PoolLater(GameObject obj, float seconds)
-		{
-			yield return new WaitForSeconds(seconds);
-			if (obj != null && obj.activeSelf)
-				PoolObject(obj);
 		}
 	}
 }

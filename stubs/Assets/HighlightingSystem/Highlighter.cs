@@ -4,15 +4,13 @@ using UnityEngine;
 namespace HighlightingSystem
 {
 	/// <summary>
-	/// The outline state of its object: a one-frame highlight (On), a constant one (fading in over
-	/// ConstantTransition seconds, or at once), a flashing one, see-through (drawn through other
-	/// objects) and occluder (hides outlines behind it). CurrentColor and IsHighlighted give what it
-	/// shows now; the one-frame highlight wins over flashing, flashing over constant.
+	/// The outline state of its object: a one-frame highlight (On), a constant one, a flashing one,
+	/// see-through (drawn through other objects) and occluder (hides outlines behind it).
+	/// CurrentColor gives what it shows now; the one-frame highlight wins over flashing, flashing
+	/// over constant.
 	/// </summary>
 	public class Highlighter : MonoBehaviour
 	{
-		public const float ConstantTransition = 0.25f;
-
 		public bool SeeThrough = true;
 		public bool Occluder;
 		public bool Constant;
@@ -21,15 +19,9 @@ namespace HighlightingSystem
 		private Color m_OnceColor;
 		private int m_OnceFrame = -1;
 		private Color m_ConstantColor;
-		private float m_ConstantStart;
 		private Color m_FlashingFrom;
 		private Color m_FlashingTo;
 		private float m_FlashingFrequency;
-
-		public bool IsHighlighted
-		{
-			get { return m_OnceFrame == Time.frameCount || Flashing || Constant; }
-		}
 
 		public Color CurrentColor
 		{
@@ -44,7 +36,10 @@ namespace HighlightingSystem
 					return Color.Lerp(m_FlashingFrom, m_FlashingTo, 0.5f * Mathf.Sin(Time.realtimeSinceStartup * Mathf.PI * 2f * m_FlashingFrequency) + 0.5f);
 				}
 				Color c = m_ConstantColor;
-				c.a *= Constant ? Mathf.Clamp01((Time.time - m_ConstantStart) / ConstantTransition) : 0f;
+				if (!Constant)
+				{
+					c.a = 0f;
+				}
 				return c;
 			}
 		}
@@ -58,16 +53,8 @@ namespace HighlightingSystem
 			m_OnceFrame = Time.frameCount;
 		}
 
-		public void ConstantOn(Color color)
-		{
-			m_ConstantStart = Constant ? Time.time - ConstantTransition : Time.time;
-			m_ConstantColor = color;
-			Constant = true;
-		}
-
 		public void ConstantOnImmediate(Color color)
 		{
-			m_ConstantStart = Time.time - ConstantTransition;
 			m_ConstantColor = color;
 			Constant = true;
 		}

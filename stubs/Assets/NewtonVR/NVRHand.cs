@@ -6,8 +6,8 @@ namespace NewtonVR
 	/// <summary>
 	/// A VR hand. Its controller's hold and use buttons are read as the Input buttons named by
 	/// HoldButtonName and UseButtonName. Pressing hold while touching an item (a trigger collider
-	/// under the hand meets it) picks it up; releasing hold lets go; the use button is passed to
-	/// the held item.
+	/// under the hand meets it) picks it up; releasing hold lets go; the use button's release is
+	/// passed to the held item.
 	/// </summary>
 	public class NVRHand : MonoBehaviour
 	{
@@ -36,10 +36,6 @@ namespace NewtonVR
 			else if (CurrentlyInteracting != null && !HoldButtonDown)
 			{
 				EndInteraction();
-			}
-			if (CurrentlyInteracting != null && Input.GetButtonDown(UseButtonName))
-			{
-				CurrentlyInteracting.UseButtonDown();
 			}
 			if (CurrentlyInteracting != null && Input.GetButtonUp(UseButtonName))
 			{

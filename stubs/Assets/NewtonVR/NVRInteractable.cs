@@ -34,10 +34,6 @@ namespace NewtonVR
 			AttachedHand = null;
 		}
 
-		public virtual void UseButtonDown()
-		{
-		}
-
 		public virtual void UseButtonUp()
 		{
 		}

@@ -7,7 +7,7 @@ namespace Poly2Tri
 	/// <summary>
 	/// Delaunay triangulation by point insertion (Bowyer-Watson) inside a large enclosing triangle,
 	/// then each constraint edge recovered by flipping the edges that cross it (Sloan). A polygon's
-	/// outline and holes are its constraint edges, and only the triangles inside it are kept.
+	/// outline gives its constraint edges, and only the triangles inside it are kept.
 	/// </summary>
 	public static class DTSweep
 	{
@@ -19,20 +19,10 @@ namespace Poly2Tri
 			List<int> edges = new List<int>();
 			if (polygon != null)
 			{
-				List<Polygon> rings = new List<Polygon>(polygon.Holes);
-				rings.Insert(0, polygon);
-				foreach (Polygon ring in rings)
+				for (int i = 0; i < polygon.Points.Count; i++)
 				{
-					int first = ring == polygon ? 0 : points.Count;
-					if (ring != polygon)
-					{
-						points.AddRange(ring.Points);
-					}
-					for (int i = 0; i < ring.Points.Count; i++)
-					{
-						edges.Add(first + i);
-						edges.Add(first + (i + 1) % ring.Points.Count);
-					}
+					edges.Add(i);
+					edges.Add((i + 1) % polygon.Points.Count);
 				}
 			}
 			else if (t is ConstrainedPointSet)

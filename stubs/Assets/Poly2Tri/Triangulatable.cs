@@ -85,14 +85,13 @@ namespace Poly2Tri
 	}
 
 	/// <summary>
-	/// A simple polygon (its outline in order, either winding) with optional holes: triangulated
-	/// into triangles covering its inside.
+	/// A simple polygon (its outline in order, either winding): triangulated into triangles
+	/// covering its inside.
 	/// </summary>
 	public class Polygon : ITriangulatable
 	{
 		public IList<TriangulationPoint> Points { get; private set; }
 		public IList<DelaunayTriangle> Triangles { get; private set; }
-		public readonly List<Polygon> Holes = new List<Polygon>();
 
 		public Polygon(IEnumerable<PolygonPoint> points)
 		{
@@ -100,21 +99,12 @@ namespace Poly2Tri
 			Triangles = new List<DelaunayTriangle>();
 		}
 
-		public void AddHole(Polygon hole)
-		{
-			Holes.Add(hole);
-		}
-
 		/// <summary>
-		/// Even-odd test over the outline and the holes' outlines.
+		/// Even-odd test over the outline.
 		/// </summary>
 		public bool Contains(double x, double y)
 		{
 			bool inside = false;
-			foreach (Polygon ring in Holes)
-			{
-				inside ^= ring.Contains(x, y);
-			}
 			for (int i = 0, j = Points.Count - 1; i < Points.Count; j = i++)
 			{
 				TriangulationPoint a = Points[i], b = Points[j];

@@ -13,7 +13,6 @@ namespace PicoGames.QuickRopes
 	{
 		public class Link
 		{
-			public Rigidbody Rigidbody;
 			public Joint Joint;
 		}
 
@@ -44,7 +43,7 @@ namespace PicoGames.QuickRopes
 				joint.anchor = body.transform.InverseTransformPoint(previousPosition);
 				joint.autoConfigureConnectedAnchor = false;
 				joint.connectedAnchor = previous != null ? previous.transform.InverseTransformPoint(previousPosition) : previousPosition;
-				Links[i] = new Link { Rigidbody = body, Joint = joint };
+				Links[i] = new Link { Joint = joint };
 				previous = body;
 				previousPosition = body.transform.position;
 			}

@@ -7,14 +7,12 @@ public enum PlaceScreen
 }
 
 /// <summary>
-/// One notification: title, text, icon and kind, where on screen it goes and for how many seconds.
+/// One notification: title and text, where on screen it goes and for how many seconds.
 /// </summary>
 public class Notifier
 {
 	public string m_Title;
 	public string m_Text;
-	public Sprite m_Icon;
-	public NotifierType m_Type;
 	public PlaceScreen m_Place;
 	public float m_Time = 3f;
 
@@ -22,7 +20,5 @@ public class Notifier
 	{
 		m_Title = title;
 		m_Text = text;
-		m_Icon = icon;
-		m_Type = type;
 	}
 }
