@@ -339,21 +339,20 @@ namespace UnityEngine
             Vector3 b = ConnectedAnchorWorld;
             Vector3 gap = b - a;
             float distance = gap.magnitude;
-            float stretch = distance;
             if (distance < 1e-6f)
                 return;
             Vector3 dir = gap / distance;
             Vector3 otherVelocity = other != null ? other.PointVelocity(b) : Vector3.zero;
             float closing = Vector3.Dot(otherVelocity - body.PointVelocity(a), dir);
-            float force = springRate * stretch + damping * closing;
+            float force = springRate * distance + damping * closing;
             if (Breaks(Mathf.Abs(force)))
                 return;
             bool both = other != null && !other.isKinematic;
             float mass = body.EffectiveMass(a, dir);
             if (both)
                 mass = 1f / (1f / mass + 1f / Mathf.Max(1e-6f, other.EffectiveMass(b, dir)));
-            // No more than closes the stretch in one step, so stiff springs stay stable.
-            float most = mass * Mathf.Abs(stretch) / dt;
+            // No more than closes the gap in one step, so stiff springs stay stable.
+            float most = mass * distance / dt;
             float impulse = Mathf.Clamp(force * dt, -most, most);
             body.ApplyImpulse(dir * impulse, a);
             if (both)
