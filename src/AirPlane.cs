@@ -60,7 +60,9 @@ public class AirPlane : MonoBehaviour {
 		}
 		
 		if (trueSpeed >= liftOffSpeed) {
-			GetComponent<Rigidbody>().AddRelativeForce((Vector3.up * liftForce * mass * GetComponent<Rigidbody>().drag));
+			// Update runs more or less often than the physics step, so each frame adds its share of
+			// one step's lift.
+			GetComponent<Rigidbody>().AddRelativeForce((Vector3.up * liftForce * mass * GetComponent<Rigidbody>().drag) * Time.deltaTime / Time.fixedDeltaTime);
 		}
 		
 		if(!Input.GetKey(accelerationKey) && trueSpeed > 50.0f) {

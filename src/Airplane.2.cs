@@ -36,8 +36,8 @@ public class Airplane : MonoBehaviour {
 		// Yaw turns about world up, not the plane's up, so heading changes ignore bank.
 		rbody.AddTorque(0, horizontal * turnPower, 0, ForceMode.Acceleration);
 		// Signed angle about the nose from the target-roll up to the current up; its sign sets
-		// which way to roll.
-		float turnAngle = ValbeMex.GetSignedAngle(Quaternion.AngleAxis(targetRoll, transform.forward) * Vector3.up, transform.up, transform.forward);
+		// which way to roll. targetRoll is a rotation's z component, so its bank is 2 asin(z).
+		float turnAngle = ValbeMex.GetSignedAngle(Quaternion.AngleAxis(2 * Mathf.Asin(targetRoll) * Mathf.Rad2Deg, transform.forward) * Vector3.up, transform.up, transform.forward);
 		rbody.AddRelativeTorque(vertical * turnPower, 0, -Mathf.Sign(turnAngle) * ValbeMex.ExpoOut(0, rollPower, Mathf.Abs(turnAngle), 180), ForceMode.Acceleration);
 	}
 }

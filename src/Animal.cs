@@ -294,9 +294,8 @@ public class Animal : MonoBehaviour {
 			KeepVelocity vel = GetComponent<KeepVelocity>();
 			Destroy(vel);
 
-			// This reads ragdollBones without a null check, so a creature with an Entity needs a
-			// graphicParent.
-			Collider[] ragCollisions = ragdollBones.GetComponents<Collider>();
+			// A creature without a graphicParent has no ragdoll copy, so there is nothing to strip.
+			Collider[] ragCollisions = ragdollBones != null ? ragdollBones.GetComponents<Collider>() : new Collider[0];
 			for (int j = 0; j < ragCollisions.Length; j++) {
 				Destroy(ragCollisions[j]);
 			}

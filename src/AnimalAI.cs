@@ -33,6 +33,8 @@ public class AnimalAI : MonoBehaviour {
 
 	void OnDisable() {
 		targetSpot = null;
+		// Deactivating the object stops a running pause, so its guard is cleared here too.
+		doingBehaviorCheck = false;
 	}
 
 	void Update() {

@@ -21,8 +21,8 @@ public class ChopperHealthForDemoScene : MonoBehaviour {
 	
 	void OnCollisionEnter(Collision col) {
         // Only impacts with a relative speed above 15 count as crashes, and gentler touches are
-        // ignored.
-        if (col.relativeVelocity.magnitude > 15)
+        // ignored, as is every impact while a restart is already under way.
+        if (col.relativeVelocity.magnitude > 15 && !restartingNow)
         {
             DestroyChopper();
         }
@@ -73,7 +73,7 @@ public class ChopperHealthForDemoScene : MonoBehaviour {
 	
 	void OnTriggerEnter(Collider collider) {
 		//Reset the chopper position back to the spawn position if it collides with water or an out of bounds area//
-		if(collider.transform.tag == "WaterLevel" || collider.transform.tag == "OutOfBounds") {
+		if(!restartingNow && (collider.transform.tag == "WaterLevel" || collider.transform.tag == "OutOfBounds")) {
 			restartingNow = true;
 			// Water and out of bounds resets skip the explosion and the delay, and the controller
 			// is never disabled.

@@ -126,7 +126,8 @@ public class DestructionGroup : MonoBehaviour
             Kinematic = false;
             foreach (Destructible p in Parts)
             {
-                if (p.connectedToGround)
+                // The broken part no longer holds the group up.
+                if (p.connectedToGround && p != des)
                     Kinematic = true;
             }
             body.isKinematic = Kinematic;

@@ -127,11 +127,12 @@ public class Entity : MonoBehaviour
 		}
 		
 		foreach (MeshRenderer mr in GetComponentsInChildren<MeshRenderer>()) {
-			for (int i = 0; i < mr.sharedMaterials.Length; i++) {
-				// Writing to an element of the array returned by materials changes only that copy,
-				// so the renderer's material list may be left as it was.
-				mr.materials[i] = new Material(mr.sharedMaterials[i]);
+			Material[] materials = mr.sharedMaterials;
+			for (int i = 0; i < materials.Length; i++) {
+				materials[i] = new Material(materials[i]);
 			}
+			// The array is assigned back, since materials hands out a copy.
+			mr.materials = materials;
 		}
 
 		body = GetComponent<Rigidbody>();
@@ -502,10 +503,12 @@ public class Entity : MonoBehaviour
 			RtsCamera.Instance.EndFollow();
 		}
 		// PopUp entities never become Dead, so they can explode again and are never culled by the
-		// death timer.
+		// death timer; their health is refilled so they explode once each time it runs out.
 		if (InstructionType != InstructionType.PopUp) {
 			Dead = true;
 			DieTime = Time.time;
+		} else {
+			health = maxHealth;
 		}
 		GameSettings.Instance.statVehiclesDestroyed++;
 

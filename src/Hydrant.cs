@@ -24,6 +24,15 @@ public class Hydrant : MonoBehaviour {
         WaterAudioSource = UISounds.CreateAudioSource(transform, WaterClip, true);
     }
 
+    void OnDisable() {
+        // Ending the follow switches this off, even before a death reaches Update, so the water
+        // and its sound stop here.
+        if (Hose != null)
+            Hose.Off = true;
+        if (WaterAudioSource != null)
+            WaterAudioSource.Stop();
+    }
+
     void Update() {
         if (Ent.Dead) {
             HoseControlled.SetActive(false);

@@ -208,7 +208,8 @@ public class Max_CarAIControl : MonoBehaviour
             }
         }
 
-        // The car the RTS camera follows is never handbraked here, even with m_Driving off.
+        // The car the RTS camera follows is never handbraked here, even with m_Driving off; with no
+        // target it gets no input at all.
         bool ControlledCar = RtsCamera.Instance != null && RtsCamera.Instance.FollowTarget != null && RtsCamera.Instance.FollowTarget.gameObject == gameObject;
 
         if ( (m_Target == null || !m_Driving) && !ControlledCar )
@@ -217,7 +218,7 @@ public class Max_CarAIControl : MonoBehaviour
             // use handbrake to stop
             m_CarController.Move(0f, 0f, -1f, 1f);
         }
-        else
+        else if ( m_Target != null )
         {
             //Reversing
             if ( ReverseTime > Time.timeSinceLevelLoad )

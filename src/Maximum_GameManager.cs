@@ -188,7 +188,7 @@ public class Maximum_GameManager : MonoBehaviour
             LoadingScreen.gameObject.SetActive(true);
         }
 
-        yield return new WaitForSeconds(LoadingScreen.fadeSpeed);
+        yield return new WaitForSeconds(LoadingScreen != null ? LoadingScreen.fadeSpeed : 0f);
 
         // The level select scene loads without a visible percentage.
         bool HideProgress = (sceneName == "LevelSelect");
@@ -235,7 +235,7 @@ public class Maximum_GameManager : MonoBehaviour
 
                                     if ( LoadingScreen != null )
                                     {
-                                        LoadingScreen.SetLoadingText("");
+                                        LoadingScreen.SetLoadingText("LOADING " + loadProgress + "%");
                                     }
 
                                     yield return null;
@@ -250,8 +250,11 @@ public class Maximum_GameManager : MonoBehaviour
             while ( !async.isDone );
 
             // Fades out, then waits the same fadeSpeed before hiding the screen.
-            LoadingScreen.EndFade();
-            yield return new WaitForSeconds(LoadingScreen.fadeSpeed);
+            if ( LoadingScreen != null )
+            {
+                LoadingScreen.EndFade();
+                yield return new WaitForSeconds(LoadingScreen.fadeSpeed);
+            }
         }
         else
         {
@@ -285,7 +288,7 @@ public class Maximum_GameManager : MonoBehaviour
             LoadingScreen.gameObject.SetActive(true);
         }
 
-        yield return new WaitForSeconds(LoadingScreen.fadeSpeed);
+        yield return new WaitForSeconds(LoadingScreen != null ? LoadingScreen.fadeSpeed : 0f);
 
         if ( !staticVersion )
         {
@@ -342,8 +345,11 @@ public class Maximum_GameManager : MonoBehaviour
             // Holds "Loading 100%" for one second before fading.
             yield return new WaitForSeconds(1);
 
-            LoadingScreen.EndFade();
-            yield return new WaitForSeconds(LoadingScreen.fadeSpeed);
+            if ( LoadingScreen != null )
+            {
+                LoadingScreen.EndFade();
+                yield return new WaitForSeconds(LoadingScreen.fadeSpeed);
+            }
         }
         else
         {

@@ -42,6 +42,7 @@ public class Optimizer : MonoBehaviour
 	private List<GameObject> removeOnCull = new List<GameObject>(); // Goodbye forever
 	private List<GameObject> destructibles = new List<GameObject>();
 	private List<GameObject> entitys = new List<GameObject>();
+	private List<GameObject> longDistanceEntitys = new List<GameObject>();
 
 	//To put the objects back in their original condition when they are activated again
 	public struct CullBaggage
@@ -121,6 +122,7 @@ public class Optimizer : MonoBehaviour
 		ProcessCullingOf(CullTypes.RemoveOnCull, removeOnCull);
 		ProcessCullingOf(CullTypes.Destructible, destructibles);
 		ProcessCullingOf(CullTypes.Entity, entitys);
+		ProcessCullingOf(CullTypes.Entity_LongDistanceCull, longDistanceEntitys);
 	}
 
 	private void ProcessCullingOf(CullTypes cullType, List<GameObject> gobjectsList)
@@ -274,15 +276,16 @@ public class Optimizer : MonoBehaviour
 
 	private List<GameObject> GetGobjectsList(CullTypes cullType)
 	{
-		// Every entity kind shares one list, and only Cull tells them apart.
+		// Every entity kind but the long-distance one shares one list, culled at the Entity range.
 		switch (cullType)
 		{
 			case CullTypes.RemoveOnCull:
 				return removeOnCull;
 			case CullTypes.Destructible:
 				return destructibles;
-			case CullTypes.Entity:
 			case CullTypes.Entity_LongDistanceCull:
+				return longDistanceEntitys;
+			case CullTypes.Entity:
 			case CullTypes.FreeOnCull:
 			case CullTypes.PauseOnCull:
 				return entitys;
@@ -296,6 +299,16 @@ public class Optimizer : MonoBehaviour
 		for (int i = 0; i < destructibles.Count; i++)
 		{
 			EnableObject(destructibles[i]);
+		}
+		// Everything still culled is put back as ProcessCullingOf does when it comes in range.
+		foreach (var culled in cullBaggage)
+		{
+			if (culled.Key != null)
+			{
+				EnableObject(culled.Key);
+				culled.Value.ResetRbody();
+				culled.Value.ResetIcon();
+			}
 		}
 		Destroy(this);
 	}

@@ -428,7 +428,8 @@ public class Person : MonoBehaviour
 		// bullet spawns.
 		_anim.speed = 10;
 		yield return new WaitForSeconds(0.5f);
-		Vector3 targetPos = RtsCamera.Instance._followTarget.transform.position;
+		// The follow may have ended during the wait.
+		Vector3 targetPos = RtsCamera.Instance._followTarget != null ? RtsCamera.Instance._followTarget.transform.position : shootTarget;
 		GameObject Bullet = Instantiate(BulletPrefab) as GameObject;
 		Bullet.transform.position = GunEnd.transform.position;
 		Bullet.transform.LookAt(shootTarget);

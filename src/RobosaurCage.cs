@@ -47,8 +47,7 @@ public class RobosaurCage : MonoBehaviour
     }
     public void ResetGates()
     {
-        // Only resets the count and lights; a gate already passed has destroyed its own component
-        // and won't trigger again.
+        // Resets the count and lights, so the gates count again from the first.
         CurrentIndex = 0;
         for (int i = 0; i < Gates.Length; i++)
         {

@@ -26,7 +26,7 @@ public class RobosaurGate : MonoBehaviour
                 Source.PlayOneShot(Sound);
                 LightMesh.material = OnMaterial;
                 Cage.CurrentIndex++;
-                Destroy(this);
+                enabled = false;
             }
         }
     }

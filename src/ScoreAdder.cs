@@ -50,9 +50,9 @@ public class ScoreAdder : MonoBehaviour {
         if (type == types.BuildingSpecial)
         { points = 20; }
 
-        // Only Wall, Interior and Roof add score here; the other types get a point value but do
-        // nothing further.
-        if(type == types.Interior || type == types.Roof || type == types.Wall)
+        // Only Wall, Interior, Roof and the specials add score here; the other types get a point
+        // value but do nothing further.
+        if(type == types.Interior || type == types.Roof || type == types.Wall || type == types.BuildingSpecial || type == types.StreetSpecial)
         {
             // In none or Zen mode nothing is added and the component stays, so Update tries again
             // on the next frame.

@@ -71,10 +71,12 @@ public class TimeOfDayMatSwap : MonoBehaviour
 
 	/// <summary>
 	/// Running at Awake and again from TimeOfDay can swap each mesh twice, including a second
-	/// random pass.
+	/// random pass. A randomised TimeOfDay swaps the ones it lists itself once its slot is picked.
 	/// </summary>
 	void Awake()
 	{
-		Swap ();
+		TimeOfDay time = FindObjectOfType<TimeOfDay>();
+		if (time == null || !time.randomize || System.Array.IndexOf(time.forceSwaps, this) < 0)
+			Swap ();
 	}
 }

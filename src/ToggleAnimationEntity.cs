@@ -23,7 +23,7 @@ public class ToggleAnimationEntity : MonoBehaviour
 		{
 			// Presses that come while a clip is playing are ignored for the state, so it stays in
 			// step with the last clip started.
-			if (!animationComp.isPlaying)
+			if (animationComp != null && !animationComp.isPlaying)
 				isOn = !isOn;
 			throttleTriggered = true;
 			if (animationComp != null && onAnimationName != string.Empty && offAnimationName != string.Empty)

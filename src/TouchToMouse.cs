@@ -4,11 +4,10 @@ public class TouchToMouse : MonoBehaviour
 {
     private void Update()
     {
-        // This fires a ray using the position of the main camera
-        Ray camRay = Camera.main.ScreenPointToRay(Input.mousePosition);
-        // The ray comes from the mouse position, so every touch this frame hits the same object.
         foreach (Touch TouchControl in Input.touches)
         {
+            // This fires a ray from the main camera through the touch's position
+            Ray camRay = Camera.main.ScreenPointToRay(TouchControl.position);
             RaycastHit floorHit;
             if (Physics.Raycast(camRay, out floorHit))
             {

@@ -48,7 +48,9 @@ public class VRMonsterFeet : MonoBehaviour
 
         if (angle != 0)
         {
-            FeetRigidBody.angularVelocity = Time.fixedDeltaTime * angle * axis * (1 / Time.fixedDeltaTime);
+            // The angle is in degrees; like the velocity below, this turns the whole gap in one
+            // physics step.
+            FeetRigidBody.angularVelocity = angle * Mathf.Deg2Rad * axis * (1 / Time.fixedDeltaTime);
 
         }
 

@@ -133,14 +133,15 @@ namespace DestroyIt
                             var appliedForce = 1.0f - (dist / blastRadius);
 
                             // Set canBeObliterated to false temporarily so it isn't obliterated by this damage.
+                            var couldBeObliterated = hitObj.canBeObliterated;
                             hitObj.canBeObliterated = false;
 
                             // Do the damage and explosive effect
                             if (appliedForce > 0)
                                 hitObj.ApplyExplosiveDamage(effect.AdjustEffect(appliedForce));
 
-                            // Reset canBeOblitereated to true so the next damage can destroy it
-                            hitObj.canBeObliterated = true;
+                            // Put canBeObliterated back so the next damage can destroy it if it could before
+                            hitObj.canBeObliterated = couldBeObliterated;
                         }
                     }
 
@@ -151,8 +152,9 @@ namespace DestroyIt
                     {
                         // Distance from explosion
                         var dist = (transform.position - col.transform.position).magnitude;
-                        // 0-1 damage percent based on distance from explosion source
-                        var appliedForce = 1.0f - (dist / blastRadius);
+                        // 0-1 damage percent based on distance from explosion source; a transform
+                        // beyond the radius takes none
+                        var appliedForce = Mathf.Max(0f, 1.0f - (dist / blastRadius));
 
                         // Vehicle damage
                         col.gameObject.GetComponentInParent<Entity>().health -= appliedForce*10;

@@ -33,6 +33,7 @@ namespace DestroyIt
             // Done fading - destroy this.
             if (alphaFadeValue <= 0)
             {
+                Destroy(blackTexture);
                 Destroy(this);
             }
         }

@@ -56,8 +56,8 @@ namespace DestroyIt
                     material.SetFloat("_Sway", sway);
                 }
 
-                // Done swaying - destroy this script.
-                if (wind <= 0 && sway <= 0)
+                // Every material done swaying - destroy this script.
+                if (materials.TrueForAll(m => m.GetFloat("_Wind") <= 0 && m.GetFloat("_Sway") <= 0))
                 {
                     Destroy(this);
                 }

@@ -12,7 +12,7 @@ namespace DestroyIt
 	    private void Start()
 	    {
 	        // fix pink skybox here
-	        if (RenderSettings.skybox.HasProperty("_Blend"))
+	        if (RenderSettings.skybox != null && RenderSettings.skybox.HasProperty("_Blend"))
 	            RenderSettings.skybox.SetFloat("_Blend", 0f);
 
 	        Destroy(this);

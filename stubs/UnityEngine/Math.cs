@@ -29,6 +29,11 @@ namespace UnityEngine
             return (float)Math.Tan(f);
         }
 
+        public static float Asin(float f)
+        {
+            return (float)Math.Asin(f);
+        }
+
         public static float Atan2(float y, float x)
         {
             return (float)Math.Atan2(y, x);

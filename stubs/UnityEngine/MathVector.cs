@@ -276,6 +276,11 @@ namespace UnityEngine
             return new Vector2(a.x * d, a.y * d);
         }
 
+        public static implicit operator Vector3(Vector2 v)
+        {
+            return new Vector3(v.x, v.y, 0f);
+        }
+
         public bool Equals(Vector2 other)
         {
             return x.Equals(other.x) && y.Equals(other.y);

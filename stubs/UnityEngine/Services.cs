@@ -62,6 +62,7 @@ namespace UnityEngine
     public struct Touch
     {
         public TouchPhase phase { get; set; }
+        public Vector2 position { get; set; }
     }
 
     /// <summary>Input as Unity's input manager gives it; the host sets keys, buttons and axes.</summary>

@@ -97,6 +97,15 @@ public class DestructionTests
 		Assert.False(group.Kinematic);
 		EngineHost.Run(3f);
 		Assert.True(Part(0).transform.position.y < 0f);
+
+		// When its only grounded part breaks, the rest comes down too.
+		group = Building(new[] { 0f, 2f }, 0, 1f, true);
+		EngineHost.Frame();
+		Part(0).ApplyDamage(1000);
+		EngineHost.Frame();
+		Assert.False(group.Kinematic);
+		EngineHost.Run(3.5f);
+		Assert.True(Part(1).transform.position.y < 0f);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -142,7 +151,7 @@ public class DestructionTests
 		Person walker = null, seated = null;
 		Destructible near = null, far = null;
 		Rigidbody crate = null;
-		Entity car = null;
+		Entity car = null, bus = null;
 		EngineHost.Build(() =>
 		{
 			walker = Walker(new Vector3(3, 0, 0), false);
@@ -158,6 +167,11 @@ public class DestructionTests
 			van.AddComponent<Rigidbody>().useGravity = false;
 			car = van.AddComponent<Entity>();
 			car.enabled = false;
+			var coach = GameObject.CreatePrimitive(PrimitiveType.Cube);
+			coach.transform.position = new Vector3(-13, 0, 0);
+			coach.transform.localScale = Vector3.one * 8;
+			bus = coach.AddComponent<Entity>();
+			bus.enabled = false;
 		});
 		Entity.runAwake = true;
 		EngineHost.Frame();
@@ -177,6 +191,7 @@ public class DestructionTests
 		Assert.True(walker.OnFire);
 		Assert.True(crate.velocity.x > 0f);
 		Assert.Equal(95f, car.health, 3);
+		Assert.Equal(100f, bus.health);	// overlapping, but its centre is past the blast radius
 		Assert.True(car.GetComponent<Rigidbody>().velocity.z < -10f);	// 10 m/s added to the blast force
 		// The fire's damage does not reseed the game's random numbers.
 		float next = Random.value;
@@ -368,7 +383,7 @@ public class DestructionTests
 		var sky = new Material((Shader)null);
 		sky.SetFloat("_Blend", 0.7f);
 		RenderSettings.skybox = sky;
-		Material leaves = null, bark = null;
+		Material leaves = null, bark = null, twigs = null;
 		GameObject fader = null, flare = null, balloon = null, tree = null;
 		EngineHost.Build(() =>
 		{
@@ -385,7 +400,10 @@ public class DestructionTests
 			leaves.SetFloat("_Wind", 0.01f);
 			leaves.SetFloat("_Sway", 0.05f);
 			bark = new Material((Shader)null);	// no sway: left alone
-			tree.GetComponent<MeshRenderer>().sharedMaterials = new[] { leaves, bark };
+			twigs = new Material((Shader)null);
+			twigs.SetFloat("_Wind", 0);
+			twigs.SetFloat("_Sway", 0.08f);	// still swaying after the leaves stop
+			tree.GetComponent<MeshRenderer>().sharedMaterials = new[] { leaves, bark, twigs };
 			tree.AddComponent<FadeTreeSwaying>();
 		});
 		EngineHost.Frame();
@@ -406,6 +424,7 @@ public class DestructionTests
 		Assert.Null(fader.GetComponent<FadeIn>());
 		Assert.Null(tree.GetComponent<FadeTreeSwaying>());
 		Assert.Equal(0f, swaying[0].GetFloat("_Sway"));
+		Assert.Equal(0f, swaying[2].GetFloat("_Sway"));
 
 		string[] letters = { "a", "b", "c", "d" };
 		Assert.Equal(new[] { "a", "c" }, letters.RemoveAllAt(new[] { 1, 3 }));

@@ -431,13 +431,13 @@ public class ExtrasTests
 		Assert.True(hairA.activeSelf ^ hairB.activeSelf);
 		source.text = "43";
 		EarthMove.Instance.StartMove = true;
-		EngineHost.Mouse(new Vector3(Screen.width / 2f, Screen.height / 2f));
-		EngineHost.Touches(new Touch { phase = TouchPhase.Began });
+		Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+		EngineHost.Mouse(centre);
+		EngineHost.Touches(new Touch { phase = TouchPhase.Began, position = centre });
 		EngineHost.Frame();
-		EngineHost.Touches(new Touch { phase = TouchPhase.Stationary });
+		EngineHost.Touches(new Touch { phase = TouchPhase.Stationary, position = centre });
 		EngineHost.Frame();
-		EngineHost.Mouse(Vector3.zero);
-		EngineHost.Touches(new Touch { phase = TouchPhase.Began });	// off the button
+		EngineHost.Touches(new Touch { phase = TouchPhase.Began });	// off the button, with the mouse still on it
 		EngineHost.Frames(2);
 		EngineHost.Touches();
 		Assert.Equal(1, Object.FindObjectOfType<Clicks>().Count);

@@ -174,7 +174,11 @@ public class FlyingTests
 		Assert.True(RunUntil(() => !c.enabled, 8f));
 		AudioSource crash = ent.transform.Find("EngineCrash").GetComponent<AudioSource>();
 		Assert.True(crash.isPlaying && crash.pitch >= 0.8f && crash.pitch <= 1.2f);
-		Assert.NotNull(GameObject.Find("Boom(Clone)"));
+		// A second hard hit while it waits to restart neither explodes nor restarts it again.
+		body.position += Vector3.up * 2;
+		body.velocity = Vector3.down * 30;
+		Frames(5);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Boom(Clone)");
 		Run(2.05f);
 		Assert.True(body.isKinematic && c.enabled && ent.transform.rotation == Quaternion.identity);
 		Assert.True(Vector3.Distance(body.position, new Vector3(0, 1.5f, 0)) < 0.1f);
@@ -299,8 +303,39 @@ public class FlyingTests
 		Frames(2);
 		Assert.True(Field<float>(jet, "thrust") < 50 * body.mass);
 		Key(KeyCode.W, false);
+		// Brakes level and under its top speed, where thrust is not set back to full.
+		ent.transform.rotation = Quaternion.identity;
+		body.angularVelocity = Vector3.zero;
+		body.velocity = Vector3.forward * 20;
 		Key(KeyCode.Space, true);
 		Assert.True(RunUntil(() => Field<float>(jet, "thrust") == 0, 5f));
+		Assert.Empty(Exceptions);
+	}
+
+	[Theory]
+	[InlineData(typeof(AirPlane))]
+	[InlineData(typeof(AirPlane_Old))]
+	public void FlyingJetLiftsAsMuchAtAnyFrameRate(Type type)
+	{
+		var heights = new List<float>();
+		try
+		{
+			foreach (float frame in new[] { 1f / 25, 1f / 200 })
+			{
+				Entity ent = Level(() => MakeEntity("Jet", new Vector3(0, 10, 0), 100, new Vector3(2, 1, 6), type));
+				Set(ent.GetComponent(type), "JetClip", Clip("Jet"));
+				FrameTime = frame;
+				Set(ent.GetComponent(type), "thrust", 5000f);	// holds 25 forward, past lift-off
+				ent.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 25);
+				Run(0.5f);
+				heights.Add(ent.transform.position.y);
+			}
+		}
+		finally
+		{
+			FrameTime = 1f / 60;
+		}
+		Assert.InRange(heights[1], heights[0] * 0.9f, heights[0] * 1.1f);
 		Assert.Empty(Exceptions);
 	}
 
@@ -323,6 +358,7 @@ public class FlyingTests
 		Axis("Horizontal", 1);
 		Run(0.3f);
 		Assert.True(body.angularVelocity.y > 3);
+		Assert.True(Angle(ent.transform.eulerAngles.z) < -3);	// banks into the turn
 		Axis("Horizontal", -1);
 		Run(0.3f);
 		Assert.True(body.angularVelocity.y < -3);

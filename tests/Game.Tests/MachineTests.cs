@@ -201,6 +201,10 @@ public class MachineTests
 		Assert.Equal(1, cage.CurrentIndex);
 		visit(2);
 		Assert.False(cage.Opened);
+		// Reset, the gates count again from the first.
+		cage.ResetGates();
+		visit(1);
+		visit(2);
 		visit(3);
 		Assert.True(cage == null);
 		Assert.True(GameObject.Find("Caged").GetComponent<Entity>().enabled);
@@ -326,6 +330,12 @@ public class MachineTests
 		Hold("Firegun Gamepad", 0.5f, 0.05f);
 		Assert.True(hose.Off);
 		Assert.False(water.isPlaying || hydrant.IsScary || sound.isPlaying);
+		// Killed while spraying, it stops spraying.
+		Button("Firegun", true);
+		Run(0.1f);
+		hydrant.health = 0;
+		Run(0.1f);
+		Assert.True(hydrant.Dead && hose.Off && !water.isPlaying);
 		Assert.Empty(Exceptions);
 	}
 
@@ -660,6 +670,14 @@ public class MachineTests
 		Assert.Equal(20, GameSettings.Instance.Score);
 		Assert.Equal("+20", Object.FindObjectOfType<ObjectLabel>().GetComponent<GUIText>().text);
 		Assert.Null(e.GetComponent<Animal>());
+
+		// One without graphics has no ragdoll, and still dies and scores.
+		Animal bare = Level(() => { Animal a = Dog(); a.graphicParent = null; return a; });
+		Maximum_GameManager.Instance.CurrentMode = SelectedMode.Classic;
+		B(bare).position += Vector3.down * 40;
+		Frame();
+		Assert.True(bare.dead && bare.GetComponent<Entity>().Dead);
+		Assert.Equal(20, GameSettings.Instance.Score);
 		Assert.Empty(Exceptions);
 	}
 }

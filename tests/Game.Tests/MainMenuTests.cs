@@ -42,6 +42,12 @@ public class MainMenuTests
 		EngineHost.Run(1f);
 		Assert.Equal(0f, fade.color.a);
 		Assert.False(Maximum_GameManager.Instance.LoadingScreen.gameObject.activeSelf);
+
+		// Without a loading screen the load still runs.
+		Maximum_GameManager.Instance.LoadingScreen = null;
+		Maximum_GameManager.Instance.StartCoroutine("LoadScene", "MainMenu");
+		Assert.True(EngineHost.RunUntil(() => EngineHost.ActiveScene == "MainMenu", 5f));
+		EngineHost.Run(1f);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

@@ -368,11 +368,13 @@ public class PopulationTests
 			s.VehiclePrefab = Resources.Load<GameObject>("Vehicles/Sedan");
 			return s;
 		};
+		bool randomize = false;
 		EngineHost.Scene("Night", () =>
 		{
 			MakeEngine();
 			TimeOfDay time = new GameObject("TimeOfDay").AddComponent<TimeOfDay>();
 			time.timeSlot = 3;
+			time.randomize = randomize;
 			time.skyDome = Painted(new GameObject("Sky"), Mat("Sky"));
 			time.sunlight = new GameObject("Sunlight").AddComponent<Light>();
 			GameObject[] sky = { time.sun = new GameObject("Sun"), time.moon = new GameObject("Moon"), time.stars1 = new GameObject("Stars1"), time.stars2 = new GameObject("Stars2") };
@@ -403,6 +405,13 @@ public class PopulationTests
 		Assert.Null(sedan.GetComponent<CarTraffic>());
 		Assert.Equal(new Vector3(20, 0, 0), GameObject.Find("Bike(Clone)").transform.position);
 		Assert.Equal(2, All<Entity>().Length);
+
+		// Set to night but randomised to day, the windows keep their day material.
+		randomize = true;
+		EngineHost.LoadScene("Night");
+		EngineHost.Frame();
+		Assert.NotEqual(3, Object.FindObjectOfType<TimeOfDay>().timeSlot);
+		Assert.Equal(new[] { day, brick }, GameObject.Find("Windows/Pane").GetComponent<MeshRenderer>().sharedMaterials);
 		Assert.Empty(EngineHost.Exceptions);
 
 		// Without an Engine a spawner turns itself off and spawns nothing.

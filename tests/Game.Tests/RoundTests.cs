@@ -210,6 +210,17 @@ public class RoundTests
 		EngineHost.Run(1.1f);
 		EngineHost.Tap("Fire1");
 		Assert.False(cam.IsFollowing);
+
+		// A pop-up machine explodes once each time its health runs out.
+		int destroyed = GameSettings.Instance.statVehiclesDestroyed;
+		Machine("PopUp", new Vector3(-20, 1, 0));
+		Entity popUp = GameObject.Find("PopUp").GetComponent<Entity>();
+		popUp.InstructionType = InstructionType.PopUp;
+		EngineHost.Frame();
+		popUp.health = 0;
+		EngineHost.Frames(3);
+		Assert.Equal(destroyed + 1, GameSettings.Instance.statVehiclesDestroyed);
+		Assert.False(popUp.Dead);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -276,6 +287,23 @@ public class RoundTests
 		Assert.Equal(30f, icon.eulerAngles.y, 1);
 		Transform minimap = Object.FindObjectOfType<Minimap>().transform;
 		Assert.Equal(new Vector3(RtsCamera.Instance.LookAt.x, 40, 0), minimap.position);
+
+		// A long-distance object in view comes back within 1000.
+		GameObject tower = new GameObject("Tower");
+		tower.transform.position = new Vector3(0, 1, 1200);
+		Optimizer.ins.AddToOptimizersDomain(Optimizer.CullTypes.Entity_LongDistanceCull, tower);
+		EngineHost.Frame();
+		Assert.False(tower.activeSelf);
+		tower.transform.position = new Vector3(0, 1, 500);
+		EngineHost.Frame();
+		Assert.True(tower.activeSelf);
+		// Stopping the Optimizer puts back what it has culled.
+		far.transform.position = new Vector3(300, 1, 0);
+		EngineHost.Frames(2);
+		Assert.False(far.activeSelf);
+		Optimizer.ins.Destroy();
+		Assert.True(far.activeSelf);
+		Assert.Same(far.transform, icon.parent);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -395,6 +423,10 @@ public class RoundTests
 		Object.Destroy(roof.gameObject);
 		EngineHost.Frame();
 		Assert.Equal(24, settings.Score);
+		Add<ScoreAdder>("Statue").type = ScoreAdder.types.BuildingSpecial;
+		EngineHost.Frame();
+		Assert.Equal(84, settings.Score);
+		Assert.Equal(1, settings.statSpecialsDestroyed);
 		EngineHost.Tap("Fire1");
 		EngineHost.Run(0.6f);
 		Assert.Equal(1, settings.scoreMultiplier);

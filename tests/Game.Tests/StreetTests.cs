@@ -381,8 +381,17 @@ public class StreetTests
 		Run(0.6f);
 		Assert.NotNull(GameObject.Find("Bullet(Clone)"));
 
+		// A shot taken just before leaving still goes off, and the animator gets its speed back.
+		System.Func<int> shots = () => Object.FindObjectsOfType<Transform>().Count(t => t.name == "Bullet(Clone)");
+		int before = shots();
+		Axis("Gamepad Accelerate", 1);
+		Frame();
+		Axis("Gamepad Accelerate", 0);
 		Tap("Exit Vehicle");
 		Assert.True(!human.enabled && guy.GetComponent<Walker>().enabled && guy.GetComponent<Rigidbody>() == null);
+		Run(0.6f);
+		Assert.Equal(before + 1, shots());
+		Assert.Equal(1f, guy.GetComponentInChildren<Animator>().speed);
 		RtsCamera.Instance.Follow(guy.transform);
 		guy.transform.position += Vector3.up * 30;
 		Run(4f);
@@ -464,6 +473,12 @@ public class StreetTests
 		Run(4f);
 		Assert.False(calm.isScared || attacker.isAttacking || siren.activeSelf);
 		Assert.Equal(200f, calm.GetComponent<CarController>().MaxSpeed);
+
+		// Followed with no target (its rammer gone and no waypoint), it is given no input and does not fail.
+		Field<List<CustomVehicleWaypoint>>(Engine.Instance, "AllVehicleWaypoints").Clear();
+		attacker.SetTarget(null);
+		RtsCamera.Instance.Follow(attacker.transform);
+		Run(0.5f);
 		Assert.Empty(Exceptions);
 	}
 
