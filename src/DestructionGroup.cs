@@ -99,9 +99,9 @@ public class DestructionGroup : MonoBehaviour
         }
         massCenter /= totalmass;
         body.centerOfMass = body.transform.InverseTransformPoint(massCenter);
+        body.mass = totalmass;
         if (body.mass < 10f)
             body.mass = 10f;
-        body.mass = totalmass;
     }
 
 

@@ -132,6 +132,13 @@ public class Optimizer : MonoBehaviour
 			//If the object no longer exists
 			if (gobjectsList[i] == null)
 			{
+				// Its icons wait under the optimizer for an object that is gone.
+				if (cullBaggage.ContainsKey(gobjectsList[i]))
+				{
+					foreach (MinimapIconUp icon in cullBaggage[gobjectsList[i]].icons)
+						Destroy(icon.gameObject);
+					cullBaggage.Remove(gobjectsList[i]);
+				}
 				// Stepping the index back keeps the next element from being skipped after a
 				// removal.
 				gobjectsList.RemoveAt(i);
@@ -167,6 +174,12 @@ public class Optimizer : MonoBehaviour
 						// they fall out of range.
 						if (cullType == CullTypes.RemoveOnCull)
 						{
+							// Its icons go back under it, to be destroyed with it.
+							if (cullBaggage.ContainsKey(gobjectsList[i]))
+							{
+								cullBaggage[gobjectsList[i]].ResetIcon();
+								cullBaggage.Remove(gobjectsList[i]);
+							}
 							Destroy(gobjectsList[i]);
 							gobjectsList.RemoveAt(i);
 							i--;

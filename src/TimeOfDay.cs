@@ -57,8 +57,8 @@ public class TimeOfDay : MonoBehaviour
 
 			sunlight.intensity = dayBrightness;
 
-			// Each swapper is called again here, after timeSlot is final, because its own Awake
-			// may have read an older value.
+			// Each listed swapper is called here, after timeSlot is final; its own Awake leaves it to
+			// this.
 			foreach(TimeOfDayMatSwap t in forceSwaps)
 			{
 				t.Swap();

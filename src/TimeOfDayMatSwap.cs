@@ -70,13 +70,13 @@ public class TimeOfDayMatSwap : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Running at Awake and again from TimeOfDay can swap each mesh twice, including a second
-	/// random pass. A randomised TimeOfDay swaps the ones it lists itself once its slot is picked.
+	/// A TimeOfDay swaps the ones it lists itself once its slot is final, so only the others swap
+	/// here and no mesh gets a second random pass.
 	/// </summary>
 	void Awake()
 	{
 		TimeOfDay time = FindObjectOfType<TimeOfDay>();
-		if (time == null || !time.randomize || System.Array.IndexOf(time.forceSwaps, this) < 0)
+		if (time == null || System.Array.IndexOf(time.forceSwaps, this) < 0)
 			Swap ();
 	}
 }

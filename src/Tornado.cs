@@ -148,7 +148,9 @@ public class Tornado : MonoBehaviour
 					}
 					else
 					{
-						nonRbodyDestructibles.Add (d);
+						// Several colliders or zones find the same destructible; it is damaged once.
+						if (!nonRbodyDestructibles.Contains (d))
+							nonRbodyDestructibles.Add (d);
 					}
 				}
 				else

@@ -33,7 +33,12 @@ public static class ValbeMex
 	public static float ExpoInOut(float from, float to, float currentTime, float duration)
 	{
 		float c = to - from;
-		return (c) * Mathf.Pow(2, 10 * (currentTime / duration - 1)) + from;
+		float t = currentTime / duration;
+		if (t == 0 || t == 1)
+			return c * t + from;
+		if (t < 0.5f)
+			return (c) * Mathf.Pow(2, 20 * t - 10) / 2 + from;
+		return (c) * (2 - Mathf.Pow(2, -20 * t + 10)) / 2 + from;
 	}
 
 	public static float ExpoOut(float from, float to, float currentTime, float duration)

@@ -19,10 +19,10 @@ public class WaterCube : MonoBehaviour
             Splash.Play();
             // Detached so the splash outlives this cube, which is destroyed after 0.1 s.
             Splash.transform.parent = null;
+            Destroy(Splash.gameObject, 1f);
         }
         
     
-		Destroy(Splash, 1f);
 		Destroy(gameObject, 0.1f);
     }
 }
