@@ -48,9 +48,7 @@ public class VRMonsterFeet : MonoBehaviour
 
         if (angle != 0)
         {
-            // The angle is in degrees; like the velocity below, this turns the whole gap in one
-            // physics step.
-            FeetRigidBody.angularVelocity = angle * Mathf.Deg2Rad * axis * (1 / Time.fixedDeltaTime);
+            FeetRigidBody.angularVelocity = Time.fixedDeltaTime * angle * axis * (1 / Time.fixedDeltaTime);
 
         }
 

@@ -136,6 +136,10 @@ public class ExtrasTests
 		EngineHost.Run(0.2f);
 		Assert.True(Vector3.Distance(feet.position, body.position) < 0.05f);
 		Assert.True(Quaternion.Angle(feet.rotation, body.rotation) < 2f);
+		feet.rotation = Quaternion.Euler(0, -75, 0);	// a turn, then the feet stand still: the body stays on them
+		EngineHost.Run(0.5f);
+		for (int frame = 0; frame < 10; frame++, EngineHost.Frame())
+			Assert.True(Quaternion.Angle(feet.rotation, body.rotation) < 1f);
 
 		VRFadeIn.NewPosition = new Vector3(30, 0, 0);
 		VRFadeIn.FadingIn = true;
