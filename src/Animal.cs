@@ -99,7 +99,7 @@ public class Animal : MonoBehaviour {
 		if (graphicParent != null) {
 			// Builds a physics-free copy of the graphics at start so Die can swap it in; the live
 			// graphic keeps only its root collider, no joints and no rigidbodies.
-			ragdollBones = Instantiate(graphicParent, graphicParent.transform.position, graphicParent.transform.rotation) as GameObject;
+			ragdollBones = Instantiate(graphicParent, graphicParent.transform.position, graphicParent.transform.rotation);
 			ragdollBones.transform.parent = graphicParent.transform.parent;
 			ragdollBones.transform.localScale = graphicParent.transform.localScale;
 			Destroy(ragdollBones.GetComponentInChildren<Animator>());
@@ -392,7 +392,7 @@ public class Animal : MonoBehaviour {
 	}
 
 	private void DoFX(ParticleSystem effect) {
-		ParticleSystem effectInstance = ((GameObject) Instantiate(effect.gameObject, effect.transform.position, effect.transform.rotation)).GetComponent<ParticleSystem>();
+		ParticleSystem effectInstance = Instantiate(effect.gameObject, effect.transform.position, effect.transform.rotation).GetComponent<ParticleSystem>();
 		effectInstance.gameObject.SetActive(true);
 		// Looping effects are never destroyed here; the coroutine runs on Engine so it survives
 		// this script's removal.

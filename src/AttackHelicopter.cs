@@ -53,7 +53,7 @@ public class AttackHelicopter : MonoBehaviour
                 Missiles[FireIndex].SetActive(false);
 
                 //Fire Missile
-                var missile = Instantiate(MissilePrefab, Missiles[FireIndex].transform.position, Missiles[FireIndex].transform.rotation) as GameObject;
+                var missile = Instantiate(MissilePrefab, Missiles[FireIndex].transform.position, Missiles[FireIndex].transform.rotation);
                 missile.GetComponent<Rigidbody>().AddForce(missile.transform.forward * bulletVelocity, ForceMode.VelocityChange);
 
                 //Disable Collision

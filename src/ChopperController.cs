@@ -139,7 +139,7 @@ public class ChopperController : MonoBehaviour
 
         if (GroundSmoke)
         {
-            _groundSmoke = (ParticleEmitter)Instantiate(GroundSmoke, Vector3.zero, Quaternion.identity);
+            _groundSmoke = Instantiate(GroundSmoke, Vector3.zero, Quaternion.identity);
         }
 
         // The idle and hard loops are created only after engineBootTime, so until then Sounds
