@@ -291,8 +291,7 @@ public class Animal : MonoBehaviour {
 			if (bodyCollider != null)
 				Destroy(bodyCollider);
 
-			KeepVelocity vel = GetComponent<KeepVelocity>();
-			Destroy(vel);
+			Destroy(GetComponent<KeepVelocity>());
 
 			// A creature without a graphicParent has no ragdoll copy, so there is nothing to strip.
 			Collider[] ragCollisions = ragdollBones != null ? ragdollBones.GetComponents<Collider>() : new Collider[0];

@@ -397,8 +397,7 @@ public class Engine : MonoBehaviour
 	
 	public PedestrianNode GetRandomNode()
 	{
-		int newStartIndex = Random.Range(0, AllPedNodes.Count);
-		return AllPedNodes[newStartIndex];
+		return AllPedNodes[Random.Range(0, AllPedNodes.Count)];
 	}
 
 	public void Pause()
