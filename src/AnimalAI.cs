@@ -143,11 +143,11 @@ public class AnimalAI : MonoBehaviour {
 		}
 	}
 
-	public bool CheckScareDistance(Vector3 Position, Vector3 Player) {
+	public bool CheckScareDistance(Vector3 threatPosition, Vector3 ownPosition) {
 		
 		// A square test, not a circle: a threat 9 away on both x and z still scares at the default
 		// 10.
-		if (Mathf.Abs(Position.x - Player.x) < scareDistance && Mathf.Abs(Position.z - Player.z) < scareDistance)
+		if (Mathf.Abs(threatPosition.x - ownPosition.x) < scareDistance && Mathf.Abs(threatPosition.z - ownPosition.z) < scareDistance)
 			return true;
 		else
 			return false;
