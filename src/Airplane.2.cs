@@ -20,12 +20,12 @@ public class Airplane : MonoBehaviour {
 	
 	void FixedUpdate() {
 		//read inputs
-		bool f1 = Input.GetButton("Fire1");
+		bool accelerate = Input.GetButton("Fire1");
 		float horizontal = Input.GetAxis("Horizontal");
 		float vertical = Input.GetAxis("Vertical");
 
 		//acceleration
-		rbody.AddForce(transform.forward * (f1 ? 1 : 0) * accelPower, ForceMode.Acceleration);
+		rbody.AddForce(transform.forward * (accelerate ? 1 : 0) * accelPower, ForceMode.Acceleration);
 
 		//banking
 		if(horizontal != 0)

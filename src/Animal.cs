@@ -142,17 +142,17 @@ public class Animal : MonoBehaviour {
 
 			bottomOfCollider = bodyCollider.bounds.center + Vector3.down * bodyCollider.bounds.extents.y;
 
-			Vector2 xyCurrentVelocity = new Vector2(rbody.velocity.x, rbody.velocity.z);
-			anim.SetFloat("xzVelocity", xyCurrentVelocity.magnitude);
+			Vector2 xzVelocity = new Vector2(rbody.velocity.x, rbody.velocity.z);
+			anim.SetFloat("xzVelocity", xzVelocity.magnitude);
 			anim.SetBool("onGround", onGround);
 
 			AnimatorStateInfo animState = anim.GetCurrentAnimatorStateInfo(0);
 			float speedValue = 0;
 
 			if (animState.IsName("Walk"))
-				speedValue = xyCurrentVelocity.magnitude * walkSpeedFactor;
+				speedValue = xzVelocity.magnitude * walkSpeedFactor;
 			else if (animState.IsName("Running"))
-				speedValue = xyCurrentVelocity.magnitude * runSpeedFactor;
+				speedValue = xzVelocity.magnitude * runSpeedFactor;
 			else
 				speedValue = 1;
 			// Clamped so a slow walk never plays the animation below half speed.

@@ -38,14 +38,14 @@ public class DestructionGroup : MonoBehaviour
                     foreach (Collider othercollider in other.GetComponentsInChildren<Collider>())
                     {
                         // Expand both sets of bounds the same so a gap between things being touching doesn't considered being separate objects.
-                        Bounds bounds1 = partcollider.bounds;
+                        Bounds partBounds = partcollider.bounds;
                         // Expand grows the total size, so each box gains 0.75 per side; pieces up
                         // to 1.5 units apart still count as touching.
-                        bounds1.Expand(1.5f);
-                        Bounds bounds2 = othercollider.bounds;
-                        bounds2.Expand(1.5f);
+                        partBounds.Expand(1.5f);
+                        Bounds otherBounds = othercollider.bounds;
+                        otherBounds.Expand(1.5f);
 
-                        if (bounds1.Intersects(bounds2))
+                        if (partBounds.Intersects(otherBounds))
                             touching = true;
 
                         if (touching)

@@ -347,8 +347,8 @@ public class Engine : MonoBehaviour
 					continue;
 				if (!rb.isKinematic && rb.transform.root.GetComponent<DestructionGroup>()==null  && rb.transform.root.GetComponentInChildren<NewtonVR.NVRInteractableItem>() == null)
 				{
-					NewtonVR.NVRInteractableItem component = rb.gameObject.AddComponent<NewtonVR.NVRInteractableItem>();
-					component.CanAttach=true;
+					NewtonVR.NVRInteractableItem interactable = rb.gameObject.AddComponent<NewtonVR.NVRInteractableItem>();
+					interactable.CanAttach=true;
 				}
 			}
 
