@@ -294,9 +294,9 @@ public class Animal : MonoBehaviour {
 			Destroy(GetComponent<KeepVelocity>());
 
 			// A creature without a graphicParent has no ragdoll copy, so there is nothing to strip.
-			Collider[] ragCollisions = ragdollBones != null ? ragdollBones.GetComponents<Collider>() : new Collider[0];
-			for (int j = 0; j < ragCollisions.Length; j++) {
-				Destroy(ragCollisions[j]);
+			Collider[] ragdollColliders = ragdollBones != null ? ragdollBones.GetComponents<Collider>() : new Collider[0];
+			for (int j = 0; j < ragdollColliders.Length; j++) {
+				Destroy(ragdollColliders[j]);
 			}
 		}
 		

@@ -53,18 +53,18 @@ public class CockpitCam : MonoBehaviour {
 		if(!freecam) {//Normal camera//
 			// The yaw target is the gyro tilt, capped at 10 degrees either way before the
 			// multiplier, plus the look offset from CockpitLook, which is 0 outside free look.
-			Quaternion newRotation = Quaternion.Euler(0.0f, tiltAngle * tiltCameraMultiplier + RotationX, 0.0f);
-			transform.localRotation = Quaternion.Slerp (transform.localRotation, newRotation, Time.deltaTime * 5);
+			Quaternion yawRotation = Quaternion.Euler(0.0f, tiltAngle * tiltCameraMultiplier + RotationX, 0.0f);
+			transform.localRotation = Quaternion.Slerp (transform.localRotation, yawRotation, Time.deltaTime * 5);
 			
-			Quaternion newRotation2 = Quaternion.Euler(-RotationY, 0.0f, yawAngle * tiltCameraMultiplier);
-			transform.localRotation = Quaternion.Slerp (transform.localRotation, newRotation2, Time.deltaTime * 5);
+			Quaternion pitchRollRotation = Quaternion.Euler(-RotationY, 0.0f, yawAngle * tiltCameraMultiplier);
+			transform.localRotation = Quaternion.Slerp (transform.localRotation, pitchRollRotation, Time.deltaTime * 5);
 		} else {//Free camera//
-			Quaternion newRotation = Quaternion.Euler(0.0f, RotationX, 0.0f);
+			Quaternion yawRotation = Quaternion.Euler(0.0f, RotationX, 0.0f);
 			// Free look eases at a fifth of the normal rate and ignores the chopper's tilt.
-			transform.localRotation = Quaternion.Slerp (transform.localRotation, newRotation, Time.deltaTime);
+			transform.localRotation = Quaternion.Slerp (transform.localRotation, yawRotation, Time.deltaTime);
 			
-			Quaternion newRotation2 = Quaternion.Euler(-RotationY, 0.0f, 0.0f);
-			transform.localRotation = Quaternion.Slerp (transform.localRotation, newRotation2, Time.deltaTime);
+			Quaternion pitchRollRotation = Quaternion.Euler(-RotationY, 0.0f, 0.0f);
+			transform.localRotation = Quaternion.Slerp (transform.localRotation, pitchRollRotation, Time.deltaTime);
 		}	
 		
 		// Vertical input moves the target height by up to 5 units times the multiplier.
