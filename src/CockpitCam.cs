@@ -14,7 +14,7 @@ public class CockpitCam : MonoBehaviour {
 	
 	//Below are used in the movement of the camera attachment//
 	private float tiltAngle;
-	private float yawAngle;
+	private float rollAngle;
 	private float camHeight;
 	private float defCamHeight;
 	private CockpitLook cockpitCamera;
@@ -47,7 +47,7 @@ public class CockpitCam : MonoBehaviour {
 		
 		//Variables that affect the camera's rotation//
 		tiltAngle = Mathf.Lerp(tiltAngle, Mathf.Clamp(chopperScript.gyro, -10, 10), Time.deltaTime);
-		yawAngle = Mathf.Lerp(yawAngle, Mathf.Clamp(chopperScript.gyro, -10, 10), Time.deltaTime);
+		rollAngle = Mathf.Lerp(rollAngle, Mathf.Clamp(chopperScript.gyro, -10, 10), Time.deltaTime);
 		
 		//Rotate the camera rig based on which camera we are using//
 		if(!freecam) {//Normal camera//
@@ -56,7 +56,7 @@ public class CockpitCam : MonoBehaviour {
 			Quaternion yawRotation = Quaternion.Euler(0.0f, tiltAngle * tiltCameraMultiplier + RotationX, 0.0f);
 			transform.localRotation = Quaternion.Slerp (transform.localRotation, yawRotation, Time.deltaTime * 5);
 			
-			Quaternion pitchRollRotation = Quaternion.Euler(-RotationY, 0.0f, yawAngle * tiltCameraMultiplier);
+			Quaternion pitchRollRotation = Quaternion.Euler(-RotationY, 0.0f, rollAngle * tiltCameraMultiplier);
 			transform.localRotation = Quaternion.Slerp (transform.localRotation, pitchRollRotation, Time.deltaTime * 5);
 		} else {//Free camera//
 			Quaternion yawRotation = Quaternion.Euler(0.0f, RotationX, 0.0f);

@@ -216,9 +216,9 @@ public class FlyingTests
 		CockpitCam cam = ent.GetComponentInChildren<CockpitCam>();
 		CockpitLook look = cam.GetComponent<CockpitLook>();
 		Run(0.3f);
-		Assert.Equal(Field<float>(cam, "tiltAngle"), Field<float>(cam, "yawAngle"));	// both ease toward the bank
+		Assert.Equal(Field<float>(cam, "tiltAngle"), Field<float>(cam, "rollAngle"));	// both ease toward the bank
 		Run(2f);
-		Assert.InRange(Field<float>(cam, "yawAngle"), -9.5f, -7.5f);	// -10 reached in steps
+		Assert.InRange(Field<float>(cam, "rollAngle"), -9.5f, -7.5f);	// -10 reached in steps
 		Assert.InRange(cam.GetComponent<Camera>().fieldOfView, 65f, 74f);	// easing toward 3 x 25
 
 		Axis("Horizontal2", 1);
