@@ -181,8 +181,8 @@ public class Entity : MonoBehaviour
 		// has one.
 		if (Engine.Instance.GameType == GameType.VR && body != null) {
 			if (gameObject.GetComponentInChildren<NewtonVR.NVRInteractableItem>() == null) {
-				var nooz = gameObject.AddComponent<NewtonVR.NVRInteractableItem>();
-				nooz.CanAttach = true;
+				var interactable = gameObject.AddComponent<NewtonVR.NVRInteractableItem>();
+				interactable.CanAttach = true;
 			}
 		}
 	}
@@ -429,9 +429,9 @@ public class Entity : MonoBehaviour
 		}
 
 		if (overrideEffect != null) {
-			GameObject obj = (GameObject)Instantiate(overrideEffect);
-			obj.transform.parent = transform;
-			obj.transform.localPosition = Vector3.zero;
+			GameObject effect = (GameObject)Instantiate(overrideEffect);
+			effect.transform.parent = transform;
+			effect.transform.localPosition = Vector3.zero;
 		}
 
 		// Counts each entity once for the override stat, however often it is followed.
@@ -512,14 +512,14 @@ public class Entity : MonoBehaviour
 		}
 		GameSettings.Instance.statVehiclesDestroyed++;
 
-		var invisos = GetComponentsInChildren<InCar>(true);
-		foreach (InCar guy in invisos) {
+		var seatedPeople = GetComponentsInChildren<InCar>(true);
+		foreach (InCar guy in seatedPeople) {
 			guy.Die(Vector3.zero);
 		}
 
-		var anims = GetComponentsInChildren<Animal>();
-		foreach (Animal anim in anims) {
-			anim.Die();
+		var animals = GetComponentsInChildren<Animal>();
+		foreach (Animal animal in animals) {
+			animal.Die();
 		}
 
 		healthReduction = false;
@@ -566,8 +566,8 @@ public class Entity : MonoBehaviour
 		}
 
 		if (gameObject.GetComponent<ParentPeopleOnHit>() != null) {
-			foreach (GameObject char_a in gameObject.GetComponent<ParentPeopleOnHit>().Attached) {
-				Destroy (char_a);
+			foreach (GameObject attachedPerson in gameObject.GetComponent<ParentPeopleOnHit>().Attached) {
+				Destroy (attachedPerson);
 			}
 		}
 
@@ -594,9 +594,9 @@ public class Entity : MonoBehaviour
 		if (OnDeath != null) {
 			OnDeath();
 		}
-		var Openables = GetComponentsInChildren<DeadMaterials>();
-		foreach (DeadMaterials open in Openables) {
-			open.Dead = true;
+		var deadMaterials = GetComponentsInChildren<DeadMaterials>();
+		foreach (DeadMaterials deadMaterial in deadMaterials) {
+			deadMaterial.Dead = true;
 		}
 		Die();
 		if (NewMassOnDeath != 0) {
