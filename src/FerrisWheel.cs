@@ -75,8 +75,8 @@ public class FerrisWheel : MonoBehaviour
 
 		// Tilt away from upright about the rolling axis. The correction only applies within
 		// maxfixAngle, so a fallen wheel is not righted.
-		float angleFromFORWARD = ValbeMex.GetSignedAngle(Vector3.up, directionHelper.transform.up, -directionHelper.transform.forward);
-			rbody.AddTorque(directionHelper.transform.forward * (Mathf.Abs(angleFromFORWARD) <= maxfixAngle ? angleFromFORWARD * fixPower : 0), ForceMode.VelocityChange);
+		float tiltAngle = ValbeMex.GetSignedAngle(Vector3.up, directionHelper.transform.up, -directionHelper.transform.forward);
+			rbody.AddTorque(directionHelper.transform.forward * (Mathf.Abs(tiltAngle) <= maxfixAngle ? tiltAngle * fixPower : 0), ForceMode.VelocityChange);
 			
 		// Spin torque is split 95 percent as velocity change and 5 percent as impulse, which makes
 		// part of it depend on mass.

@@ -8,8 +8,8 @@ public class FerrisWheelPod : MonoBehaviour
 
 	void Awake()
 	{
-		Rigidbody r = GetComponent<Rigidbody>();
+		Rigidbody body = GetComponent<Rigidbody>();
 		// Pods never collide, so they cannot push against the wheel they hang from.
-		r.detectCollisions = false;
+		body.detectCollisions = false;
 	}
 }

@@ -29,21 +29,21 @@ public class FiretruckController : MonoBehaviour {
 	void LateUpdate()
 	{
 		// Aim point is 30 units ahead of the camera, tilted 30 degrees about its right axis.
-		Vector3 camPos = (Camera.main.transform.position + (Quaternion.AngleAxis(-30, Camera.main.transform.right) * (Camera.main.transform.forward * 30)));
-		float camHeight = Vector3.Dot(camPos - transform.position, transform.up);
-		float waterHeight = Vector3.Dot(waterGunRotator.transform.position - transform.position, transform.up);
+		Vector3 aimPoint = (Camera.main.transform.position + (Quaternion.AngleAxis(-30, Camera.main.transform.right) * (Camera.main.transform.forward * 30)));
+		float aimHeight = Vector3.Dot(aimPoint - transform.position, transform.up);
+		float gunHeight = Vector3.Dot(waterGunRotator.transform.position - transform.position, transform.up);
 
 		// Clamps the aim height from level with the gun up to 50 units above it, measured along
 		// the truck's up axis.
-		if (camHeight - waterHeight < 0)
+		if (aimHeight - gunHeight < 0)
 		{
-			camPos += transform.up * (waterHeight - camHeight);
+			aimPoint += transform.up * (gunHeight - aimHeight);
 		}
-		else if (camHeight - waterHeight > 50)
+		else if (aimHeight - gunHeight > 50)
 		{
-			camPos += transform.up * (50 - (camHeight - waterHeight));
+			aimPoint += transform.up * (50 - (aimHeight - gunHeight));
 		}
-		waterGunRotator.transform.LookAt(camPos);
+		waterGunRotator.transform.LookAt(aimPoint);
 
 		if (Input.GetButton("Firegun") || Input.GetAxis("Firegun Gamepad") > 0.1f)
 		{

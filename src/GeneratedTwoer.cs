@@ -31,7 +31,7 @@ public class GeneratedTwoer : MonoBehaviour
         }
         // Only care about the Y part for the adding of the floors
         float currentFloorY = 0;
-        GameObject finalEntity = null;
+        GameObject piece = null;
         // Add the floors
         for (int i = 0; i < FloorNumber; i++)
         {
@@ -51,21 +51,21 @@ public class GeneratedTwoer : MonoBehaviour
             }
 
             // Get the floor
-            finalEntity = Instantiate(randomPrefab, transform.position + new Vector3(0, currentFloorY, 0), transform.rotation) as GameObject;
+            piece = Instantiate(randomPrefab, transform.position + new Vector3(0, currentFloorY, 0), transform.rotation) as GameObject;
             // Use the parents scale
-            finalEntity.transform.localScale = transform.localScale;
+            piece.transform.localScale = transform.localScale;
             // Get the bounds
-            currentFloorY += PrefabAABB.GetChildRendererBounds(finalEntity).size.y;
+            currentFloorY += PrefabAABB.GetChildRendererBounds(piece).size.y;
             // Parent it
-            finalEntity.transform.parent = transform;
+            piece.transform.parent = transform;
             // Should we rotate at random?
             if (randomRotation)
             {
                 // Height is measured before this rotation. Setting world eulerAngles drops any X
                 // or Z tilt of the parent.
-                finalEntity.transform.eulerAngles = new Vector3(0, rotations[Random.Range(0, 4)], 0);
+                piece.transform.eulerAngles = new Vector3(0, rotations[Random.Range(0, 4)], 0);
             }
-            NewFloor newFloor = finalEntity.AddComponent<NewFloor>();
+            NewFloor newFloor = piece.AddComponent<NewFloor>();
             // If this is the first floor, set the first floor flag
             if (i == 0)
             {
@@ -78,13 +78,13 @@ public class GeneratedTwoer : MonoBehaviour
         // Now add the roof
         GameObject randomRoof = Roofs[Random.Range(0, Roofs.Count)];
         // The roof sits at the summed floor height. With zero floors it sits at the base.
-        finalEntity = Instantiate(randomRoof, transform.position + new Vector3(0, currentFloorY, 0), transform.rotation) as GameObject;
+        piece = Instantiate(randomRoof, transform.position + new Vector3(0, currentFloorY, 0), transform.rotation) as GameObject;
         // Use the parents scale
-        finalEntity.transform.localScale = transform.localScale;
-        finalEntity.transform.parent = transform;
+        piece.transform.localScale = transform.localScale;
+        piece.transform.parent = transform;
         if (randomRotation)
         {
-            finalEntity.transform.eulerAngles = new Vector3(0, rotations[Random.Range(0, 4)], 0);
+            piece.transform.eulerAngles = new Vector3(0, rotations[Random.Range(0, 4)], 0);
         }
         // This is the whole thing now, a destruction group
         DestructionGroup destructionGroup = gameObject.AddComponent<DestructionGroup>();
@@ -126,9 +126,9 @@ public class GeneratedTwoer : MonoBehaviour
             GameObject randomFloor = Floors[Random.Range(0, Floors.Count)];
             // A temporary floor is spawned only to measure it. DestroyImmediate is needed because
             // this also runs outside play mode.
-            GameObject finalEntity = Instantiate(randomFloor, transform.position, transform.rotation) as GameObject;
-            FloorBounds = PrefabAABB.GetChildRendererBounds(finalEntity);
-            DestroyImmediate(finalEntity);
+            GameObject sampleFloor = Instantiate(randomFloor, transform.position, transform.rotation) as GameObject;
+            FloorBounds = PrefabAABB.GetChildRendererBounds(sampleFloor);
+            DestroyImmediate(sampleFloor);
             RecalculateBounds = false;
         }
         Gizmos.color = Color.red * 0.1f;

@@ -49,16 +49,16 @@ public class HumanController : MonoBehaviour
 		inCar = GetComponent<InCar> ();
 		inBuilding = GetComponent<InBuilding>();
 		// The actual collider is on a child.
-		CapsuleCollider cc = GetComponentInChildren<PersonCollider> ().GetComponent<CapsuleCollider>();
+		CapsuleCollider childCollider = GetComponentInChildren<PersonCollider> ().GetComponent<CapsuleCollider>();
 
 		// Setup collider from original one on child.
 		bodyCollider = gameObject.AddComponent<CapsuleCollider> ();
 		// Shrunk to 99% of the child capsule, presumably so the two shapes do not share an
 		// identical surface.
-		bodyCollider.radius = cc.radius * 0.99f;
-		bodyCollider.center = cc.center;
-		bodyCollider.height = cc.height * 0.99f;
-		bodyCollider.direction = cc.direction;
+		bodyCollider.radius = childCollider.radius * 0.99f;
+		bodyCollider.center = childCollider.center;
+		bodyCollider.height = childCollider.height * 0.99f;
+		bodyCollider.direction = childCollider.direction;
 
 		// Add entity to make it clickable by player.
 		Entity.runAwake = false;
@@ -136,13 +136,13 @@ public class HumanController : MonoBehaviour
 			if (Input.GetAxis("Gamepad Accelerate") > 0.6f && smackTimer <= 0f)
 			{
 				Vector3 position = transform.position + _anim.transform.forward * smackRadius;
-				Collider[] cs = Physics.OverlapSphere(position, smackRadius);
-				for (int i = 0; i < cs.Length; i ++)
+				Collider[] colliders = Physics.OverlapSphere(position, smackRadius);
+				for (int i = 0; i < colliders.Length; i ++)
 				{
-					Rigidbody r = cs[i].GetComponentInParent<Rigidbody>();
-					if (r != null && r != rbody)
+					Rigidbody body = colliders[i].GetComponentInParent<Rigidbody>();
+					if (body != null && body != rbody)
 					{
-						r.AddExplosionForce(smackPower, position, smackRadius, 0f, ForceMode.Impulse);
+						body.AddExplosionForce(smackPower, position, smackRadius, 0f, ForceMode.Impulse);
 					}
 				}
 				// Adds rather than assigns, so a timer that went slightly negative is carried over
@@ -170,9 +170,9 @@ public class HumanController : MonoBehaviour
             // speed.
             if (rbody.velocity.y < jumpPower)
             {
-                Vector3 v = rbody.velocity;
-                v.y = jumpPower;
-                rbody.velocity = v;
+                Vector3 velocity = rbody.velocity;
+                velocity.y = jumpPower;
+                rbody.velocity = velocity;
                 onGround = false;
                 jumpDelayTimer = jumpDelay;
             }

@@ -104,16 +104,16 @@ public class LevelSelectGUI : MonoBehaviour
         // globe snaps.
         Earth.transform.rotation = Quaternion.Lerp(Earth.transform.rotation, newRot, Mathf.Clamp01(Time.deltaTime) * 3.0f);
         
-        var dist = Quaternion.Angle(Earth.transform.rotation, newRot);
+        var angleToTarget = Quaternion.Angle(Earth.transform.rotation, newRot);
 
         // The beam shows within 8.5 degrees of the target. Checking activeSelf calls SetActive
         // only on a change, and the sound follows BeamOn at the end of Update.
-        if(dist <= 8.5f && UFOEffect.activeSelf == false) 
+        if(angleToTarget <= 8.5f && UFOEffect.activeSelf == false) 
         {
             UFOEffect.SetActive(true);
             BeamOn = true;
         }
-        else if(dist > 8.5f && UFOEffect.activeSelf == true) 
+        else if(angleToTarget > 8.5f && UFOEffect.activeSelf == true) 
         {
             UFOEffect.SetActive(false);
             BeamOn = false;
@@ -144,20 +144,20 @@ public class LevelSelectGUI : MonoBehaviour
                     // The mode's enum value doubles as the index into the GameModeButton children,
                     // so their order must match SelectedMode. Down moves forward and up moves
                     // back, both wrapping.
-                    int nextguy = (int)mode;
-                    if (axis.y < 0.0f && nextguy < btns.Length)
+                    int nextIndex = (int)mode;
+                    if (axis.y < 0.0f && nextIndex < btns.Length)
                     {
-                        nextguy++;
-                        if (nextguy >= btns.Length) { nextguy = 0; }
+                        nextIndex++;
+                        if (nextIndex >= btns.Length) { nextIndex = 0; }
                     }
                     if (axis.y > 0.0f) {
-                        nextguy--;
-                        if (nextguy < 0) { nextguy = btns.Length - 1; }
+                        nextIndex--;
+                        if (nextIndex < 0) { nextIndex = btns.Length - 1; }
                     }
 
                     // Guards against a mode value outside the button list, e.g. when no buttons
                     // are found.
-                    if (nextguy >= 0 && nextguy < btns.Length) { SetMode(btns[nextguy].gameObject); }
+                    if (nextIndex >= 0 && nextIndex < btns.Length) { SetMode(btns[nextIndex].gameObject); }
                 }
                 else if (!axisLetGoV && axis.y > -0.2f && axis.y < 0.2f)
                     axisLetGoV = true;
@@ -174,47 +174,47 @@ public class LevelSelectGUI : MonoBehaviour
                         // Finds the option matching the stored type. The last match wins, and it
                         // falls back to 0 if none match. Right steps forward and left steps back,
                         // wrapping.
-                        var x = 0;
+                        var index = 0;
                         for (var i = 0; i < GYO_allCityTypeOptions.Length; i++)
                             if (GYO_allCityTypeOptions[i].type == TestGenerationController.type)
-                                x = i;
-                        int z = x;
+                                index = i;
+                        int previousIndex = index;
 
-                        if (axis.x > 0.0f && x < GYO_allCityTypeOptions.Length)
+                        if (axis.x > 0.0f && index < GYO_allCityTypeOptions.Length)
                         {
-                            x++;
-                            if (x >= GYO_allCityTypeOptions.Length) { x = 0; }
+                            index++;
+                            if (index >= GYO_allCityTypeOptions.Length) { index = 0; }
                         }
                         if (axis.x < 0.0f)
                         {
-                            x--;
-                            if (x < 0) { x = GYO_allCityTypeOptions.Length - 1; }
+                            index--;
+                            if (index < 0) { index = GYO_allCityTypeOptions.Length - 1; }
                         }
 
-                        // With a single option the wrap lands back on z, so nothing is reselected.
-                        if (x != z) { GYO_SetCityType(GYO_allCityTypeOptions[x]); }
+                        // With a single option the wrap lands back where it started, so nothing is reselected.
+                        if (index != previousIndex) { GYO_SetCityType(GYO_allCityTypeOptions[index]); }
                     }
 
                     else if (GYO_currentSetting == GYO_SettingTypes.Size)
                     {
-                        var x = 0;
+                        var index = 0;
                         for (var i = 0; i < GYO_allSizeOptions.Length; i++)
                             if (GYO_allSizeOptions[i].size == TestGenerationController.size)
-                                x = i;
-                        int z = x;
+                                index = i;
+                        int previousIndex = index;
 
-                        if (axis.x > 0.0f && x < GYO_allSizeOptions.Length)
+                        if (axis.x > 0.0f && index < GYO_allSizeOptions.Length)
                         {
-                            x++;
-                            if (x >= GYO_allSizeOptions.Length) { x = 0; }
+                            index++;
+                            if (index >= GYO_allSizeOptions.Length) { index = 0; }
                         }
                         if (axis.x < 0.0f)
                         {
-                            x--;
-                            if (x < 0) { x = GYO_allSizeOptions.Length - 1; }
+                            index--;
+                            if (index < 0) { index = GYO_allSizeOptions.Length - 1; }
                         }
                         
-                        if (x != z) { GYO_SetSize(GYO_allSizeOptions[x]); }
+                        if (index != previousIndex) { GYO_SetSize(GYO_allSizeOptions[index]); }
                     }
                 }
                 else if (!axisLetGoH && axis.x > -0.2f && axis.x < 0.2f)
@@ -333,10 +333,10 @@ public class LevelSelectGUI : MonoBehaviour
 	private void SetHighscoreForCity(string city, SelectedMode mode)
 	{
 		ScorePanel.DeleteAllChildren();
-		var h = HighScores.LoadFromPlayerPrefs(city, mode.ToString());
+		var highScores = HighScores.LoadFromPlayerPrefs(city, mode.ToString());
 		
 		var i = 0;
-		foreach(var score in h.Scores)
+		foreach(var score in highScores.Scores)
 		{
 			i++;
 			var go = Instantiate(ScoreItem, Vector3.zero, Quaternion.identity) as GameObject;
