@@ -192,7 +192,7 @@ public class Entity : MonoBehaviour
 		CanExplode = true;
 
 		if (GuyPrefab != null) {
-			var guy = (GameObject)Instantiate(GuyPrefab);
+			var guy = Instantiate(GuyPrefab);
 			var anim = guy.GetComponentInChildren<Animator>();
 
 			guy.GetComponent<Walker>().enabled = false;
@@ -429,7 +429,7 @@ public class Entity : MonoBehaviour
 		}
 
 		if (overrideEffect != null) {
-			GameObject effect = (GameObject)Instantiate(overrideEffect);
+			GameObject effect = Instantiate(overrideEffect);
 			effect.transform.parent = transform;
 			effect.transform.localPosition = Vector3.zero;
 		}

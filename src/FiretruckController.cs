@@ -65,7 +65,7 @@ public class FiretruckController : MonoBehaviour {
 			if (waterCubeTime < Time.timeSinceLevelLoad)
 			{
 				waterCubeTime = Time.timeSinceLevelLoad + waterCubeDelay;
-				GameObject newWaterCube = Instantiate(waterCube, waterGunRotator.transform.position, transform.rotation) as GameObject;
+				GameObject newWaterCube = Instantiate(waterCube, waterGunRotator.transform.position, transform.rotation);
 				newWaterCube.SetActive(true);
 				Collider newWaterCubeColl = newWaterCube.GetComponent<Collider>();
 				// Ignores every collider on the truck so the cube is not stopped by the vehicle

@@ -51,7 +51,7 @@ public class GeneratedTwoer : MonoBehaviour
             }
 
             // Get the floor
-            piece = Instantiate(randomPrefab, transform.position + new Vector3(0, currentFloorY, 0), transform.rotation) as GameObject;
+            piece = Instantiate(randomPrefab, transform.position + new Vector3(0, currentFloorY, 0), transform.rotation);
             // Use the parents scale
             piece.transform.localScale = transform.localScale;
             // Get the bounds
@@ -78,7 +78,7 @@ public class GeneratedTwoer : MonoBehaviour
         // Now add the roof
         GameObject randomRoof = Roofs[Random.Range(0, Roofs.Count)];
         // The roof sits at the summed floor height. With zero floors it sits at the base.
-        piece = Instantiate(randomRoof, transform.position + new Vector3(0, currentFloorY, 0), transform.rotation) as GameObject;
+        piece = Instantiate(randomRoof, transform.position + new Vector3(0, currentFloorY, 0), transform.rotation);
         // Use the parents scale
         piece.transform.localScale = transform.localScale;
         piece.transform.parent = transform;
@@ -126,7 +126,7 @@ public class GeneratedTwoer : MonoBehaviour
             GameObject randomFloor = Floors[Random.Range(0, Floors.Count)];
             // A temporary floor is spawned only to measure it. DestroyImmediate is needed because
             // this also runs outside play mode.
-            GameObject sampleFloor = Instantiate(randomFloor, transform.position, transform.rotation) as GameObject;
+            GameObject sampleFloor = Instantiate(randomFloor, transform.position, transform.rotation);
             FloorBounds = PrefabAABB.GetChildRendererBounds(sampleFloor);
             DestroyImmediate(sampleFloor);
             RecalculateBounds = false;

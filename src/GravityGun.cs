@@ -312,7 +312,7 @@ public class GravityGun : MonoBehaviour
                     }
                 }
                 // Car AI is turned off on a thrown vehicle.
-                if ((bool)this.Holding.GetComponent<Max_CarAIControl>())
+                if (this.Holding.GetComponent<Max_CarAIControl>())
                 {
                     this.Holding.GetComponent<Max_CarAIControl>().enabled = false;
                 }

@@ -339,7 +339,7 @@ public class LevelSelectGUI : MonoBehaviour
 		foreach(var score in highScores.Scores)
 		{
 			i++;
-			var go = Instantiate(ScoreItem, Vector3.zero, Quaternion.identity) as GameObject;
+			var go = Instantiate(ScoreItem, Vector3.zero, Quaternion.identity);
 			go.SetActive(true);
 			go.transform.parent = ScorePanel.transform;
 			go.GetComponentsInChildren<Text>()[0].text = string.Empty;
