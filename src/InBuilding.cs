@@ -36,10 +36,7 @@ public class InBuilding : MonoBehaviour {
 
             Collider[] colliders = transform.GetComponentsInChildren<Collider>();
             foreach (var collider in colliders) {
-                Bounds bounds = ground.bounds;
-                Bounds bounds1 = collider.bounds;
-
-                if (bounds.Intersects(bounds1)) {
+                if (ground.bounds.Intersects(collider.bounds)) {
                     Ground = ground.gameObject;
                 }
             }
@@ -88,9 +85,7 @@ public class InBuilding : MonoBehaviour {
                             var direction = hand.transform.position - transform.position;
 
 
-                            var dir = Vector3.Normalize(direction);
-
-                            Person.RotateTowards(dir);
+                            Person.RotateTowards(Vector3.Normalize(direction));
                         }
                     }
                 }

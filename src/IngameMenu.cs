@@ -56,8 +56,7 @@ public class IngameMenu : MonoBehaviour, IPointerDownHandler {
                 EventSystem.current.sendNavigationEvents = false;
             }
 
-            var ev = new BaseEventData(EventSystem.current);
-            previouslySelected.OnSelect(ev);
+            previouslySelected.OnSelect(new BaseEventData(EventSystem.current));
         }
     }
 

@@ -275,9 +275,8 @@ public class LevelSelectGUI : MonoBehaviour
 	public void SetMode(GameObject pressed)
 	{
 		var modeBtn = pressed.GetComponent<GameModeButton>();
-		var selectedmode = modeBtn.SelectedMode;
 
-        mode = selectedmode;
+        mode = modeBtn.SelectedMode;
         Debug.Log("SetMode to " + mode.ToString());
 
 		if(SelectedModeButton != null && SelectedModeButton.GetComponentInChildren<Text>() != null)
