@@ -46,9 +46,9 @@ public class LoadingScreen : MonoBehaviour {
 			loadingText.gameObject.SetActive(true);
 		}
 
-		Color tc = new Color(0f, 0f, 0f, alpha);
+		Color fadeColor = new Color(0f, 0f, 0f, alpha);
 		if (fade != null) {
-			fade.color = tc;
+			fade.color = fadeColor;
 		}
 	}
 
