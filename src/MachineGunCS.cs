@@ -54,7 +54,7 @@ public class MachineGunCS : MonoBehaviour {
 		// create the muzzle flash
 		if(muzzleFlash)
 		{
-			GameObject flash = Instantiate(muzzleFlash, gunPipe.position, gunPipe.rotation)as GameObject;
+			GameObject flash = Instantiate(muzzleFlash, gunPipe.position, gunPipe.rotation);
 			Destroy(flash, 0.05f);
 		}
 		
@@ -63,7 +63,7 @@ public class MachineGunCS : MonoBehaviour {
 		// create bullet
 		if(bulletobject != null)
 		{
-			GameObject bullet = Instantiate(bulletobject, gunPipe.position, rotation) as GameObject;
+			GameObject bullet = Instantiate(bulletobject, gunPipe.position, rotation);
 		}
 		
 		// shoot bullet

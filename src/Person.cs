@@ -54,7 +54,7 @@ public class Person : MonoBehaviour
 		{
 			// Clones the animated skeleton into an inactive ragdoll, then strips physics from the
 			// original so only the clone collides after death.
-			RagdollBones = Instantiate(MainBones, MainBones.transform.position, MainBones.transform.rotation) as GameObject;
+			RagdollBones = Instantiate(MainBones, MainBones.transform.position, MainBones.transform.rotation);
 			RagdollBones.transform.parent = MainBones.transform.parent;
 			RagdollBones.transform.localScale = MainBones.transform.localScale;
 			//remove physics components from MainBones
@@ -271,7 +271,7 @@ public class Person : MonoBehaviour
 			GameSettings.Instance.UpdateScore(points);
 			GameSettings.Instance.AddToMultiplier();
 			GameSettings.Instance.statKills++;
-			GameObject TargetLabel = (GameObject)Instantiate(Resources.Load("ScoreTag") as GameObject);
+			GameObject TargetLabel = Instantiate(Resources.Load("ScoreTag") as GameObject);
 			ObjectLabel TL = TargetLabel.GetComponent<ObjectLabel>();
 			GUIText theName = TargetLabel.GetComponent<GUIText>();
 			TL.Target = transform;
@@ -325,7 +325,7 @@ public class Person : MonoBehaviour
 		GmanCounted = true;
 		Engine.Instance.TotalPopulation--;
 		GameSettings.Instance.statKills++;
-		GameObject TargetLabel = (GameObject)Instantiate(Resources.Load("ScoreTagLarge") as GameObject);
+		GameObject TargetLabel = Instantiate(Resources.Load("ScoreTagLarge") as GameObject);
 		ObjectLabel TL = TargetLabel.GetComponent<ObjectLabel>();
 		GUIText theName = TargetLabel.GetComponent<GUIText>();
 		TL.Target = transform;
@@ -402,7 +402,7 @@ public class Person : MonoBehaviour
 			ShootTarget target = RtsCamera.Instance._followTarget.GetComponentInChildren<ShootTarget>();
 			if (target != null)
 				targetPos = target.transform.position;
-			GameObject Bullet = Instantiate(BulletPrefab) as GameObject;
+			GameObject Bullet = Instantiate(BulletPrefab);
 			Bullet.transform.position = GunEnd.transform.position;
 			Bullet.transform.LookAt(targetPos);
 			PlayShootSound();
@@ -430,7 +430,7 @@ public class Person : MonoBehaviour
 		yield return new WaitForSeconds(0.5f);
 		// The follow may have ended during the wait.
 		Vector3 targetPos = RtsCamera.Instance._followTarget != null ? RtsCamera.Instance._followTarget.transform.position : shootTarget;
-		GameObject Bullet = Instantiate(BulletPrefab) as GameObject;
+		GameObject Bullet = Instantiate(BulletPrefab);
 		Bullet.transform.position = GunEnd.transform.position;
 		Bullet.transform.LookAt(shootTarget);
 

@@ -72,7 +72,7 @@ public class PlayerNameInput : MonoBehaviour
                 // Up lowers the character code, so 'C' becomes 'B'. It stops at 'A'.
                 char increment = (char)(textToModifyParent.text[0] - 1);
                 // A is the min
-                if (increment >= (char)'A')
+                if (increment >= 'A')
                 {
                     textToModifyParent.text = increment.ToString();
                 }
@@ -83,7 +83,7 @@ public class PlayerNameInput : MonoBehaviour
                 // Down raises the character code, so 'B' becomes 'C'. It stops at 'Z'.
                 char decrement = (char)(textToModifyParent.text[0] + 1);
                 // Z is the max
-                if (decrement <= (char)'Z')
+                if (decrement <= 'Z')
                 {
                     textToModifyParent.text = decrement.ToString();
                 }

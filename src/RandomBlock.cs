@@ -43,7 +43,7 @@ public class RandomBlock : MonoBehaviour
 		BlockTypeLimit limit = GetLimit(block.GetComponent<CityBlock>().LimitedBlockType);
 		if (limit != null)
 			limit.Amount++;
-		GameObject placed = Instantiate(block, transform.position, transform.rotation) as GameObject;
+		GameObject placed = Instantiate(block, transform.position, transform.rotation);
 		placed.transform.parent = transform;
 	}
 
