@@ -147,8 +147,7 @@ public class Optimizer : MonoBehaviour
 			}
 
 			//And we check its cull state and do what needs doing
-			var c = Cull(cullType, gobjectsList[i].transform.position);
-			switch (c)
+			switch (Cull(cullType, gobjectsList[i].transform.position))
 			{
 				case CullState.On:
 					{
@@ -204,8 +203,8 @@ public class Optimizer : MonoBehaviour
 	/// </summary>
 	public void AddToOptimizersDomain(CullTypes cullType, GameObject obj)
 	{
-		CullState c = ins.Cull(cullType, obj.transform.position);
-		if (c == CullState.Neutral || c == CullState.Off)
+		CullState cullState = ins.Cull(cullType, obj.transform.position);
+		if (cullState == CullState.Neutral || cullState == CullState.Off)
 		{
 			if (cullBaggage.ContainsKey(obj))
 			{
@@ -215,8 +214,7 @@ public class Optimizer : MonoBehaviour
 			if (!currentList.Contains(obj))
 			{
 				currentList.Add(obj);
-				Rigidbody r = obj.GetComponentInParent<Rigidbody>();
-				cullBaggage.Add(obj, new CullBaggage(obj, r));
+				cullBaggage.Add(obj, new CullBaggage(obj, obj.GetComponentInParent<Rigidbody>()));
 			}
 		}
 	}
@@ -232,54 +230,54 @@ public class Optimizer : MonoBehaviour
 	/// </summary>
 	public CullState Cull(CullTypes cullType, Vector3 pos)
 	{
-		float d = (new Vector2(pos.x, pos.z) - cullPos).magnitude;
-		float f = 0; //0 argument variable = you done goofed
-		float hND = neutralZoneDistance / 2;
+		float distance = (new Vector2(pos.x, pos.z) - cullPos).magnitude;
+		float cullDistance = 0; //0 argument variable = you done goofed
+		float halfNeutralZone = neutralZoneDistance / 2;
 
-		Vector3 v = Camera.main.WorldToViewportPoint(pos);
+		Vector3 viewportPos = Camera.main.WorldToViewportPoint(pos);
 		// A leniance margin extends the viewport on each side, so objects just off screen still
 		// count as visible.
 		if (viewportCulling
-			&& (v.z > -viewportXLeniance && v.x > -viewportXLeniance && v.x < 1 + viewportXLeniance && v.y > -viewportYLeniance && v.y < 1 + viewportYLeniance)
+			&& (viewportPos.z > -viewportXLeniance && viewportPos.x > -viewportXLeniance && viewportPos.x < 1 + viewportXLeniance && viewportPos.y > -viewportYLeniance && viewportPos.y < 1 + viewportYLeniance)
 		)
 		{
 			if (cullType == CullTypes.Destructible || cullType == CullTypes.Entity_LongDistanceCull)
 			{
-				f = 1000;
+				cullDistance = 1000;
 			}
 			else if (cullType == CullTypes.Entity || cullType == CullTypes.FreeOnCull || cullType == CullTypes.PauseOnCull)
 			{
 				//This was a radius of forty in the original code, but that number needprobably be smaller now that the maps are smaller.
 				//Distance 75 allows you to see the sun on the Snow level, giving the best of both worlds!
-				f = 75;
+				cullDistance = 75;
 			}
 			else if (cullType == CullTypes.RemoveOnCull)
 			{
-				f = 75;
+				cullDistance = 75;
 			}
 		}
 		else
 		{
 			if (cullType == CullTypes.Destructible)
 			{
-				f = 30;
+				cullDistance = 30;
 			}
 			else if (cullType == CullTypes.Entity || cullType == CullTypes.Entity_LongDistanceCull || cullType == CullTypes.FreeOnCull || cullType == CullTypes.PauseOnCull)
 			{
-				f = 30;
+				cullDistance = 30;
 			}
 			else if (cullType == CullTypes.RemoveOnCull)
 			{
-				f = 30;
+				cullDistance = 30;
 			}
 		}
 
 		//Turn on / off validation
-		if (d < f - hND)
+		if (distance < cullDistance - halfNeutralZone)
 		{
 			return CullState.On;
 		}
-		else if (d > f + hND)
+		else if (distance > cullDistance + halfNeutralZone)
 		{
 			return CullState.Off;
 		}
