@@ -29,12 +29,12 @@ public class MechBase : MonoBehaviour
         // The parts that only become destructible on opening cannot take damage until then.
         if ( DestructibleWhenOpen )
         {
-            foreach ( GameObject g in WhenOpenDestructibles )
+            foreach ( GameObject part in WhenOpenDestructibles )
             {
-                DestroyIt.Destructible[] d = g.GetComponentsInChildren<DestroyIt.Destructible>();
+                DestroyIt.Destructible[] destructibles = part.GetComponentsInChildren<DestroyIt.Destructible>();
 
-                foreach ( DestroyIt.Destructible dd in d )
-                    dd.enabled = false;
+                foreach ( DestroyIt.Destructible destructible in destructibles )
+                    destructible.enabled = false;
             }
         }
     }
@@ -68,12 +68,12 @@ public class MechBase : MonoBehaviour
         {
             if ( DestructibleWhenOpen )
             {
-                foreach ( GameObject g in WhenOpenDestructibles )
+                foreach ( GameObject part in WhenOpenDestructibles )
                 {
-                    DestroyIt.Destructible[] d = g.GetComponentsInChildren<DestroyIt.Destructible>();
+                    DestroyIt.Destructible[] destructibles = part.GetComponentsInChildren<DestroyIt.Destructible>();
 
-                    foreach ( DestroyIt.Destructible dd in d )
-                        dd.enabled = true;
+                    foreach ( DestroyIt.Destructible destructible in destructibles )
+                        destructible.enabled = true;
                 }
             }
 

@@ -16,8 +16,8 @@ public class NewFloor : MonoBehaviour {
 	/// Passes the collision only to the child Destructible whose collider took the first contact.
 	/// </summary>
 	public void OnCollisionEnter(Collision collision) {
-		DestroyIt.Destructible[] components = base.gameObject.GetComponentsInChildren<DestroyIt.Destructible>();
-		foreach (DestroyIt.Destructible des in components) {
+		DestroyIt.Destructible[] destructibles = base.gameObject.GetComponentsInChildren<DestroyIt.Destructible>();
+		foreach (DestroyIt.Destructible des in destructibles) {
 			if (des.GetComponent<Collider>() == collision.contacts[0].thisCollider) {
 				des.OnCollisionEnter(collision);
 			}
