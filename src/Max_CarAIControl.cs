@@ -147,11 +147,11 @@ public class Max_CarAIControl : MonoBehaviour
             // A car that has overshot its target skips ahead to a following waypoint that is
             // already nearer, instead of turning back. Only the first nearer one in list order is
             // taken.
-            foreach ( CustomVehicleWaypoint v in wp.nextPoints )
+            foreach ( CustomVehicleWaypoint nextPoint in wp.nextPoints )
             {
-                if ( Vector3.Distance(v.transform.position, transform.position) < Vector3.Distance(transform.position, m_Target.position) )
+                if ( Vector3.Distance(nextPoint.transform.position, transform.position) < Vector3.Distance(transform.position, m_Target.position) )
                 {
-                    SetTarget(v.transform);
+                    SetTarget(nextPoint.transform);
                     break;
                 }
             }

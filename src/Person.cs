@@ -37,7 +37,7 @@ public class Person : MonoBehaviour
 	public GameObject FireObject;
 	public float OnFireHealth = 100;
 	private bool DeadFireMaterialsSet;
-	private NewtonVR.NVRHand VRHands;
+	private NewtonVR.NVRHand VRHand;
 	private double StartGmenSuckin;
 	private bool SuckInStarted;
 	internal Rigidbody Hips;
@@ -100,8 +100,8 @@ public class Person : MonoBehaviour
 		// it the ragdoll hips.
 		if (Engine.Instance.GameType == GameType.VR && other.transform.parent != null && other.transform.parent.GetComponent<NewtonVR.NVRHand>() != null)
 		{
-			VRHands = other.transform.parent.GetComponent<NewtonVR.NVRHand>();
-			if (VRHands.HoldButtonDown)
+			VRHand = other.transform.parent.GetComponent<NewtonVR.NVRHand>();
+			if (VRHand.HoldButtonDown)
 			{
 				Die();
 			}
@@ -272,20 +272,20 @@ public class Person : MonoBehaviour
 			GameSettings.Instance.AddToMultiplier();
 			GameSettings.Instance.statKills++;
 			GameObject TargetLabel = Instantiate(Resources.Load("ScoreTag") as GameObject);
-			ObjectLabel TL = TargetLabel.GetComponent<ObjectLabel>();
-			GUIText theName = TargetLabel.GetComponent<GUIText>();
-			TL.Target = transform;
-			theName.text =  "+" + points.ToString();
+			ObjectLabel label = TargetLabel.GetComponent<ObjectLabel>();
+			GUIText labelText = TargetLabel.GetComponent<GUIText>();
+			label.Target = transform;
+			labelText.text =  "+" + points.ToString();
 		}
 		if (transform.FindChild("Icon") != null) transform.FindChild("Icon").gameObject.SetActive(false);
 
 		PlayDeath();
 		// If a free VR hand caused the death, the hips become grabbable and are put in that hand.
-		if (Engine.Instance.GameType == GameType.VR && VRHands != null && Hips != null && !VRHands.IsInteracting)
+		if (Engine.Instance.GameType == GameType.VR && VRHand != null && Hips != null && !VRHand.IsInteracting)
 		{
 			NewtonVR.NVRInteractableItem NVRI = Hips.gameObject.AddComponent<NewtonVR.NVRInteractableItem>();
 			NVRI.Start();
-			VRHands.BeginInteraction(NVRI);
+			VRHand.BeginInteraction(NVRI);
 		}
 		Entity entity = GetComponent<Entity>();
 		if (entity != null)
@@ -326,10 +326,10 @@ public class Person : MonoBehaviour
 		Engine.Instance.TotalPopulation--;
 		GameSettings.Instance.statKills++;
 		GameObject TargetLabel = Instantiate(Resources.Load("ScoreTagLarge") as GameObject);
-		ObjectLabel TL = TargetLabel.GetComponent<ObjectLabel>();
-		GUIText theName = TargetLabel.GetComponent<GUIText>();
-		TL.Target = transform;
-		theName.text = "+1";
+		ObjectLabel label = TargetLabel.GetComponent<ObjectLabel>();
+		GUIText labelText = TargetLabel.GetComponent<GUIText>();
+		label.Target = transform;
+		labelText.text = "+1";
 		if (Engine.Instance.TotalPopulation > 0 && MainGameUI.Instance != null)
 			MainGameUI.Instance.AddConsoleMessage(Engine.Instance.TotalPopulation + " Gman Remaining", 3);
 		AudioSource gmanDeathSound = UISounds.CreateAudioSource(transform, UISounds.Instance.OnGManDeath, false);
