@@ -43,8 +43,7 @@ public class MachineGunCS : MonoBehaviour {
 		LaserLine.SetPosition(1, Robot.lookPoint);
 		
 		// Keeps the tracer aimed at the look point every step, not only when shooting.
-		Quaternion rotation = Quaternion.LookRotation( Robot.lookPoint - gunPipe.position );
-		bulletTracer.transform.rotation = rotation;
+		bulletTracer.transform.rotation = Quaternion.LookRotation( Robot.lookPoint - gunPipe.position );
 	}
 
 	void Shoot()

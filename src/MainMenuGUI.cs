@@ -75,8 +75,7 @@ public class MainMenuGUI : MonoBehaviour
 
     void HackyFix()
     {
-        BaseEventData dat = new BaseEventData(EventSystem.current);
-        previouslySelected.OnSelect(dat);
+        previouslySelected.OnSelect(new BaseEventData(EventSystem.current));
         ButtonSelected(previouslySelected.GetComponent<Button>());
     }
 
