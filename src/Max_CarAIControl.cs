@@ -448,15 +448,14 @@ public class Max_CarAIControl : MonoBehaviour
                         }
 
                         CustomVehicleWaypoint WPScript = m_Target.GetComponent<CustomVehicleWaypoint>();
-                        CustomVehicleWaypoint CWP = WP;
 
                         // The car stops only for a red light whose two walkway nodes share one
                         // traffic controller. A fleeing car runs the light.
-                        if ( WPScript != null && CWP != null && WPScript.ParentWalkway != null &&
-                            CWP.ParentWalkway != null && CWP.ParentWalkway.PedestrianNode1 != null &&
+                        if ( WPScript != null && WP != null && WPScript.ParentWalkway != null &&
+                            WP.ParentWalkway != null && WP.ParentWalkway.PedestrianNode1 != null &&
                             WPScript.ParentWalkway.PedestrianNode2 != null
                             && WPScript.TrafficColour == TrafficLight.Red
-                            && CWP.ParentWalkway.PedestrianNode1.TrafficController == WPScript.ParentWalkway.PedestrianNode2.TrafficController && !isScared )
+                            && WP.ParentWalkway.PedestrianNode1.TrafficController == WPScript.ParentWalkway.PedestrianNode2.TrafficController && !isScared )
                         {
                             //we know they are a traffic light somewhere and need to stop
                             stoppedAtLight = true;
