@@ -86,7 +86,7 @@ public class Robosaur : MonoBehaviour
             if (waterCubeTime < Time.timeSinceLevelLoad)
             {
                 waterCubeTime = Time.timeSinceLevelLoad + waterCubeDelay;
-                GameObject water = Instantiate(waterCube, waterGunRotator.transform.position, transform.rotation) as GameObject;
+                GameObject water = Instantiate(waterCube, waterGunRotator.transform.position, transform.rotation);
                 water.SetActive(true);
                 Collider c = water.GetComponent<Collider>();
                 // Stops the projectile from hitting any collider on this unit's own hierarchy,

@@ -7,7 +7,7 @@ public class SpawnPrefab : MonoBehaviour {
 	void Start () 
 	{
 		// One copy is spawned at this transform when the scene starts.
-		GameObject _Object = Instantiate(SpawnOnAwake, transform.position, transform.rotation) as GameObject;
+		Instantiate(SpawnOnAwake, transform.position, transform.rotation);
 	}
 
 	void Update () 

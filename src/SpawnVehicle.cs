@@ -23,7 +23,7 @@ public class SpawnVehicle : MonoBehaviour {
 
 	void Start () 
 	{
-		NewVehicle = Instantiate(VehiclePrefab, transform.position, transform.rotation) as GameObject;
+		NewVehicle = Instantiate(VehiclePrefab, transform.position, transform.rotation);
 		
 		HandleNewVehicle();
 	}

@@ -13,7 +13,7 @@ public class SpawnVehicleRandom : SpawnVehicle {
 		// falls back to VehiclePrefab.
 		if(VehiclePrefabs != null && VehiclePrefabs.Count > 0)_Prefab = VehiclePrefabs[UnityEngine.Random.Range(0, VehiclePrefabs.Count)];
 		
-		NewVehicle = Instantiate(_Prefab, transform.position, transform.rotation) as GameObject;
+		NewVehicle = Instantiate(_Prefab, transform.position, transform.rotation);
 		
 		HandleNewVehicle();
 	}

@@ -72,7 +72,7 @@ public class Tornado : MonoBehaviour
 		rbody = GetComponent<Rigidbody> ();
 		entity = GetComponent<Entity> ();
 		tornadoColl = GetComponent<CapsuleCollider>();
-		tornadoSoundMan = ((GameObject)Instantiate (tornadoSoundMan.gameObject, transform.position, Quaternion.identity)).GetComponent<TornadoSoundMan>();
+		tornadoSoundMan = Instantiate (tornadoSoundMan.gameObject, transform.position, Quaternion.identity).GetComponent<TornadoSoundMan>();
 		tornadoSoundMan.myTornado = this;
 	}
 
