@@ -126,15 +126,15 @@ public class Robosaur : MonoBehaviour
         body.transform.Rotate(0, rotation, 0);
         // Local forward input converted to a world-space target velocity, scaled below by the
         // forward or backward speed.
-        Vector3 MV = new Vector3(0, 0, Input.GetAxis("Vertical"));
-        MV = transform.TransformDirection(MV);
+        Vector3 targetVelocity = new Vector3(0, 0, Input.GetAxis("Vertical"));
+        targetVelocity = transform.TransformDirection(targetVelocity);
         if (Input.GetAxis("Vertical") > 0)
         {
-            MV *= forwardMovementSpeed;
+            targetVelocity *= forwardMovementSpeed;
         }
         if (Input.GetAxis("Vertical") < 0)
         {
-            MV *= backwardMovementSpeed;
+            targetVelocity *= backwardMovementSpeed;
         }
         bool grounded = IsGrounded();
         float dir = Input.GetAxis("Vertical");
@@ -193,7 +193,7 @@ public class Robosaur : MonoBehaviour
         Vector3 velocity = body.velocity;
         // Velocity-change step toward the target, capped per axis by maxVelocityChange; y is
         // zeroed so gravity and jumps are left alone.
-        Vector3 velocityChange = (MV - velocity);
+        Vector3 velocityChange = (targetVelocity - velocity);
         velocityChange.x = Mathf.Clamp(velocityChange.x, -maxVelocityChange, maxVelocityChange);
         velocityChange.z = Mathf.Clamp(velocityChange.z, -maxVelocityChange, maxVelocityChange);
         velocityChange.y = 0;

@@ -67,9 +67,9 @@ public class Score
 
 	internal static Score FromPrefsString(string saved)
 	{
-		string[] v = saved.Split('\t', 14);
-		return new Score(v[0], v[1], v[2], int.Parse(v[3]), int.Parse(v[4]), int.Parse(v[5]), int.Parse(v[6]),
-			int.Parse(v[7]), int.Parse(v[8]), int.Parse(v[9]), v[13], int.Parse(v[10]),
-			float.Parse(v[11], CultureInfo.InvariantCulture), int.Parse(v[12]));
+		string[] fields = saved.Split('\t', 14);
+		return new Score(fields[0], fields[1], fields[2], int.Parse(fields[3]), int.Parse(fields[4]), int.Parse(fields[5]), int.Parse(fields[6]),
+			int.Parse(fields[7]), int.Parse(fields[8]), int.Parse(fields[9]), fields[13], int.Parse(fields[10]),
+			float.Parse(fields[11], CultureInfo.InvariantCulture), int.Parse(fields[12]));
 	}
 }

@@ -18,9 +18,9 @@ public class StationaryCrane : MonoBehaviour {
 		m_fRopeExtension = Rope != null ? Rope.m_fCurrentExtension : 0;
 
 		if (Rope != null) {
-			foreach (UltimateRope.RopeNode rope in Rope.RopeNodes) {
+			foreach (UltimateRope.RopeNode node in Rope.RopeNodes) {
 				// A layer named "Rope" must exist in the project.
-				rope.goNode.layer = LayerMask.NameToLayer("Rope");
+				node.goNode.layer = LayerMask.NameToLayer("Rope");
 			}
 		}
 	}

@@ -215,13 +215,13 @@ public class Tornado : MonoBehaviour
 
 		if (destructible != null)
 		{
-			ImpactInfo cr = new ImpactInfo ();
+			ImpactInfo impact = new ImpactInfo ();
 			// Only destructibles without a rigidbody get fixed damage here; movable ones get only
 			// the impact velocity.
 			if (rbody == null)
-				cr.Damage = constantDestructionDamage + Mathf.RoundToInt (closeness * closenessDestructionDamage);
-			cr.ImpactObjectVelocityFrom = tornadoForce + (-objToMe * tornadoRadius * closeness);
-			destructible.ApplyImpactDamage (cr);
+				impact.Damage = constantDestructionDamage + Mathf.RoundToInt (closeness * closenessDestructionDamage);
+			impact.ImpactObjectVelocityFrom = tornadoForce + (-objToMe * tornadoRadius * closeness);
+			destructible.ApplyImpactDamage (impact);
 		}
 
 		if (rbody != null)

@@ -42,9 +42,9 @@ public class UISounds : MonoBehaviour
             return;
         }
         Debug.Log("Instantiating UI sounds");
-        GameObject op = Instantiate(Resources.Load("GUI/UISounds")) as GameObject;
+        GameObject soundsObject = Instantiate(Resources.Load("GUI/UISounds")) as GameObject;
         // Get the UISounds from the prefab instance instead of the whole prefab
-        _Instance = op.GetComponent<UISounds>();
+        _Instance = soundsObject.GetComponent<UISounds>();
         // Keeps the instance's GameObject alive across scene loads.
         DontDestroyOnLoad(_Instance);
     }

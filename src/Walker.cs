@@ -177,16 +177,16 @@ public class Walker : MonoBehaviour
             if (Mathf.Abs(difference.x) < 1f && Mathf.Abs(difference.z) < 1f)
             {
                 //find us the next node towards the end node
-                var ppp = currentNode;
+                var nextNode = currentNode;
 
                 // Up to 20 random picks to find an unvisited neighbour; after 20 misses the
                 // history is cleared and the last pick is used. A node with no neighbours throws
                 // here, since Random.Range(0, 0) returns 0.
                 for (int i = 0; i < 20; i++)
                 {
-                    ppp = currentNode.Neighbours[UnityEngine.Random.Range(0, currentNode.Neighbours.Count)].GetComponent<PedestrianNode>();
+                    nextNode = currentNode.Neighbours[UnityEngine.Random.Range(0, currentNode.Neighbours.Count)].GetComponent<PedestrianNode>();
                     
-                    if (!VisitedNodes.Contains(ppp))
+                    if (!VisitedNodes.Contains(nextNode))
                         break;
                     if (i == 19)
                     {
@@ -194,19 +194,19 @@ public class Walker : MonoBehaviour
                     }
                 }
                 
-                VisitedNodes.Add(ppp);
+                VisitedNodes.Add(nextNode);
 
                 // A red Walkway between this node and the next holds the walker until it turns green.
                 foreach (Walkway walkway in FindObjectsOfType<Walkway>())
                 {
-                    if (walkway.TrafficLightColour == TrafficLight.Red && ((walkway.PedestrianNode1 == currentNode && walkway.PedestrianNode2 == ppp) || (walkway.PedestrianNode2 == currentNode && walkway.PedestrianNode1 == ppp)))
+                    if (walkway.TrafficLightColour == TrafficLight.Red && ((walkway.PedestrianNode1 == currentNode && walkway.PedestrianNode2 == nextNode) || (walkway.PedestrianNode2 == currentNode && walkway.PedestrianNode1 == nextNode)))
                     {
                         stoppedAtLight = true;
                         currentWalkway = walkway;
                     }
                 }
 
-                currentNode = ppp; //set it as our current node, and carry on
+                currentNode = nextNode; //set it as our current node, and carry on
             }
         }
         

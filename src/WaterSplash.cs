@@ -10,14 +10,14 @@ public class WaterSplash : MonoBehaviour
 	{
 		if(c.transform.name == "RearTrigger")
 		{
-			GameObject o = Instantiate(Resources.Load("WS_Splash") as GameObject);
-			o.transform.position = c.transform.position;
+			GameObject splash = Instantiate(Resources.Load("WS_Splash") as GameObject);
+			splash.transform.position = c.transform.position;
 
 			// Parenting the ripple to the trigger makes it follow the vehicle while it stays in
 			// the water.
-			GameObject o2 = Instantiate(Resources.Load("WS_Ripple") as GameObject);
-			o2.transform.parent = c.transform;
-			o2.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+			GameObject ripple = Instantiate(Resources.Load("WS_Ripple") as GameObject);
+			ripple.transform.parent = c.transform;
+			ripple.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
 		}
 	}
 	
