@@ -201,7 +201,7 @@ public class Tornado : MonoBehaviour
 		}
 	}
 
-	void DoTornado (Vector3 objToMe, Vector3 objPos, float closeness, Vector3 tornadoCenter, float tornadoRadius, Destructible destructible, Rigidbody rbody)
+	void DoTornado (Vector3 objToMe, Vector3 objPos, float closeness, Vector3 tornadoCenter, float tornadoRadius, Destructible destructible, Rigidbody body)
 	{
 		// Determine tornado force direction.
 		Vector3 tornadoForce = objPos - tornadoCenter;
@@ -218,18 +218,18 @@ public class Tornado : MonoBehaviour
 			ImpactInfo impact = new ImpactInfo ();
 			// Only destructibles without a rigidbody get fixed damage here; movable ones get only
 			// the impact velocity.
-			if (rbody == null)
+			if (body == null)
 				impact.Damage = constantDestructionDamage + Mathf.RoundToInt (closeness * closenessDestructionDamage);
 			impact.ImpactObjectVelocityFrom = tornadoForce + (-objToMe * tornadoRadius * closeness);
 			destructible.ApplyImpactDamage (impact);
 		}
 
-		if (rbody != null)
+		if (body != null)
 		{
-			rbody.AddForce (tornadoForce, ForceMode.Acceleration);
-			rbody.AddTorque ((Vector3.up * closeness * tornadoPower) + new Vector3 (Random.Range (-tornadoPower, tornadoPower) * closeness, 0f, Random.Range (-tornadoPower, tornadoPower) * closeness), ForceMode.Acceleration);
+			body.AddForce (tornadoForce, ForceMode.Acceleration);
+			body.AddTorque ((Vector3.up * closeness * tornadoPower) + new Vector3 (Random.Range (-tornadoPower, tornadoPower) * closeness, 0f, Random.Range (-tornadoPower, tornadoPower) * closeness), ForceMode.Acceleration);
 				
-			Entity e = rbody.GetComponentInParent<Entity> ();
+			Entity e = body.GetComponentInParent<Entity> ();
 			// Runs once per physics step per body, so entity damage scales with the fixed timestep
 			// rate.
 			if (e) e.health -= constantEntityDamage;

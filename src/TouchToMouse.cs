@@ -8,13 +8,13 @@ public class TouchToMouse : MonoBehaviour
         {
             // This fires a ray from the main camera through the touch's position
             Ray camRay = Camera.main.ScreenPointToRay(TouchControl.position);
-            RaycastHit floorHit;
-            if (Physics.Raycast(camRay, out floorHit))
+            RaycastHit hit;
+            if (Physics.Raycast(camRay, out hit))
             {
                 // Only the Began phase clicks, so a held touch fires once.
                 if (TouchControl.phase == TouchPhase.Began)
                 {
-                    floorHit.transform.gameObject.SendMessage("OnMouseDown");
+                    hit.transform.gameObject.SendMessage("OnMouseDown");
                 }
             }
         }

@@ -21,7 +21,7 @@ public class UIButtonSounds : MonoBehaviour, ISubmitHandler, ICancelHandler, IMo
     /// One AudioSource is kept per distinct clip and reused, so replaying a clip restarts it
     /// instead of layering.
     /// </summary>
-    private List<AudioSource> Clips = new List<AudioSource>();
+    private List<AudioSource> Sources = new List<AudioSource>();
 
     private Selectable Button
     {
@@ -43,7 +43,7 @@ public class UIButtonSounds : MonoBehaviour, ISubmitHandler, ICancelHandler, IMo
         {
             AudioSource source = null;
             // The first play of a clip adds a new AudioSource to this object.
-            if (!Clips.Exists(x => (x.clip == Clip)))
+            if (!Sources.Exists(x => (x.clip == Clip)))
             {
                 source = gameObject.AddComponent<AudioSource>();
                 source.clip = Clip;
@@ -56,11 +56,11 @@ public class UIButtonSounds : MonoBehaviour, ISubmitHandler, ICancelHandler, IMo
                 {
                     source.spatialBlend = 1;
                 }
-                Clips.Add(source);
+                Sources.Add(source);
             }
             else
             {
-                source = Clips.Find(x => x.clip == Clip);
+                source = Sources.Find(x => x.clip == Clip);
             }
             // Volume is read at every play, so the settings slider applies to the next sound.
             source.volume = Maximum_GameManager.Instance.EffectsVolume;

@@ -53,12 +53,12 @@ public class UISounds : MonoBehaviour
     /// <summary>
     /// Adds a 3D, non-playing source to the given object. Returns null when no clip is given.
     /// </summary>
-    public static AudioSource CreateAudioSource(Transform pos, AudioClip Clip, bool loop = false)
+    public static AudioSource CreateAudioSource(Transform owner, AudioClip Clip, bool loop = false)
     {
         AudioSource returnSource = null;
         if (Clip != null)
         {
-            returnSource = pos.gameObject.AddComponent<AudioSource>();
+            returnSource = owner.gameObject.AddComponent<AudioSource>();
             if (returnSource == null)
             {
                 return null;
