@@ -362,7 +362,7 @@ public class LevelSelectGUI : MonoBehaviour
         if (CurrentScreen == LevelSelectScreen.CustomCitySettings) //generate yr own city
         {
             CurrentScreen = LevelSelectScreen.None;
-            TestGenerationController.camFromLevelSelect = true;
+            TestGenerationController.cameFromLevelSelect = true;
             if (Music.Instance != null) { Music.Instance.GoToSilence(); }
             Maximum_GameManager.Instance.CurrentMode = mode;
             Maximum_GameManager.Instance.StartCoroutine("LoadScene", CurrentLevel);

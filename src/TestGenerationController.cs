@@ -23,7 +23,7 @@ public class TestGenerationController : MonoBehaviour {
 		Big,
 		Huge
 	}
-	public static bool camFromLevelSelect;
+	public static bool cameFromLevelSelect;
 
 	public GameObject canvas;
 	public GameObject engine;
@@ -81,7 +81,7 @@ public class TestGenerationController : MonoBehaviour {
 	void Start () {
 		// Coming from level select skips the menu and builds at once with the last stored type and
 		// size.
-		if (camFromLevelSelect == true)
+		if (cameFromLevelSelect == true)
 		{
 			Create();
 			return;

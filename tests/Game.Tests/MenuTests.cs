@@ -222,7 +222,7 @@ public class MenuTests
 		Press("LevelSelect/Accept");
 		EngineHost.Tap("Submit");
 		EngineHost.Tap("Submit");
-		Assert.True(TestGenerationController.camFromLevelSelect);
+		Assert.True(TestGenerationController.cameFromLevelSelect);
 		Assert.True(EngineHost.RunUntil(() => EngineHost.ActiveScene == "GenerateYourOwn", 5f));
 		EngineHost.Run(2f);
 		Assert.Equal(1, loads);

@@ -268,7 +268,7 @@ public class PopulationTests
 			EngineHost.Scene("GenerateYourOwn", CustomCity);
 			TestGenerationController.type = TestGenerationController.Type.City;
 			TestGenerationController.size = (TestGenerationController.Size)size;
-			TestGenerationController.camFromLevelSelect = size > 0;
+			TestGenerationController.cameFromLevelSelect = size > 0;
 			EngineHost.LoadScene("GenerateYourOwn");
 			EngineHost.Frame();
 			if (size == 0)
