@@ -12,8 +12,8 @@ public class Walkway : MonoBehaviour {
     public GameObject LeftLane;
     public GameObject RightLane;
 
-    private CustomVehicleWaypoint l1;
-    private CustomVehicleWaypoint r1;
+    private CustomVehicleWaypoint leftWaypoint;
+    private CustomVehicleWaypoint rightWaypoint;
 
     public bool ShowDebugLines;
 
@@ -33,22 +33,22 @@ public class Walkway : MonoBehaviour {
             // stored but leaves the lane lights unchanged.
             if (trafficLightColour == TrafficLight.Red)
             {
-                if (l1 != null) l1.TrafficColour = TrafficLight.Green;
-                if (r1 != null) r1.TrafficColour = TrafficLight.Green;
+                if (leftWaypoint != null) leftWaypoint.TrafficColour = TrafficLight.Green;
+                if (rightWaypoint != null) rightWaypoint.TrafficColour = TrafficLight.Green;
             } else if (trafficLightColour == TrafficLight.Green)
             {
-                if (l1 != null) l1.TrafficColour = TrafficLight.Red;
-                if (r1 != null) r1.TrafficColour = TrafficLight.Red;
+                if (leftWaypoint != null) leftWaypoint.TrafficColour = TrafficLight.Red;
+                if (rightWaypoint != null) rightWaypoint.TrafficColour = TrafficLight.Red;
             }
         }
     }
 
     void Start ()
     {
-        l1 = LeftLane.GetComponent<CustomVehicleWaypoint>();
-        r1 = RightLane.GetComponent<CustomVehicleWaypoint>();
+        leftWaypoint = LeftLane.GetComponent<CustomVehicleWaypoint>();
+        rightWaypoint = RightLane.GetComponent<CustomVehicleWaypoint>();
         // Goes through the property so the lanes start green. It must come after the lookups, or
-        // l1 and r1 are still null and nothing is set.
+        // leftWaypoint and rightWaypoint are still null and nothing is set.
         TrafficLightColour = TrafficLight.Red;
     }
 	
@@ -62,19 +62,19 @@ public class Walkway : MonoBehaviour {
         {
             // Gray marks a lane with no waypoint yet, as in the editor before Start has run.
             Gizmos.color = Color.gray;
-            if (l1 != null && l1.TrafficColour == TrafficLight.Green)
+            if (leftWaypoint != null && leftWaypoint.TrafficColour == TrafficLight.Green)
             {
                 Gizmos.color = Color.green;
-            } else if (l1 != null && l1.TrafficColour == TrafficLight.Red){
+            } else if (leftWaypoint != null && leftWaypoint.TrafficColour == TrafficLight.Red){
                 Gizmos.color = Color.red;
             }
             Gizmos.DrawCube(LeftLane.transform.position, new Vector3(0.4f, 0.4f, 0.4f));
 
-            if (r1 != null && r1.TrafficColour == TrafficLight.Green)
+            if (rightWaypoint != null && rightWaypoint.TrafficColour == TrafficLight.Green)
             {
                 Gizmos.color = Color.green;
             }
-            else if (r1 != null && r1.TrafficColour == TrafficLight.Red)
+            else if (rightWaypoint != null && rightWaypoint.TrafficColour == TrafficLight.Red)
             {
                 Gizmos.color = Color.red;
             }
