@@ -110,11 +110,11 @@ public class Tornado : MonoBehaviour
 				Vector3 hitPoint = rcs[i].point;
 				if (hitPoint.y < 0f)
 					hitPoint.y = 0f;
-				Vector3 d = (hitPoint + Vector3.up * heightOffGround) - transform.position;
+				Vector3 toHover = (hitPoint + Vector3.up * heightOffGround) - transform.position;
 				// Closes a third of the height gap each step rather than snapping to it; ground
 				// below zero is treated as zero.
-				d = d / 3;
-				velocity.y = d.y;
+				toHover = toHover / 3;
+				velocity.y = toHover.y;
 				break;
 			}
 		}
@@ -164,12 +164,12 @@ public class Tornado : MonoBehaviour
 					Rigidbody r = cs[j].GetComponentInParent<Rigidbody>();
 					if (r != null && !r.isKinematic)
 					{
-						Fodder fishy;
-						fishy = new Fodder();
-						fishy.zone = currentZone;
-						fishy.animal = a;
+						Fodder fodder;
+						fodder = new Fodder();
+						fodder.zone = currentZone;
+						fodder.animal = a;
 						if (!tornadoFodder.ContainsKey(r))
-							tornadoFodder.Add (r, fishy);
+							tornadoFodder.Add (r, fodder);
 					}
 				}
 			}
