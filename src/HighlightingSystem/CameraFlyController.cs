@@ -21,16 +21,16 @@ namespace HighlightingSystem
 
 		void Update()
 		{
-			float hor = 0.0f;
+			float forward = 0.0f;
 			if (Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.UpArrow))
-				hor++;
+				forward++;
 			if (Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.DownArrow))
-				hor--;
-			float vert = 0.0f;
+				forward--;
+			float right = 0.0f;
 			if (Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow))
-				vert++;
+				right++;
 			if (Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow))
-				vert--;
+				right--;
 			float up = 0.0f;
 			if (Input.GetKey(KeyCode.E) || Input.GetKey(KeyCode.Space))
 				up++;
@@ -40,9 +40,9 @@ namespace HighlightingSystem
 			float dt = Time.realtimeSinceStartup - t;
 			t = Time.realtimeSinceStartup;
 
-			// hor moves along local z and vert along local x. The speed is 4 units/s, or 8 while
+			// forward moves along local z and right along local x. The speed is 4 units/s, or 8 while
 			// Shift is held.
-			tr.position += tr.TransformDirection(new Vector3(vert, up, hor) * speed * (Input.GetKey(KeyCode.LeftShift) ? 2.0f : 1.0f) * dt);
+			tr.position += tr.TransformDirection(new Vector3(right, up, forward) * speed * (Input.GetKey(KeyCode.LeftShift) ? 2.0f : 1.0f) * dt);
 
 			Vector3 mp = Input.mousePosition;
 			if (Input.GetMouseButtonDown(1))
@@ -54,8 +54,8 @@ namespace HighlightingSystem
 			{
 				// Right-drag rotates from the angles held at press. A drag across the full screen
 				// width turns 360 degrees of yaw; the full height gives 360 degrees of pitch.
-				Vector3 d = new Vector3((mp.x - mpStart.x) / (float) Screen.width, (mpStart.y - mp.y) / (float) Screen.height, 0.0f);
-				tr.localEulerAngles = originalRotation + new Vector3(d.y * 360.0f, d.x * 360.0f, 0.0f);
+				Vector3 drag = new Vector3((mp.x - mpStart.x) / (float) Screen.width, (mpStart.y - mp.y) / (float) Screen.height, 0.0f);
+				tr.localEulerAngles = originalRotation + new Vector3(drag.y * 360.0f, drag.x * 360.0f, 0.0f);
 			}
 		}
 	}
