@@ -17,19 +17,19 @@ namespace ShatterToolkit.Helpers
 		{
 	        // Start overwrites any requiredForce set in the Inspector. Glass uses 0.1 mass per
 	        // unit volume and a threshold of 1; every other type uses 1000 and 10000.
-	        float _ReductionPerAddNode = 1000.0f;
+	        float density = 1000.0f;
 	        Mass = 0.0f;
 	        
 			if(PhysicsType == PhysicsType.Glass)
 			{
-				_ReductionPerAddNode = 0.1f;
+				density = 0.1f;
 				requiredForce = 1.0f;
 			}
 			else requiredForce = 10000.0f;
 			
-            foreach (MeshFilter _MeshFilter in GetComponentsInChildren<MeshFilter>())
+            foreach (MeshFilter meshFilter in GetComponentsInChildren<MeshFilter>())
             {
-                Mass += (_ReductionPerAddNode * MiscFunc.VolumeOfMesh(_MeshFilter.mesh, _MeshFilter));
+                Mass += (density * MiscFunc.VolumeOfMesh(meshFilter.mesh, meshFilter));
             }
 		}
 		
