@@ -62,9 +62,9 @@ namespace ShatterToolkit.Helpers
 			{
 			    if (contact.otherCollider.attachedRigidbody != null)
 			    {
-			        // Despite the name, this is the hit speed times the other body's mass.
-			        float velocity = collision.relativeVelocity.magnitude * contact.otherCollider.attachedRigidbody.mass;
-			        if (velocity > KinematicOffVelocity)
+			        // The hit speed times the other body's mass.
+			        float momentum = collision.relativeVelocity.magnitude * contact.otherCollider.attachedRigidbody.mass;
+			        if (momentum > KinematicOffVelocity)
 						rb.isKinematic = false;
 					
 			    }
