@@ -285,11 +285,11 @@ public class Walker : MonoBehaviour
     /// <summary>
     /// A 20-by-20 square on x and z, so corners reach about 14.1 units.
     /// </summary>
-    public static bool CheckScareDistance(Vector3 Position, Vector3 Player)
+    public static bool CheckScareDistance(Vector3 threatPosition, Vector3 ownPosition)
     {
         //the range of the scare distance is 10f
 
-        if ((Mathf.Abs(Position.x - Player.x) < 10) && (Mathf.Abs(Position.z - Player.z) < 10)) //if we're close to the player
+        if ((Mathf.Abs(threatPosition.x - ownPosition.x) < 10) && (Mathf.Abs(threatPosition.z - ownPosition.z) < 10)) //if we're close to the player
         {
             return true;
         }
