@@ -29,7 +29,7 @@ public class Airplane : MonoBehaviour {
 
 		//banking
 		if(horizontal != 0)
-			targetRoll = Mathf.Clamp(Mathf.Sign(transform.localRotation.z) * ValbeMex.ExpoOut(0, maxRoll, Mathf.Abs(transform.localRotation.z), maxRoll) - horizontal, -maxRoll, maxRoll);
+			targetRoll = Mathf.Clamp(Mathf.Sign(transform.localRotation.z) * ValbeMex.SineOut(0, maxRoll, Mathf.Abs(transform.localRotation.z), maxRoll) - horizontal, -maxRoll, maxRoll);
 		else
 			targetRoll = 0;
 		
@@ -38,6 +38,6 @@ public class Airplane : MonoBehaviour {
 		// Signed angle about the nose from the target-roll up to the current up; its sign sets
 		// which way to roll. targetRoll is a rotation's z component, so its bank is 2 asin(z).
 		float turnAngle = ValbeMex.GetSignedAngle(Quaternion.AngleAxis(2 * Mathf.Asin(targetRoll) * Mathf.Rad2Deg, transform.forward) * Vector3.up, transform.up, transform.forward);
-		rbody.AddRelativeTorque(vertical * turnPower, 0, -Mathf.Sign(turnAngle) * ValbeMex.ExpoOut(0, rollPower, Mathf.Abs(turnAngle), 180), ForceMode.Acceleration);
+		rbody.AddRelativeTorque(vertical * turnPower, 0, -Mathf.Sign(turnAngle) * ValbeMex.SineOut(0, rollPower, Mathf.Abs(turnAngle), 180), ForceMode.Acceleration);
 	}
 }

@@ -199,7 +199,7 @@ public class Animal : MonoBehaviour {
 
 			// Airborne push uses 15% of the ground acceleration, so steering in the air is weak
 			// but possible.
-			rbody.AddForce(moveDirection * ValbeMex.ExpoIn((onGround ? 1 : 0.15f) * acceleration, (onGround ? 1 : 0.15f) * acceleration * 0.05f, rbody.velocity.magnitude, moveSpeed), ForceMode.Acceleration);
+			rbody.AddForce(moveDirection * ValbeMex.SineIn((onGround ? 1 : 0.15f) * acceleration, (onGround ? 1 : 0.15f) * acceleration * 0.05f, rbody.velocity.magnitude, moveSpeed), ForceMode.Acceleration);
 
 			Vector3 vel = rbody.velocity;
 

@@ -180,7 +180,7 @@ public class Tornado : MonoBehaviour
 			objToMe.y = 0f;
 			// Horizontal distance is clamped to the zone radius before easing, so bodies beyond
 			// the radius get the value for the edge.
-			float closeness = ValbeMex.ExpoIn (0f, 1f, Mathf.Clamp (objToMe.magnitude, 0f, f.Value.zone.radius), f.Value.zone.radius);
+			float closeness = ValbeMex.SineIn (0f, 1f, Mathf.Clamp (objToMe.magnitude, 0f, f.Value.zone.radius), f.Value.zone.radius);
 			DoTornado (objToMe, f.Key.transform.position, closeness, f.Value.zone.center, f.Value.zone.radius, f.Value.destructible, f.Key);
 			if (f.Value.animal != null)
 			{
@@ -196,7 +196,7 @@ public class Tornado : MonoBehaviour
 			// Bodies without a usable rigidbody use the outermost zone's radius, with zoneRadius
 			// as the fallback when there is at most one zone.
 			float radius = (zones.Count > 1) ? zones[zones.Count - 1].radius : zoneRadius;
-			float closeness = ValbeMex.ExpoIn (0f, 1f, Mathf.Clamp (objToMe.magnitude, 0f, radius), radius);
+			float closeness = ValbeMex.SineIn (0f, 1f, Mathf.Clamp (objToMe.magnitude, 0f, radius), radius);
 			DoTornado (objToMe, nonRbodyDestructibles[i].transform.position, closeness, transform.position, radius, nonRbodyDestructibles[i], null);
 		}
 	}
@@ -261,7 +261,7 @@ public class Tornado : MonoBehaviour
 		// The fade takes five seconds; the object is destroyed only when it ends.
 		while (timer < 5f)
 		{
-			mat.color = new Color (mat.color.r, mat.color.g, mat.color.b, ValbeMex.ExpoOut (initialAlpha, 0f, timer, 5f));
+			mat.color = new Color (mat.color.r, mat.color.g, mat.color.b, ValbeMex.SineOut (initialAlpha, 0f, timer, 5f));
 			yield return null;
 			timer += Time.deltaTime;
 		}

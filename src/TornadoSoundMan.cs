@@ -28,7 +28,7 @@ public class TornadoSoundMan : MonoBehaviour
 
 		while (timer < targetLength)
 		{
-			audioSource.volume = ValbeMex.ExpoIn (toOne ? 0f : 1f, toOne ? 1f : 0f, timer, targetLength);
+			audioSource.volume = ValbeMex.SineIn (toOne ? 0f : 1f, toOne ? 1f : 0f, timer, targetLength);
 			yield return null;
 			timer += Time.deltaTime;
 		}

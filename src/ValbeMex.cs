@@ -24,7 +24,7 @@ public static class ValbeMex
 		return ((to - from) * currentTime / duration) + from;
 	}
 
-	public static float ExpoIn(float from, float to, float currentTime, float duration)
+	public static float SineIn(float from, float to, float currentTime, float duration)
 	{
 		float c = to - from;
 		return (-c * Mathf.Cos(currentTime / duration * (Mathf.PI / 2))) + c + from;
@@ -41,7 +41,7 @@ public static class ValbeMex
 		return (c) * (2 - Mathf.Pow(2, -20 * t + 10)) / 2 + from;
 	}
 
-	public static float ExpoOut(float from, float to, float currentTime, float duration)
+	public static float SineOut(float from, float to, float currentTime, float duration)
 	{
 		float c = to - from;
 		return c * Mathf.Sin(currentTime / duration * (Mathf.PI / 2)) + from;
