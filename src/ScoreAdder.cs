@@ -24,7 +24,7 @@ public class ScoreAdder : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-        // Without onDestruction, scoring runs on the first active frame, and line 72 then removes
+        // Without onDestruction, scoring runs on the first active frame, and AddScore then removes
         // this component so it does not repeat.
         if (gameObject.activeSelf == true && onDestruction == false)
         { AddScore(); }
